@@ -1,0 +1,20 @@
+using Game.Base.Units;
+
+namespace MatchWarriorsEditor.Behaviours.ScriptableObjects
+{
+    class NecromancerEnemyDataScriptableObject : ScriptableInspectorContainerBase
+    {
+        public NecromancerUnitData unitData;
+
+        /// <summary>
+        /// Exposes unitData to the base class and never raises DataChanged.
+        /// </summary>
+        public override UnitData ContainerUnitData
+        {
+            get
+            {
+                return this.unitData;
+            }
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using Game.Base.Units;
+
+namespace MatchWarriorsEditor.Behaviours.ScriptableObjects
+{
+    class WallEnemyDataScriptableObject : ScriptableInspectorContainerBase
+    {
+        public WallUnitData unitData;
+
+        /// <summary>
+        /// Exposes unitData to the base class and never raises DataChanged.
+        /// </summary>
+        public override UnitData ContainerUnitData
+        {
+            get
+            {
+                return this.unitData;
+            }
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class TempConfigFiller : MonoBehaviour 
+{
+	void Start () {
+
+	}
+}
