@@ -1,0 +1,59 @@
+// The engine's part for the game's first scene (no scene files here): builds its root objects with the game's
+// own classes — the Preloader with its image, sprites, splash canvas and text, and TempMenu with its StartScreenUI
+// and the Play and Facebook buttons, whose clicks the scene wires to GoToMap and LoginToFB.
+using System.Reflection;
+using Game.UI;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class FirstScene
+{
+	public static StartScreenUI StartScreen { get; private set; }
+	public static Button PlayButton { get; private set; }
+	public static Button FacebookButton { get; private set; }
+
+	public static void Build()
+	{
+		var preloaderObject = new GameObject("Preloader");
+		preloaderObject.SetActive(false);
+		preloaderObject.AddComponent<Canvas>();
+		preloaderObject.AddComponent<GraphicRaycaster>();
+		var preloader = preloaderObject.AddComponent<Preloader>();
+		var splashCanvas = new GameObject("StartSplashCanvas").AddComponent<Canvas>();
+		Set(preloader, "preloaderImage", Child<Image>(preloaderObject, "PreloaderImage"));
+		Set(preloader, "fadeDuration", 0.3f);
+		Set(preloader, "normalImage", Resources.Load<Sprite>("Art/preloader"));
+		Set(preloader, "nightImage", Resources.Load<Sprite>("Art/preloader_night"));
+		Set(preloader, "startSplashCanvas", splashCanvas);
+		Set(preloader, "startSplash", Child<Image>(splashCanvas.gameObject, "StartSplash"));
+		Set(preloader, "checkingUpdatesText", Child<Text>(preloaderObject, "CheckingUpdatesText"));
+		preloaderObject.SetActive(true);
+
+		var menuObject = new GameObject("TempMenu");
+		menuObject.SetActive(false);
+		var canvas = Child<Canvas>(menuObject, "StartScreen");
+		StartScreen = canvas.gameObject.AddComponent<StartScreenUI>();
+		PlayButton = Child<Button>(canvas.gameObject, "PlayButton");
+		FacebookButton = Child<Button>(canvas.gameObject, "FacebookButton");
+		FacebookButton.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -100);
+		PlayButton.onClick.AddListener(StartScreen.GoToMap);
+		FacebookButton.onClick.AddListener(StartScreen.LoginToFB);
+		Set(StartScreen, "playButton", PlayButton);
+		Set(StartScreen, "facebookButton", FacebookButton);
+		Set(menuObject.AddComponent<TempMenu>(), "startScreenUI", StartScreen);
+		menuObject.SetActive(true);
+	}
+
+	static T Child<T>(GameObject parent, string name) where T : Component
+	{
+		var child = new GameObject(name);
+		child.AddComponent<RectTransform>();
+		child.transform.SetParent(parent.transform, false);
+		return child.AddComponent<T>();
+	}
+
+	static void Set(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+	}
+}
