@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Assets.Game.Base.Configs;
 using Game.Base;
 using Game.Base.Configs;
 using Game.Base.Units;

@@ -5,6 +5,8 @@ using System.Linq;
 using UnityEngine;
 using System.Text;
 using Game.Base;
+using Configs = Game.Base.Configs;
+using Boosters = Game.Base.Boosters;
 using Game.ExternalServices.Facebook;
 
 namespace Game.Analytics
@@ -438,7 +440,7 @@ namespace Game.Analytics
             {
                 sendEventParams.Add("reward" + (i + 1) + "_type", boughtPack.purchases[i].purchaseType);
                 sendEventParams.Add("reward" + (i + 1) + "_amount", boughtPack.purchases[i].count);
-                if (boughtPack.purchases[i].purchaseType == Configs.ShopConfig.PurchaseType.coins)
+                if (boughtPack.purchases[i].purchaseType == Configs.ShopConfig.PurchaseType.COINS)
                 {
                     coinsIncome += boughtPack.purchases[i].count;
                 }

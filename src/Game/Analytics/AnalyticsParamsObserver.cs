@@ -1,4 +1,5 @@
 using Game.Base;
+using Boosters = Game.Base.Boosters;
 using Game.Base.Configs;
 using System;
 using System.Collections.Generic;
@@ -504,7 +505,7 @@ namespace Game.Analytics
 				// after it. Any further coin entries are ignored.
 				for (int i = 0; i < purchasePack.purchases.Length; i++)
 				{
-					if (purchasePack.purchases[i].purchaseType == ShopConfig.PurchaseType.Coins)
+					if (purchasePack.purchases[i].purchaseType == ShopConfig.PurchaseType.COINS)
 					{
 						var prevValue = paramsStorage.GetIntParamValue (ParamsStorage.StoredParamType.COINS_FROM_IAPS);
 						paramsStorage.WriteParam (ParamsStorage.StoredParamType.COINS_FROM_IAPS, prevValue + purchasePack.purchases[i].count);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Game.Base.Units;
 using Game.Base.Configs;
-using Game.Sources.FilenameResolver;
 using System.Linq;
 
 namespace Game.Base

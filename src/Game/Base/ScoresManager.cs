@@ -36,7 +36,7 @@ namespace Game.Base
             }
         }
 
-        public static void AddScores(int scoresToAdd, float delayBeforeDisplayOnProgressBar)
+        public static void AddScores(int scoresToAdd, float delayBeforeDisplayOnProgressBar = 0)
         {
             if (scoresToAdd == 0)
             {

@@ -286,7 +286,7 @@ namespace Game.Base
 				if (!pack.purchaseForCoins)
 					payment = pack.priceInReal;
 
-				AnalyticsEvent eventType = AnalyticsEvent.PurchaseBoostersBundle;
+				AnalyticsEvent eventType = AnalyticsEvent.PAYMENT_WITH_REAL_CURRENCY;
 				Dictionary<AnalyticsEventParam, object> eventParams = new Dictionary<AnalyticsEventParam, object>();
 				eventParams.Add(AnalyticsEventParam.PRICE_IN_USER_CURRENCY, GetShopBoostersPackPriceInUserCurrencyByID(packId));
 				eventParams.Add(AnalyticsEventParam.PRODUCT_TYPE, "shop_bundle");
@@ -310,7 +310,7 @@ namespace Game.Base
 				if (!pack.purchaseForCoins)
 					payment = pack.priceInReal;
 
-				AnalyticsEvent eventType = AnalyticsEvent.PurchaseBoostersBundle;
+				AnalyticsEvent eventType = AnalyticsEvent.PAYMENT_WITH_REAL_CURRENCY;
 				Dictionary<AnalyticsEventParam, object> eventParams = new Dictionary<AnalyticsEventParam, object>();
 				eventParams.Add(AnalyticsEventParam.PRICE_IN_USER_CURRENCY, GetShopCoinsPackPriceInUserCurrencyByID(packId));
 				eventParams.Add(AnalyticsEventParam.PRODUCT_TYPE, "shop_coins");
@@ -330,7 +330,7 @@ namespace Game.Base
 			{
 				ShopConfig.Pack pack = packs[packId];
 				
-				AnalyticsEvent eventType = AnalyticsEvent.VirtualPayment;
+				AnalyticsEvent eventType = AnalyticsEvent.VIRTUAL_PAYMENT;
 				Dictionary<AnalyticsEventParam, object> eventParams = new Dictionary<AnalyticsEventParam, object>();
 				eventParams.Add(AnalyticsEventParam.VIRTUAL_PAYMENT_CAUSE, "shop_bundle");
 				eventParams.Add(AnalyticsEventParam.VIRTUAL_PAYMENT_PRICE, pack.priceInCoins);
@@ -354,7 +354,7 @@ namespace Game.Base
 				if (!pack.purchaseForCoins)
 					payment = pack.priceInReal;
 
-				AnalyticsEvent eventType = AnalyticsEvent.PurchaseBoostersBundle;
+				AnalyticsEvent eventType = AnalyticsEvent.PAYMENT_WITH_REAL_CURRENCY;
 				Dictionary<AnalyticsEventParam, object> eventParams = new Dictionary<AnalyticsEventParam, object>();
 				eventParams.Add(AnalyticsEventParam.PRICE_IN_USER_CURRENCY, GetShopCoinsPackPriceInUserCurrencyByID(packId));
 				eventParams.Add(AnalyticsEventParam.PRODUCT_TYPE, "shop_featured_coins");
@@ -374,7 +374,7 @@ namespace Game.Base
 			{
 				ShopConfig.Pack pack = packs[packId];
 				
-				AnalyticsEvent eventType = AnalyticsEvent.PurchaseBoostersBundle;
+				AnalyticsEvent eventType = AnalyticsEvent.PAYMENT_WITH_REAL_CURRENCY;
 				Dictionary<AnalyticsEventParam, object> eventParams = new Dictionary<AnalyticsEventParam, object>();
 				eventParams.Add(AnalyticsEventParam.PRICE_IN_USER_CURRENCY, GetShopBoostersPackPriceInUserCurrencyByID(packId));
 				eventParams.Add(AnalyticsEventParam.PRODUCT_TYPE, "shop_featured_bundle");
@@ -390,7 +390,7 @@ namespace Game.Base
 		{
 			if (TrySpendCoins(shopConfig.additionalWavePrice))
 			{
-				AnalyticsEvent eventType = AnalyticsEvent.VirtualPayment;
+				AnalyticsEvent eventType = AnalyticsEvent.VIRTUAL_PAYMENT;
 				Dictionary<AnalyticsEventParam, object> eventParams = new Dictionary<AnalyticsEventParam, object>();
 				eventParams.Add(AnalyticsEventParam.VIRTUAL_PAYMENT_CAUSE, "buy_additional_wave");
 				eventParams.Add(AnalyticsEventParam.VIRTUAL_PAYMENT_PRICE, shopConfig.additionalWavePrice);
@@ -407,7 +407,7 @@ namespace Game.Base
 
 		public bool BuyMaxLives()
 		{
-			AnalyticsEvent eventType = AnalyticsEvent.SoftCurrencyShop;
+			AnalyticsEvent eventType = AnalyticsEvent.SHOP_ITEM_CLICKED;
 			Dictionary<AnalyticsEventParam, object> eventParams = new Dictionary<AnalyticsEventParam, object>();
 			eventParams.Add(AnalyticsEventParam.CURRENCY_TYPE, "coins");
 			eventParams.Add(AnalyticsEventParam.SHOP_ITEM_PRICE, (float) shopConfig.oneLifePrice);
@@ -416,7 +416,7 @@ namespace Game.Base
 
 			if (TrySpendCoins(shopConfig.oneLifePrice))
 			{
-				eventType = AnalyticsEvent.VirtualPayment;
+				eventType = AnalyticsEvent.VIRTUAL_PAYMENT;
 				eventParams = new Dictionary<AnalyticsEventParam, object>();
 				eventParams.Add(AnalyticsEventParam.VIRTUAL_PAYMENT_CAUSE, "restore_lifes");
 				eventParams.Add(AnalyticsEventParam.VIRTUAL_PAYMENT_PRICE, shopConfig.oneLifePrice);
@@ -434,7 +434,7 @@ namespace Game.Base
 
 		public void BuyThreeLifesForever(Action onSuccessCallback)
 		{
-			AnalyticsEvent eventType = AnalyticsEvent.SoftCurrencyShop;
+			AnalyticsEvent eventType = AnalyticsEvent.SHOP_ITEM_CLICKED;
 			Dictionary<AnalyticsEventParam, object> eventParams = new Dictionary<AnalyticsEventParam, object>();
 			eventParams.Add(AnalyticsEventParam.CURRENCY_TYPE, "real");
 			eventParams.Add(AnalyticsEventParam.SHOP_ITEM_PRICE, shopConfig.threeLifesForeverPrice);
@@ -446,7 +446,7 @@ namespace Game.Base
 				ShopConfig.Pack pack = new ShopConfig.Pack(new ShopConfig.Purchase[0], false, 0, shopConfig.threeLifesForeverPrice,
 					THREE_LIVES_FOREVER_PRODUCT);
 
-				AnalyticsEvent et = AnalyticsEvent.PurchaseBoostersBundle;
+				AnalyticsEvent et = AnalyticsEvent.PAYMENT_WITH_REAL_CURRENCY;
 				Dictionary<AnalyticsEventParam, object> ep = new Dictionary<AnalyticsEventParam, object>();
 				ep.Add(AnalyticsEventParam.PRICE_IN_USER_CURRENCY, PluginManager.GetInappPrice(THREE_LIVES_FOREVER_PRODUCT));
 				ep.Add(AnalyticsEventParam.PRODUCT_TYPE, THREE_LIVES_FOREVER_PRODUCT);
@@ -462,7 +462,7 @@ namespace Game.Base
 
 		public bool BuyPaywallUnlock()
 		{
-			AnalyticsEvent eventType = AnalyticsEvent.SoftCurrencyShop;
+			AnalyticsEvent eventType = AnalyticsEvent.SHOP_ITEM_CLICKED;
 			Dictionary<AnalyticsEventParam, object> eventParams = new Dictionary<AnalyticsEventParam, object>();
 			eventParams.Add(AnalyticsEventParam.CURRENCY_TYPE, "coins");
 			eventParams.Add(AnalyticsEventParam.SHOP_ITEM_PRICE, (float) shopConfig.paywallUnlockPrice);
@@ -471,7 +471,7 @@ namespace Game.Base
 
 			if (TrySpendCoins(shopConfig.paywallUnlockPrice))
 			{
-				eventType = AnalyticsEvent.VirtualPayment;
+				eventType = AnalyticsEvent.VIRTUAL_PAYMENT;
 				eventParams = new Dictionary<AnalyticsEventParam, object>();
 				eventParams.Add(AnalyticsEventParam.VIRTUAL_PAYMENT_CAUSE, "paywall_unlock");
 				eventParams.Add(AnalyticsEventParam.VIRTUAL_PAYMENT_PRICE, shopConfig.paywallUnlockPrice);
@@ -525,7 +525,7 @@ namespace Game.Base
 				if (!pack.purchaseForCoins)
 					payment = pack.priceInReal;
 
-				AnalyticsEvent eventType = AnalyticsEvent.SoftCurrencyShop;
+				AnalyticsEvent eventType = AnalyticsEvent.SHOP_ITEM_CLICKED;
 				Dictionary<AnalyticsEventParam, object> eventParams = new Dictionary<AnalyticsEventParam, object>();
 				eventParams.Add(AnalyticsEventParam.CURRENCY_TYPE, pack.purchaseForCoins ? "coins" : "real");
 				eventParams.Add(AnalyticsEventParam.SHOP_ITEM_PRICE, payment);

@@ -26,7 +26,8 @@ namespace Game.Base
 
         string endpoint;
 
-        private const string TARGET_URL = "https://update-api.example/knights";
+        // Base address of the update server: env var GAME_UPDATE_SERVER_URL, else a local address; settable.
+        public static string TARGET_URL = System.Environment.GetEnvironmentVariable("GAME_UPDATE_SERVER_URL") ?? "http://127.0.0.1:8089/knights";
 
         public WaitForUpdateInfoDownload(string endpoint, int localVersion)
         {

@@ -2,7 +2,7 @@ using Spine.Unity;
 using UnityEngine;
 
 using Game.Base.Units;
-using Game.Base.AudioManager;
+using static Game.Base.AudioManager;
 
 namespace Game.Behaviour
 {

@@ -7,9 +7,6 @@ using Game.Base;
 using Game.Base.Confgis;
 using Game.Base.Quests;
 using Game.Base.Units;
-using Game.Base.Units.Enemies;
-using Game.Base.ScoreController;
-using Game.Base.Animation;
 
 namespace Game.Behaviour
 {
@@ -74,7 +71,7 @@ namespace Game.Behaviour
 			}
 
             // Created per unit; SendDestroyEnemieEvent relies on Initialize having run first.
-            questsEventSender = new QuestsEventSender(QuestEventType.DESTROY_ENEMIE);
+            questsEventSender = new QuestsEventSender(new []{ QuestEventType.DESTROY_ENEMIE });
 		}
 
 

@@ -4,11 +4,8 @@ using Spine;
 using Spine.Unity;
 using DG.Tweening;
 using Game.Base;
-using Game.Base.Configs.OrthogonalLevels;
-using Game.Base.Configs.OrthogonalLevels.WaveWorlds;
 using Game.Base.Confgis;
 using Game.Base.Units;
-using Game.Base.Units.Enemies;
 
 namespace Game.Behaviour
 {

@@ -1,9 +1,6 @@
 using Game.Base;
-using Game.Base.Configs.OrthogonalLevels;
-using Game.Base.Configs.OrthogonalLevels.WaveWorlds;
 using Game.Base.Confgis;
 using Game.Base.Units;
-using Game.Behaviour.OrthogonalLevels;
 using Spine.Unity;
 using UnityEngine;
 using UnityEngine.UI;

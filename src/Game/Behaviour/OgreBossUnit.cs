@@ -1,5 +1,4 @@
 using Game.Base;
-using Game.Base.Configs.OrthogonalLevels.WaveWorlds;
 using Game.Base.Confgis;
 using Game.Base.Units;
 using Spine.Unity;

@@ -5,13 +5,10 @@ using UnityEngine;
 
 using Spine;
 using Game.Base;
-using Game.Base.Assets;
-using Game.Base.ScoreController;
 using Game.Base.Units;
 using Game.Controllers;
 using DG.Tweening;
 using Spine.Unity;
-using Game.Base.Configs.OrthogonalLevels.WaveWorlds;
 using Game.Base.Confgis;
 
 namespace Game.Behaviour

@@ -6,7 +6,7 @@ using Game.Controllers;
 using Game.Base;
 using Game.Base.Confgis;
 using Game.Base.Units;
-using Game.Base.AudioManager;
+using static Game.Base.AudioManager;
 using Game.Base.Quests;
 using Game.Behaviour;
 

@@ -1,11 +1,10 @@
 using DG.Tweening;
 using Game.Base;
-using Game.Base.AudioManager;
+using static Game.Base.AudioManager;
 using Game.Base.Units;
 using SmartLocalization;
 using Spine.Unity;
 using System;
-using TMPro;
 using UnityEngine;
 
 namespace Game.Behaviour

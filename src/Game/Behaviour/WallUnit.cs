@@ -1,10 +1,8 @@
 using UnityEngine;
 using Game.Base;
 using SmartLocalization;
-using Thinksquirrel.RetroEssentials;
-using TMPro;
 using Game.Base.Units;
-using Game.Base.AudioManager;
+using static Game.Base.AudioManager;
 using Spine.Unity;
 
 namespace Game.Behaviour

@@ -1,12 +1,10 @@
 using DG.Tweening;
 using Game.Base;
 using Game.Base.Configs;
-using Game.Base.Data;
 using Game.Base.Units;
 using SmartLocalization;
 using Spine.Unity;
 using System;
-using TMPro;
 using UnityEngine;
 
 namespace Game.Behaviour

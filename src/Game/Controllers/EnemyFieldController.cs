@@ -14,7 +14,6 @@ namespace Game.Controllers
     using Game.Base.Configs;
     using Game.Base.Confgis;
     using Game.UI.Dialogs;
-    using Game.StatisticsSystem;
 
     public class EnemyFieldController : FieldController
     {

@@ -592,7 +592,7 @@ namespace Game.Controllers {
                     StartCoroutine(WaitForAttackStartBoosters());
                 }
 
-                NotifyObservers(AnalyticsEvent.START_ATTACK_PRESS, new Dictionary<AnalyticsEventParam, object>() {
+                NotifyObservers(AnalyticsEvent.ATTACK_STARTED, new Dictionary<AnalyticsEventParam, object>() {
                     { AnalyticsEventParam.PLAYER_HEALTH_ROW1, progressCalculation.CalcPlayerRowStrength(0, false)},
                     { AnalyticsEventParam.PLAYER_HEALTH_ROW2, progressCalculation.CalcPlayerRowStrength(1, false)},
                     { AnalyticsEventParam.PLAYER_HEALTH_ROW3, progressCalculation.CalcPlayerRowStrength(2, false)},
@@ -775,7 +775,7 @@ namespace Game.Controllers {
                 }
                 if (addCoins != 0) {
                     PlayerParams.AddCoins(addCoins);
-                    NotifyObservers(AnalyticsEvent.COINS_GAINED, new Dictionary<AnalyticsEventParam, object>() {
+                    NotifyObservers(AnalyticsEvent.COINS_GAINED_FROM_GAME, new Dictionary<AnalyticsEventParam, object>() {
                         {AnalyticsEventParam.COINS_GAINED_NUM, addCoins}
                     });
                     NotifyObservers(AnalyticsEvent.REWARD_RECEIVED, new Dictionary<AnalyticsEventParam, object>() {
@@ -1042,7 +1042,7 @@ namespace Game.Controllers {
                 if (wasActivatedBoosterInPreviousMove) {
                     var undoWarningDialog = DialogsController.CreateYesNoDialog();
                     undoWarningDialog.InitializeWithData(new YesNoDialogData(LanguageManager.Instance.GetTextValue(UNDO_3MOVES_WITH_BOOSTER_TEXT_KEY),
-                        UndoOneMove, showDimmBackground:true));
+                        UndoOneMove));
                     undoWarningDialog.Show();
                 } else {
                     UndoOneMove();
@@ -1058,7 +1058,7 @@ namespace Game.Controllers {
                 }
                 var undoWarningDialog = DialogsController.CreateYesNoDialog();
                 undoWarningDialog.InitializeWithData(new YesNoDialogData(text, WatchVideoAd,
-                    OnVideoDeclined, showDimmBackground: true));
+                    OnVideoDeclined));
 				undoWarningDialog.Show();
             }
         }
@@ -1172,7 +1172,7 @@ namespace Game.Controllers {
             if (levelResult == "win") {
                 enemiesPercentKilled = 100f;
             }
-            NotifyObservers(AnalyticsEvent.LEVEL_COMPLETE, new Dictionary<AnalyticsEventParam, object>() {
+            NotifyObservers(AnalyticsEvent.LEVEL_END, new Dictionary<AnalyticsEventParam, object>() {
                 {AnalyticsEventParam.TIME_ON_PLAYER_FIELD, cameraController.TimeOnPlayerFIeld},
                 {AnalyticsEventParam.TIME_ON_ENEMY_FIELD, cameraController.TimeOnEnemyField},
                 {AnalyticsEventParam.DIFFICULTY_LEVEL, currentDifficulty},
@@ -1215,7 +1215,7 @@ namespace Game.Controllers {
         }
 
         private void SendVideoAdEvent(string action, int rewardAmount, string rewardType, string adSource = null) {
-            NotifyObservers(AnalyticsEvent.VIDEO_AD, new Dictionary<AnalyticsEventParam, object>() {
+            NotifyObservers(AnalyticsEvent.VIDEO_AD_WATCHED, new Dictionary<AnalyticsEventParam, object>() {
                 {AnalyticsEventParam.VIDEO_AD_LOCATION, "gameplay_scene"},
                 {AnalyticsEventParam.VIDEO_AD_ACTION, action},
                 {AnalyticsEventParam.VIDEO_AD_REWARD_TYPE, rewardType},

@@ -1794,7 +1794,7 @@ namespace Game.Controllers
         /// </summary>
         private void OnUnitsMatched(List<KeyValuePair<CellIndex, CellIndex[]>> matchedUnits)
         {
-            AudioManager.Instance.Notify(UnityEngine.Random.Range(0, 2) == 0 ? AudioManager.SoundEvent.MATCHING_KNIGHT : AudioManager.SoundEvent.MATCHING_KNIGHT_VAR2);
+            AudioManager.Instance.Notify(UnityEngine.Random.Range(0, 2) == 0 ? AudioManager.SoundEvent.MATCHING1 : AudioManager.SoundEvent.MATCHING2);
             BlockAllInput();
             // A move is counted only for ordinary matches: when the player dragged (countMove) or
             // on the first match of a chain. Follow-up cascades in the same move are not counted
@@ -1842,7 +1842,7 @@ namespace Game.Controllers
                     {
                         playerUnit.SetSleep(false);
                     }
-                    questsEventSender.NotifyObservers(QuestEventType.MATCHING, new Dictionary<QuestEventParam, object> {
+                    questsEventSender.NotifyObservers(QuestEventType.MATCH_KNIGHTS, new Dictionary<QuestEventParam, object> {
                         {QuestEventParam.KNIGHTS_COLOR, playerUnit.Color()},
                         {QuestEventParam.KNIGHTS_LEVEL, playerUnit.Level},
                         {QuestEventParam.KNIGHTS_NUM, 1}
@@ -1856,7 +1856,7 @@ namespace Game.Controllers
                 }
 
                 PlayerUnit masterPlayerUnit = masterUnit.GetComponent<PlayerUnit>();
-                questsEventSender.NotifyObservers(QuestEventType.MATCHING, new Dictionary<QuestEventParam, object>
+                questsEventSender.NotifyObservers(QuestEventType.MATCH_KNIGHTS, new Dictionary<QuestEventParam, object>
                 {
                     {QuestEventParam.KNIGHTS_COLOR, masterPlayerUnit.Color()},
                     {QuestEventParam.KNIGHTS_LEVEL, masterPlayerUnit.Level},

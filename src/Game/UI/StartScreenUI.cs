@@ -65,7 +65,7 @@ namespace Game.UI
                 facebookButton.gameObject.SetActive(false);
 
                 FacebookConnectSuccessDialog dialog = DialogsController.CreateFacebookConnectSuccessDialog();
-                var data = new FacebookConnectSuccessDialogData();
+                var data = new FacebookConnectSuccessDialogData(null);
                 dialog.InitializeWithData(data);
                 dialog.Show();
             }

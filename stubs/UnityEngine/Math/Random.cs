@@ -14,10 +14,6 @@ namespace UnityEngine
             set { s_Seed = value; s_Random = new System.Random(value); }
         }
 
-        public static void InitState(int seed) => Random.seed = seed;
-
-        public static float value => (float)s_Random.NextDouble();
-
         // Max exclusive for ints (max returned when max <= min), inclusive for floats, as Unity.
         public static int Range(int min, int max) => max <= min ? min : s_Random.Next(min, max);
         public static float Range(float min, float max) => min + (float)s_Random.NextDouble() * (max - min);

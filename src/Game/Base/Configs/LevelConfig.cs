@@ -30,7 +30,8 @@ namespace Game.Base.Configs
         {
             DEFAULT                 = 0,
             RANDOM_LEVEL_EASIER     = 1,
-            RANDOM_LEVEL_HARDER     = 2
+            RANDOM_LEVEL_HARDER     = 2,
+            EVERYTHING              = 3
         }
         public List<RoundParams> rounds;
         /// <summary>

@@ -5,7 +5,6 @@ using Game.Utils;
 using Game.Base.Boosters;
 using System.Collections.Generic;
 using Game.Behaviour;
-using Game.Configs;
 using Game.Base;
 using Game.ExternalServices;
 using Game.ExternalServices.Facebook;

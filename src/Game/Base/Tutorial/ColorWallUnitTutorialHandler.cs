@@ -5,10 +5,7 @@ using Game.Base;
 using Game.Base.Configs;
 using Game.Base.TutorialComponents;
 using Game.Controllers;
-using Game.Session;
 using Game.UI;
-using Game.UI.Gameplay;
-using Game.UI.Shop;
 using UnityEngine;
 
 namespace Game.Base.Tutorial

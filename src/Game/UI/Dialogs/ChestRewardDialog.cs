@@ -112,7 +112,7 @@ namespace Game.UI.Dialogs
             base.FirstInitialize();
             this.acceptButton.gameObject.SetActive(false);
             ObserversRegisterer.RegisterAnalyticsEventSenders(this);
-            NotifyObservers(AnalyticsEvent.Ad_Get_Reward, new Dictionary<AnalyticsEventParam, object>()
+            NotifyObservers(AnalyticsEvent.CHEST_REWARD, new Dictionary<AnalyticsEventParam, object>()
             {
                 { AnalyticsEventParam.CHEST_REWARD_NUM, PlayerParams.CurrentChestRewardIndex }
             });

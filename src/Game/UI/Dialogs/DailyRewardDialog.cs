@@ -46,7 +46,7 @@ namespace Game.UI.Dialogs
             // rewards get a count label, taken from their first content item.
             for (int i = 0; i < ConfigLoader.GetDailyRewardConfig().rewardsByDays.Length; i++)
             {
-                if (ConfigLoader.GetDailyRewardConfig().rewardsByDays[i].rewardType == Reward.RewardType.COINS)
+                if (ConfigLoader.GetDailyRewardConfig().rewardsByDays[i].rewardContents[0].rewardType == ShopConfig.PurchaseType.COINS)
                 {
                     if (this.rewardIcons[i].countText != null)
                     {
@@ -77,7 +77,7 @@ namespace Game.UI.Dialogs
             {
                 Reward currentRew = ConfigLoader.GetDailyRewardConfig().rewardsByDays[PlayerParams.CurrentDailyRewardIndex];
                 
-                NotifyObservers(AnalyticsEvent.Ad_Get_Daily, new Dictionary<AnalyticsEventParam, object>()
+                NotifyObservers(AnalyticsEvent.DAILY_REWARD, new Dictionary<AnalyticsEventParam, object>()
                 {
                     { AnalyticsEventParam.DAILY_REWARD_NUM, currentDailyRewardIndexBeforeUpdate }
                 });

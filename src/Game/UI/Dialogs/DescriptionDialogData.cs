@@ -15,7 +15,7 @@ namespace Game.UI.Dialogs
         public readonly DescriptionParams[] effects;
 
         public DescriptionDialogData(DescriptionParams description,
-            DescriptionParams[] effects)
+            DescriptionParams[] effects = null)
         {
             this.effects = effects;
             descriptionParams = description;

@@ -1,19 +1,12 @@
 using Game.ExternalServices.Facebook;
-using HandCraft;
 using PM;
 using SmartLocalization;
 using System;
 using System.Collections;
-using Game.UI.ScreenNavigation;
 using DG.Tweening;
-using Game.VideoAd;
 using Game.Base;
 using Game.Base.Configs;
 using System.Collections.Generic;
-using Zaltevex;
-using Game.ExternalServices.Metrics;
-using Game.UI.Level;
-using Game.UI.Map;
 using Assets.Scripts.Game.UI.Dialogs;
 using UnityEngine;
 
@@ -453,17 +446,16 @@ namespace Game.UI.Dialogs
         /// <summary>
         /// Uses the shared YesNoDialog, so its previous data is overwritten by this call.
         /// </summary>
-        public static void ShowNoConnectionDialog(Action retryCallback, Action cancelCallback)
+        public static void ShowNoConnectionDialog(Action retryCallback, Action cancelCallback = null)
         {
             var dialog = CreateYesNoDialog();
 
             var dialogData = new YesNoDialogData(
-                text: LanguageManager.Instance.GetTextValue(NO_CONNECTION_TO_FB_TEXT_KEY),
-                yesResultCallback: retryCallback,
-                noResultCallback: cancelCallback,
-                blockDIalogOnHide: true,
-                yesText: LanguageManager.Instance.GetTextValue(NO_CONNECTION_TO_FB_RETRY_TEXT_KEY), 
-                noText: LanguageManager.Instance.GetTextValue(NO_CONNECTION_TO_FB_CANCEL_TEXT_KEY)
+                dialogText: LanguageManager.Instance.GetTextValue(NO_CONNECTION_TO_FB_TEXT_KEY),
+                OnApplyCallback: retryCallback,
+                OnCancelCallback: cancelCallback,
+                yesButtonTextOverride: LanguageManager.Instance.GetTextValue(NO_CONNECTION_TO_FB_RETRY_TEXT_KEY), 
+                noButtonTextOverride: LanguageManager.Instance.GetTextValue(NO_CONNECTION_TO_FB_CANCEL_TEXT_KEY)
             );
 
             dialog.InitializeWithData(dialogData);

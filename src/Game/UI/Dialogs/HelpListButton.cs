@@ -1,5 +1,4 @@
 using Game.ExternalServices.Facebook;
-using Game.UI.Facebook;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -48,7 +48,7 @@ namespace Game.UI.Dialogs
             // Success is judged by the SDK's login state rather than by loginResult.
             if (Facebook.Unity.FB.IsLoggedIn)
             {
-                var ev1 = AnalyticsEvent.USER_CONNECTED;
+                var ev1 = AnalyticsEvent.FACEBOOK_CONNECTED;
                 var param1 = new Dictionary<AnalyticsEventParam, object>();
                 param1.Add(AnalyticsEventParam.FB_ID, FacebookManager.UserID);
                 // IDFA is always sent empty; only the advertising id is filled.
@@ -56,7 +56,7 @@ namespace Game.UI.Dialogs
                 param1.Add(AnalyticsEventParam.FB_DEVICE_ID, PMNativeUtils.GetAdvertisingId());
                 NotifyObservers(ev1, param1);
 
-                var ev2 = AnalyticsEvent.REWARD_GAINED;
+                var ev2 = AnalyticsEvent.REWARD_RECEIVED;
                 var param2 = new Dictionary<AnalyticsEventParam, object>();
                 param2.Add(AnalyticsEventParam.REWARD_TYPE, "coins");
                 param2.Add(AnalyticsEventParam.REWARD_AMOUNT, ConfigLoader.GetGameSettingsConfig().facebookReward);

@@ -1,7 +1,6 @@
 using DG.Tweening;
 using Game.Base.Boosters;
 using Game.Base.Configs;
-using Game.Base.Localization;
 using Game.UI.Dialogs;
 using System;
 using UnityEngine;
@@ -192,8 +191,8 @@ namespace Game.UI.Dialogs
         {
             base.OnShown();
             var freeBooster = Base.TutorialMain.GetAvailableStartupBoosterTutorial(dialogData.levelSelected);
-            // DETONATOR here means no free booster tutorial is available.
-            if (freeBooster != Base.Boosters.BoosterType.DETONATOR) {
+            // NONE here means no free booster tutorial is available.
+            if (freeBooster != Base.Boosters.BoosterType.NONE) {
                 StartupBoosterCheckButton button = null;
                 for (int i = 0; i < boosterButtons.Length; i++)
                 {

@@ -308,7 +308,7 @@ namespace Game.UI.Dialogs
 			{
 				if (dialogData.askForPaywallHelp)
 				{
-					NotifyObservers(AnalyticsEvent.EVENT_ASK_HELP_IN_GAME_FRIENDS_FACEBOOK_LIFE_CAME,
+					NotifyObservers(AnalyticsEvent.SOCIAL,
 						new System.Collections.Generic.Dictionary<AnalyticsEventParam, object>()
 						{
 							{ AnalyticsEventParam.SOCIAL_TOTAL_FRIENDS, FacebookManager.InGameFriends.Count },
@@ -318,13 +318,13 @@ namespace Game.UI.Dialogs
 				}
 				else
 				{
-					NotifyObservers(AnalyticsEvent.EVENT_ASK_HELP_IN_GAME_FRIENDS_ASK_LIFES,
+					NotifyObservers(AnalyticsEvent.LIFE_REQUESTED,
 						new System.Collections.Generic.Dictionary<AnalyticsEventParam, object>()
 						{
 							{ AnalyticsEventParam.REQUESTS_NUM, lastRequestRecepientsNum }
 						});
 
-					NotifyObservers(AnalyticsEvent.EVENT_ASK_HELP_IN_GAME_FRIENDS_FACEBOOK_LIFE_CAME,
+					NotifyObservers(AnalyticsEvent.SOCIAL,
 						new System.Collections.Generic.Dictionary<AnalyticsEventParam, object>()
 						{
 							{ AnalyticsEventParam.SOCIAL_TOTAL_FRIENDS, FacebookManager.InGameFriends.Count },

@@ -185,13 +185,13 @@ namespace Game.UI.Dialogs
 			}
 			else
 			{
-				NotifyObservers(AnalyticsEvent.EVENT_ASK_HELP_LIFE_RECEIVED, 
+				NotifyObservers(AnalyticsEvent.LIFE_RECEIVED, 
 					new System.Collections.Generic.Dictionary<AnalyticsEventParam, object>()
 					{
 						{ AnalyticsEventParam.LIFE_RECEIVED_NUM, successIDs.Count }
 					});
 
-				NotifyObservers(AnalyticsEvent.EVENT_ASK_HELP_IN_GAME_FRIENDS_FACEBOOK_LIFE_CAME,
+				NotifyObservers(AnalyticsEvent.SOCIAL,
 					new System.Collections.Generic.Dictionary<AnalyticsEventParam, object>()
 					{
 						{ AnalyticsEventParam.SOCIAL_TOTAL_FRIENDS, FacebookManager.InGameFriends.Count },
@@ -264,13 +264,13 @@ namespace Game.UI.Dialogs
 		{
 			if (requestResult == FacebookManager.SEND_REQUEST_RESULT.OK)
 			{
-				NotifyObservers(AnalyticsEvent.EVENT_ASK_HELP_LIFE_SENT, 
+				NotifyObservers(AnalyticsEvent.LIFE_SENT, 
 					new System.Collections.Generic.Dictionary<AnalyticsEventParam, object>()
 					{
 						{ AnalyticsEventParam.LIFE_SENT_NUM, helpLetters.Count(item => item.Type == PostDialogLetter.DialogType.SEND_LIFE) }
 					});
 
-				NotifyObservers(AnalyticsEvent.EVENT_ASK_HELP_IN_GAME_FRIENDS_FACEBOOK_LIFE_CAME,
+				NotifyObservers(AnalyticsEvent.SOCIAL,
 					new System.Collections.Generic.Dictionary<AnalyticsEventParam, object>()
 					{
 						{ AnalyticsEventParam.SOCIAL_TOTAL_FRIENDS, FacebookManager.InGameFriends.Count },

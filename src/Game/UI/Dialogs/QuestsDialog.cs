@@ -114,7 +114,7 @@ namespace Game.UI.Dialogs
             else if (quest is MatchKnightsQuest) {
                 MatchKnightsQuest matchKnightsQuest = (MatchKnightsQuest)quest;
                 // Any colour uses the generic icon; a set colour uses that colour's level 1 icon.
-                text = ((matchKnightsQuest.RequiredColor != MatchKnightsQuest.RequiredColorType.Any) ? $"IconKnight_{matchKnightsQuest.RequiredColor}_1" : "Icon_knights_1");
+                text = ((matchKnightsQuest.RequiredColor != 0) ? $"IconKnight_{matchKnightsQuest.RequiredColor}_1" : "Icon_knights_1");
             }
             else if (quest is CreateKnightsQuest) {
                 CreateKnightsQuest createKnightsQuest = (CreateKnightsQuest)quest;

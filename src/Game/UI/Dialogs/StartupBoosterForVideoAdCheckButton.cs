@@ -163,7 +163,7 @@ namespace Game.UI.Dialogs
 
 		private void SendVideoAdEvent(string action, int rewardAmount, string rewardType, string adSource = null)
 		{
-			AnalyticsEvent eventType = AnalyticsEvent.video_ad;
+			AnalyticsEvent eventType = AnalyticsEvent.VIDEO_AD_WATCHED;
 			Dictionary<AnalyticsEventParam, object> eventParams = new Dictionary<AnalyticsEventParam, object>();
 			// The location depends on the scene: in gameplay it is the lose dialog, otherwise the
 			// level-open dialog.

@@ -221,7 +221,7 @@ namespace Game.UI.GameplayUI
 
 		private void SendVideoAdEvent(string action, int rewardAmount, string rewardType, string adSource = null)
 		{
-			AnalyticsEvent eventType = AnalyticsEvent.video_ad;
+			AnalyticsEvent eventType = AnalyticsEvent.VIDEO_AD_WATCHED;
 			Dictionary<AnalyticsEventParam, object> eventParams = new Dictionary<AnalyticsEventParam, object>();
 			eventParams.Add(AnalyticsEventParam.VIDEO_AD_LOCATION, "gameplay_scene");
 			eventParams.Add(AnalyticsEventParam.VIDEO_AD_ACTION, action);

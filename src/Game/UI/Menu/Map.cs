@@ -284,7 +284,7 @@ namespace Game.UI.Menu
         /// </summary>
         void VideoCached(string adSource)
 		{            
-            AnalyticsEvent eventPar = AnalyticsEvent.UI_VIDEO_AD_BUTTON_SHOW;
+            AnalyticsEvent eventPar = AnalyticsEvent.VIDEO_AD_WATCHED;
             var param = new Dictionary<AnalyticsEventParam, object>();            
             param.Add(AnalyticsEventParam.VIDEO_AD_LOCATION, "map");
             param.Add(AnalyticsEventParam.VIDEO_AD_ACTION, "fill");
@@ -564,7 +564,7 @@ namespace Game.UI.Menu
             PlayerParams.FinalLevelLoaded = true;
             PlayerParams.LastLoadedLevelNum = selectedLevel;
             LevelConfig levelConfig = ConfigLoader.LoadFinalLevelConfig(selectedLevel.ToString());
-            LevelData.SetCurrent(levelConfig);
+            LevelData.SetCurrent(levelConfig, null);
             ScenesNavigator.GoToGameplayeScene();
         }
 

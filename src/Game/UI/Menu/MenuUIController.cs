@@ -6,7 +6,6 @@ using Game.Base;
 using Game.Base.Configs;
 using Game.Base.Quests;
 using Game.ExternalServices.Facebook;
-using Game.UI.Common;
 using Game.UI.Dialogs;
 using UnityEngine;
 using UnityEngine.UI;
@@ -145,7 +144,7 @@ namespace Game.UI.Menu
 		void SettingsButtonClicked ()
 		{
 			SettingsDialog settingsDialog = DialogsController.CreateSettingsMapDialog ();
-			SettingsDialogData settingsDialogData = new SettingsDialogData (fbLoginModal: Facebook.Unity.FB.IsLoggedIn);
+			SettingsDialogData settingsDialogData = new SettingsDialogData (0, 0, playerLoggedToFB: Facebook.Unity.FB.IsLoggedIn, wasFirstAction: false);
 			settingsDialog.InitializeWithData (settingsDialogData);
 			settingsDialog.Show ();
 		}
@@ -154,10 +153,10 @@ namespace Game.UI.Menu
 		{
 			ShopDialog shopDialog = DialogsController.CreateShopDialog ();
 			ShopDialogData shopDialogData = new ShopDialogData (
-				featuredBoosterPacks: ShopManager.Instance.GetFeaturedBoosterPacks(),
-				featuredCoinPacks: ShopManager.Instance.GetFeaturedCoinsPacks(),
-				allBoosterPacks: ShopManager.Instance.GetShopBoostersPacks(),
-				allCoinPacks: ShopManager.Instance.GetCoinsPacks());
+				featuredPacks: ShopManager.Instance.GetFeaturedBoosterPacks(),
+				featuredCoinsPurchases: ShopManager.Instance.GetFeaturedCoinsPacks(),
+				boostersPacks: ShopManager.Instance.GetShopBoostersPacks(),
+				coinsPacks: ShopManager.Instance.GetCoinsPacks());
 			shopDialog.InitializeWithData (shopDialogData);
 			shopDialog.Show ();
 		}
@@ -168,7 +167,7 @@ namespace Game.UI.Menu
 				FetchFriendsRequestsBeforePostDialog ();
 			} else {
 				NoConnectionToFBDialog noConnectionToFBDialog = DialogsController.CreateNoConnectionToFBDialog ();
-				NoConnectionToFBDialogData noConnectionToFBDialogData = new NoConnectionToFBDialogData (onSuccess: FetchFriendsRequestsBeforePostDialog);
+				NoConnectionToFBDialogData noConnectionToFBDialogData = new NoConnectionToFBDialogData (LoginSuccessfull: FetchFriendsRequestsBeforePostDialog);
 				noConnectionToFBDialog.InitializeWithData (noConnectionToFBDialogData);
 				noConnectionToFBDialog.Show ();
 			}
@@ -179,7 +178,7 @@ namespace Game.UI.Menu
 			// On an earlier fetch error the retry goes through the no-connection dialog, which
 			// calls back here.
 			if (FacebookManager.RequestsFetchError) {
-				DialogsController.ShowNoConnectionDialog (onSuccess: FetchFriendsRequestsBeforePostDialog);
+				DialogsController.ShowNoConnectionDialog (retryCallback: FetchFriendsRequestsBeforePostDialog);
 				return;
 			}
 			// Fetches again when nothing has loaded yet; the post dialog opens even when the fetch

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using DG.Tweening;
 using Game.Base;
 using UI.Menu;
-using Game.UI.Common;
 using UnityEngine.EventSystems;
 using Game.Base.Configs;
 using Assets.Scripts.Game.UI.Dialogs;
