@@ -10,7 +10,7 @@ public static class Program
 	public static int Main()
 	{
 		string loaded = Run();
-		Console.WriteLine("scene loaded: " + (loaded ?? "none"));
+		System.Console.WriteLine("scene loaded: " + (loaded ?? "none"));
 		return loaded != null && Engine.Exceptions.Count == 0 ? 0 : 1;
 	}
 
@@ -23,7 +23,10 @@ public static class Program
 		if (!Engine.RunUntil(() => play.enabled && play.GetComponent<RectTransform>().anchoredPosition.y >= 0, 30))
 			return null;
 		EventSystem.Click(FirstScene.PlayButton.gameObject);
-		Engine.RunUntil(() => loaded != null, 60);
+		// The update check waits on real I/O, so the loop runs by the clock here, at most a minute.
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		while (loaded == null && clock.Elapsed.TotalSeconds < 60)
+			Engine.Step();
 		return loaded;
 	}
 }

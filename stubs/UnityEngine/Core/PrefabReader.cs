@@ -4,7 +4,7 @@
 // prefabs, .asset files and JsonUtility. Values: numbers, strings, enums by name or number, [x,y(,z(,w))] for vectors
 // and colours, arrays/List<T>, nested [Serializable] objects, {"ref":"A/B"(,"type":"T")} for an object of the same
 // prefab by path from its root, {"res":"path"} for Resources.Load(path, fieldType). Engine types also take their
-// public settable properties (e.g. Text.text, Graphic.color).
+// public settable properties (e.g. Text.text, Graphic.color), also when a game class derives from them.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -93,8 +93,8 @@ namespace UnityEngine
                     f.SetValue(target, Read(p.Value, f.FieldType));
                     continue;
                 }
-                PropertyInfo property = SerializedFields.IsEngineType(type) ? type.GetProperty(p.Name, BindingFlags.Instance | BindingFlags.Public) : null;
-                if (property != null && property.CanWrite)
+                PropertyInfo property = type.GetProperty(p.Name, BindingFlags.Instance | BindingFlags.Public);
+                if (property != null && property.CanWrite && SerializedFields.IsEngineType(property.DeclaringType))
                 {
                     property.SetValue(target, Read(p.Value, property.PropertyType));
                     continue;

@@ -66,9 +66,38 @@ namespace UnityEngine
 
         static readonly Dictionary<string, Type> s_Types = new Dictionary<string, Type>();
 
+        static bool s_ReferencesLoaded;
+
         internal static Type FindType(string name)
         {
             if (s_Types.TryGetValue(name, out Type found)) return found;
+            found = FindLoadedType(name);
+            if (found == null && !s_ReferencesLoaded)
+            {
+                s_ReferencesLoaded = true;
+                LoadAssembliesBesideBuild();
+                found = FindLoadedType(name);
+            }
+            if (found != null) s_Types[name] = found;
+            return found;
+        }
+
+        // The game's assembly may not be loaded yet when a prefab names its types: load the assemblies beside the build.
+        static void LoadAssembliesBesideBuild()
+        {
+            var loaded = new HashSet<string>();
+            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies()) loaded.Add(assembly.GetName().Name);
+            foreach (string file in System.IO.Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
+            {
+                if (loaded.Contains(System.IO.Path.GetFileNameWithoutExtension(file))) continue;
+                try { Assembly.LoadFrom(file); }
+                catch (BadImageFormatException) { }
+            }
+        }
+
+        static Type FindLoadedType(string name)
+        {
+            Type found = null;
             string candidate = name;
             while (found == null)
             {
@@ -81,7 +110,6 @@ namespace UnityEngine
                 if (found != null || dot < 0) break;
                 candidate = candidate.Substring(0, dot) + "+" + candidate.Substring(dot + 1);
             }
-            if (found != null) s_Types[name] = found;
             return found;
         }
     }

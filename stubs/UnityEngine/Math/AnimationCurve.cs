@@ -8,7 +8,6 @@ namespace UnityEngine
     {
         public float time;
         public float value;
-
     }
 
     [Serializable]
