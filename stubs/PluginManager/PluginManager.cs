@@ -18,6 +18,7 @@ public static class PluginManager
 
     public static event Action PluginManagerIsReadyEvent;
     public static event Action InitInappsSuccessfullEvent;
+#pragma warning disable CS0414 // never raised: in-apps always initialise and no video is ever being watched
     public static event Action InitInappsFailEvent;
     public static event PM.PMAction<string, bool> PurchaseInappSucesfullEvent;
     public static event PM.PMActionString PurchaseInappFailEvent;
@@ -26,6 +27,7 @@ public static class PluginManager
     public static event PM.PMActionString VideoRequestedEvent;
     public static event Action<int> VideoWatchedWithSuccessEvent;
     public static event Action VideoWatchingCancelledEvent;
+#pragma warning restore CS0414
     public static event Action FailWhileWathchingVideoEvent;
 
     static readonly HashSet<string> purchasableProducts = new HashSet<string>();
