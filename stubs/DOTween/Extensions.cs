@@ -9,6 +9,8 @@ namespace DG.Tweening
 {
     public static class TweenSettingsExtensions
     {
+        // Kill is an extension, as in the library, so a null tween is ignored.
+        public static void Kill(this Tween t, bool complete = false) { if (t != null) t.Kill(complete); }
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; t.easeCurve = null; return t; }
         public static T SetEase<T>(this T t, Ease ease, float overshoot) where T : Tween { t.overshoot = overshoot; return t.SetEase(ease); }
         public static T SetEase<T>(this T t, AnimationCurve animCurve) where T : Tween { t.easeCurve = animCurve; return t; }

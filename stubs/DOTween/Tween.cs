@@ -92,7 +92,7 @@ namespace DG.Tweening
             TweenManager.Remove(this);
         }
 
-        public void Kill(bool complete = false)
+        internal void Kill(bool complete = false)
         {
             if (!active) return;
             if (complete) Complete();
