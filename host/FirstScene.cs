@@ -1,7 +1,10 @@
 // The engine's part for the game's first scene (no scene files here): builds its root objects with the game's
-// own classes — the Preloader with its image, sprites, splash canvas and text, and TempMenu with its StartScreenUI
-// and the Play and Facebook buttons, whose clicks the scene wires to GoToMap and LoginToFB.
+// own classes — the Preloader with its image, sprites, splash canvas and text, the tutorial (kept across scenes) with
+// its blackout, highlight and message views, and TempMenu with its StartScreenUI and the Play and Facebook buttons,
+// whose clicks the scene wires to GoToMap and LoginToFB.
 using System.Reflection;
+using Game.Base;
+using Game.Base.TutorialComponents;
 using Game.UI;
 using UnityEngine;
 using UnityEngine.UI;
@@ -28,6 +31,27 @@ public static class FirstScene
 		Set(preloader, "startSplash", Child<Image>(splashCanvas.gameObject, "StartSplash"));
 		Set(preloader, "checkingUpdatesText", Child<Text>(preloaderObject, "CheckingUpdatesText"));
 		preloaderObject.SetActive(true);
+
+		var tutorialObject = new GameObject("Tutorial");
+		tutorialObject.SetActive(false);
+		var tutorial = tutorialObject.AddComponent<TutorialMain>();
+		var tutorialCamera = Child<Camera>(tutorialObject, "TutorialCamera");
+		var messages = Child<TutorialMessageComponent>(tutorialObject, "Messages");
+		foreach (string name in new[] { "tutorialCharImage", "evilCharImage" })
+			Set(messages, name, Child<RectTransform>(messages.gameObject, name));
+		foreach (string name in new[] { "tutorialCharMessageText", "evilCharMessageText" })
+			Set(messages, name, Child<Text>(messages.gameObject, name));
+		foreach (string name in new[] { "evilEmotion", "funEmotion", "stunnedEmotion", "tutorialCharTriangle", "evilCharTriangle" })
+			Set(messages, name, Child<RectTransform>(messages.gameObject, name).gameObject);
+		Set(tutorial, "tutorialCamera", tutorialCamera);
+		Set(tutorial, "blackoutImage", Child<Image>(tutorialObject, "Blackout").gameObject.AddComponent<Button>());
+		var areaSelection = Child<RawImage>(tutorialObject, "AreaSelection");
+		areaSelection.gameObject.AddComponent<RaycastHitAlphaTest>();
+		Set(tutorial, "areaSelectionImage", areaSelection);
+		Set(tutorial, "areaSelectionButton", Child<Image>(tutorialObject, "AreaSelectionButton").gameObject.AddComponent<Button>());
+		Set(tutorial, "duplicateAreaBlackoutImage", Child<RawImage>(tutorialObject, "DuplicateAreaBlackout"));
+		Set(tutorial, "messageComponent", messages);
+		tutorialObject.SetActive(true);
 
 		var menuObject = new GameObject("TempMenu");
 		menuObject.SetActive(false);

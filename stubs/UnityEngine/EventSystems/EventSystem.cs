@@ -22,11 +22,14 @@ namespace UnityEngine.EventSystems
 
         static bool InputBlocked => current == null && s_All.Exists(system => system != null);
 
+        // A world object is hit through its collider: with the collider off, the ray passes it by.
+        static bool ColliderOff(GameObject target) => target.GetComponent<Collider>() is Collider collider && !collider.enabled;
+
         // Press and release on target (a tap): down, up, then click when the release lands where the press did.
         // Returns false when nothing could receive it (inactive target, input off).
         public static bool Click(GameObject target)
         {
-            if (target == null || !target.activeInHierarchy || InputBlocked) return false;
+            if (target == null || !target.activeInHierarchy || InputBlocked || ColliderOff(target)) return false;
             var data = new PointerEventData(current) { position = Input.mousePosition };
             GameObject pressed = ExecuteHierarchy<IPointerDownHandler>(target, h => h.OnPointerDown(data))
                 ?? GetEventHandler<IPointerClickHandler>(target);
@@ -40,7 +43,7 @@ namespace UnityEngine.EventSystems
         // Press at `from`, drag in `steps` equal moves to `to` (the mouse position follows), release there.
         public static bool Drag(GameObject target, Vector2 from, Vector2 to, int steps)
         {
-            if (target == null || !target.activeInHierarchy || InputBlocked) return false;
+            if (target == null || !target.activeInHierarchy || InputBlocked || ColliderOff(target)) return false;
             Input.SetMousePosition(from);
             var data = new PointerEventData(current) { position = from };
             GameObject pressed = ExecuteHierarchy<IPointerDownHandler>(target, h => h.OnPointerDown(data))

@@ -111,14 +111,14 @@ namespace Game.UI.Dialogs
                     {
                         this.rewardIcons[i].checkIcon.enabled = false;
                         this.rewardIcons[i].headerImage.material = grayscaleMaterial;
-                        this.rewardIcons[i].headerImage.GetComponentInChildren<BetterOutline>().enabled = false;
+                        this.rewardIcons[i].headerImage.GetComponentInChildren<BetterOutline>(true).enabled = false;
                     }
 
                 }
                 else if (i > currentDailyRewardIndexBeforeUpdate)
                 {
                     this.rewardIcons[i].headerImage.material = grayscaleMaterial;
-                    this.rewardIcons[i].headerImage.GetComponentInChildren<BetterOutline>().enabled = false;
+                    this.rewardIcons[i].headerImage.GetComponentInChildren<BetterOutline>(true).enabled = false;
                     this.rewardIcons[i].checkIcon.enabled = false;
                 }
                 else

@@ -101,7 +101,7 @@ namespace Game.UI.Dialogs
             }
             LevelConfig levelConfig = null;
 
-            if (ConfigLoader.finalLevelLoaded) {
+            if (PlayerParams.FinalLevelLoaded) {
 
                 // With no energy left the retry is refused and the map is shown with the
                 // not-enough-energy flag set.

@@ -215,6 +215,11 @@ namespace Game.UI.Dialogs
         protected override void OnDismiss()
         {
             base.OnDismiss();
+            if (DialogClosed != null)
+            {
+                DialogClosed();
+                DialogClosed = null;
+            }
             if (tutorialFreeBoosterChar.activeSelf)
             {
                 var graphicsObjects = tutorialFreeBoosterChar.GetComponentsInChildren<Graphic>();

@@ -536,11 +536,11 @@ namespace Game.UI.Menu
                 {
                     TutorialMain.Instance.CompleteStep();
                     TutorialLevelSelected();
-                    MapLevelButton.LevelSelected -= OnLevelSelected;
+                    MapLevelItem.LevelSelected -= OnLevelSelected;
                     return;
                 }
 
-                MapLevelButton.LevelSelected -= OnLevelSelected;
+                MapLevelItem.LevelSelected -= OnLevelSelected;
                 // Listening stops while the dialog is open, so a second tap on the map cannot open
                 // another one; the dialog reports its choice back here.
                 var currLevelParams = levels.Find(item => item.Key == levelNum.ToString()).Value;
@@ -556,6 +556,7 @@ namespace Game.UI.Menu
 
         void OnSelectLevelDialogClosed()
         {
+            MapLevelItem.LevelSelected += OnLevelSelected;
         }
 
         void TutorialLevelSelected()

@@ -1,0 +1,106 @@
+using System;
+using System.Linq;
+using Game.Base.Boosters;
+using Game.Base.Configs;
+using Game.UI.Dialogs;
+using Game.UI.Menu;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Map
+{
+	// The rules the map jobs rest on: level taps, the daily reward's day count, the location of a level.
+	public class MapRulesTests : GameTest
+	{
+
+		static void OpenMapAt(int level)
+		{
+			MapScene.PlayerAt(level);
+			MapScene.Open();
+		}
+
+		static void Tap(int level)
+		{
+			EventSystem.Click(MapScene.LevelItem(level).gameObject);
+			Engine.Step(15);
+		}
+
+		[Fact]
+		public void MapStopsListeningWhileTheLevelDialogIsOpenAndListensAgainAfterDismiss()
+		{
+			OpenMapAt(12);
+			Tap(12);
+			var dialog = UnityEngine.Object.FindObjectOfType<OpenLevelDialog>();
+			var levelText = MapScene.Part(dialog, "LevelText").GetComponent<Text>();
+			Assert.EndsWith("12", levelText.text);
+
+			Tap(10);
+			Assert.EndsWith("12", levelText.text);
+
+			EventSystem.Click(MapScene.Part(dialog, "DismissButton"));
+			Engine.Step(15);
+			Assert.False(dialog.Visible);
+			Tap(10);
+			Assert.True(dialog.Visible);
+			Assert.EndsWith("10", levelText.text);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void ALockedLevelDoesNotOpenAndWithoutLivesALevelTapAsksForLives()
+		{
+			OpenMapAt(4);
+			Tap(5);
+			Assert.Null(UnityEngine.Object.FindObjectOfType<OpenLevelDialog>());
+
+			while (PlayerParams.ConsumeEnergie() && PlayerParams.Energie > 0) { }
+			Tap(4);
+			Assert.Null(UnityEngine.Object.FindObjectOfType<OpenLevelDialog>());
+			Assert.True(UnityEngine.Object.FindObjectOfType<AskLivesDialog>().Visible);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void DailyRewardOnceADayAndTheDayAfterTheSeventhIsTheFirst()
+		{
+			OpenMapAt(9);
+			PlayerParams.SetGamplayTutorialPassed(Game.Base.TutorialMain.PlayerTutorialEventType.TUTORIAL_ENDLESS_ENERGIE, true);
+			for (int day = 1; day <= 6; day++)
+			{
+				PlayerParams.LastDailyRewardReceiveTime = DateTime.Now.AddDays(-1);
+				PlayerParams.ReceiveCurrentDailyReward();
+			}
+			Assert.Equal(6, PlayerParams.CurrentDailyRewardIndex);
+			PlayerParams.LastDailyRewardReceiveTime = DateTime.Now.AddDays(-1);
+			int coins = PlayerParams.Coins, meteors = PlayerParams.GetBoosterCount(BoosterType.METEORS);
+
+			EventSystem.Click(MapScene.DailyRewardButton.gameObject);
+			Engine.Step(15);
+			Assert.Equal(coins + 100, PlayerParams.Coins);
+			Assert.Equal(meteors + 1, PlayerParams.GetBoosterCount(BoosterType.METEORS));
+			Assert.Equal(0, PlayerParams.CurrentDailyRewardIndex);
+			var dialog = UnityEngine.Object.FindObjectOfType<DailyRewardDialog>();
+			EventSystem.Click(MapScene.Part(dialog, "AcceptButton"));
+			Engine.Step(15);
+			Assert.True(UnityEngine.Object.FindObjectOfType<ChestRewardDialog>().Visible);
+
+			coins = PlayerParams.Coins;
+			EventSystem.Click(MapScene.DailyRewardButton.gameObject);
+			Engine.Step(15);
+			Assert.True(dialog.Visible);
+			Assert.False(MapScene.Part(dialog, "AcceptButton").GetComponent<Button>().interactable);
+			Assert.Equal(coins, PlayerParams.Coins);
+			Assert.Equal(0, PlayerParams.CurrentDailyRewardIndex);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void LevelsRunOnAcrossLocationsAndLevelsPastTheLastFallIntoTheLastLocation()
+		{
+			Assert.Equal(new[] { LOCATION_TYPE.FOREST, LOCATION_TYPE.FOREST, LOCATION_TYPE.VILLAGE, LOCATION_TYPE.VILLAGE, LOCATION_TYPE.HILLS, LOCATION_TYPE.HILLS },
+				new[] { 1, 12, 13, 18, 19, 500 }.Select(MapLoader.GetLocationForLevel));
+		}
+	}
+}

@@ -1,0 +1,88 @@
+using System;
+using System.Linq;
+using Facebook.Unity;
+using Game.Base;
+using Game.Base.Configs;
+using Game.ExternalServices.Facebook;
+using Game.UI.Dialogs;
+using Game.UI.Menu;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Map
+{
+	// S3, S4: Facebook connect from the start screen, and the moves between scenes behind the preloader's fade.
+	public class StartAndNavigationTests : GameTest
+	{
+
+		[Fact]
+		public void S3_FacebookConnectFromTheStartScreenOffersRetryAfterAnErrorThenShowsSuccess()
+		{
+			// A returning player past the tutorial: an earlier run reached the map, so the game configs are in place.
+			PlayerParams.TutorialStage = 100;
+			MapScene.Open();
+			Engine.Reset();
+			ResetGameStatics();
+			FirstScene.Build();
+			var facebookButton = FirstScene.FacebookButton;
+			Assert.True(Engine.RunUntil(() => facebookButton.enabled && facebookButton.GetComponent<RectTransform>().anchoredPosition.y >= -100, 30));
+
+			EventSystem.Click(facebookButton.gameObject);
+			Engine.Step(15);
+			var noConnection = UnityEngine.Object.FindObjectOfType<YesNoDialog>();
+			Assert.True(noConnection.Visible);
+			Assert.False(FB.IsLoggedIn);
+
+			FB.TestSetLoginUser("1001");
+			EventSystem.Click(MapScene.Part(noConnection, "YesButton"));
+			Engine.Step(15);
+			Assert.True(FB.IsLoggedIn);
+			Assert.True(UnityEngine.Object.FindObjectOfType<FacebookConnectSuccessDialog>().Visible);
+			Assert.False(facebookButton.gameObject.activeSelf);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void S4_EachSceneMoveLoadsBehindTheFadeResetsTheTutorialStepAndClearsFriends()
+		{
+			Engine.SceneBuilders.Remove("gameplay_scene");
+			Engine.SceneBuilders.Remove("menu");
+			MapScene.PlayerAt(14);
+			FB.TestSetLoggedIn("1001");
+			FB.TestSetGraphResponse("me/friends", "{\"data\":[{\"id\":\"2002\",\"name\":\"Ann\"}]}");
+			MapScene.Open();
+			var preloaderImage = MapScene.Part(Game.UI.Preloader.Instance, "PreloaderImage").GetComponent<Image>();
+			float fadeAtLoad = 0;
+			SceneManager.sceneLoaded += (scene, mode) => fadeAtLoad = preloaderImage.color.a;
+
+			var moves = new (Action move, string scene, LOCATION_TYPE location)[]
+			{
+				(ScenesNavigator.GoToGameplayeScene, "gameplay_scene", LOCATION_TYPE.VILLAGE),
+				(ScenesNavigator.GoToMapScene, "map", LOCATION_TYPE.VILLAGE),
+				(() => ScenesNavigator.GoToMapScene(LOCATION_TYPE.FOREST), "map", LOCATION_TYPE.FOREST),
+				(ScenesNavigator.GoToDebugScreen, "menu", LOCATION_TYPE.FOREST),
+				(ScenesNavigator.GoToMenuScene, "menu", LOCATION_TYPE.FOREST),
+			};
+			foreach (var (move, scene, location) in moves)
+			{
+				FacebookManager.FetchFriends();
+				TutorialMain.Instance.CompleteStep();
+				Engine.Step(2);
+				Assert.NotNull(FacebookManager.InGameFriends);
+				Assert.Equal(2, TutorialMain.Instance.TutorialStep);
+
+				move();
+				Assert.Null(FacebookManager.InGameFriends);
+				Assert.Equal(1, TutorialMain.Instance.TutorialStep);
+				Assert.True(MapScene.RunUntilLoaded(scene));
+				Assert.Equal(scene, SceneManager.GetActiveScene().name);
+				Assert.Equal(1f, fadeAtLoad);
+				Assert.Equal(location, MapLoader.LastLoadedLocation);
+			}
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+}
