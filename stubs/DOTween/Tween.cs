@@ -226,7 +226,9 @@ namespace DG.Tweening
                 if (local < 0f || !child.active || child.complete || local < child.delay) continue;
                 if (child.TargetGone()) continue;
                 if (!child.started) child.DoStart();
-                child.SetElapsed(Math.Min(local - child.delay, child.duration * Math.Max(child.loops, 1)), callbacks);
+                // At the sequence's end every child ends too (the float sum of the parts may fall short of it).
+                float end = child.duration * Math.Max(child.loops, 1);
+                child.SetElapsed(raw >= 1f ? end : Math.Min(local - child.delay, end), callbacks);
             }
         }
 

@@ -63,6 +63,10 @@ public abstract class GameTest : IDisposable
 				copy.Add(entry.Key, entry.Value);
 			return copy;
 		}
+		// The game's own objects (the analytics observers, singletons) are made anew, as at a new start.
+		if (value != null && value.GetType().Assembly == typeof(ScenesNavigator).Assembly && !(value is UnityEngine.Object)
+			&& value.GetType().GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null)
+			return Activator.CreateInstance(value.GetType(), true);
 		return value;
 	}
 

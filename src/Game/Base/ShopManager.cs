@@ -448,7 +448,8 @@ namespace Game.Base
 
 				AnalyticsEvent et = AnalyticsEvent.PAYMENT_WITH_REAL_CURRENCY;
 				Dictionary<AnalyticsEventParam, object> ep = new Dictionary<AnalyticsEventParam, object>();
-				ep.Add(AnalyticsEventParam.PRICE_IN_USER_CURRENCY, PluginManager.GetInappPrice(THREE_LIVES_FOREVER_PRODUCT));
+				Single.TryParse(PluginManager.GetInappPrice(THREE_LIVES_FOREVER_PRODUCT), NumberStyles.Currency, Helpers.GetCurrentCultureInfo(), out var priceInUserCurrency);
+				ep.Add(AnalyticsEventParam.PRICE_IN_USER_CURRENCY, priceInUserCurrency);
 				ep.Add(AnalyticsEventParam.PRODUCT_TYPE, THREE_LIVES_FOREVER_PRODUCT);
 				ep.Add(AnalyticsEventParam.PAYMENT_PRICE_USD, shopConfig.threeLifesForeverPrice);
 				ep.Add(AnalyticsEventParam.PURCHASE_PACK, pack);

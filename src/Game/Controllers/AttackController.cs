@@ -147,7 +147,7 @@ namespace Game.Controllers
                 // Throws if no handler is subscribed.
                 FrontUnitMoved(attackUnitPosX);
                 DOTween.Kill(attackUnit.transform);
-                var attackTween = attackUnit.RunTo(attackUnitPosX, moveSettings.attackMoveSpeed).SetEase(Ease.Linear);
+                var attackTween = attackUnit.RunTo(attackUnitPosX, moveSettings.attackMoveSpeed, true).SetEase(Ease.Linear);
                 if (wallUnit == null)
                 {
                     attackTween.OnComplete(() =>
@@ -219,7 +219,7 @@ namespace Game.Controllers
                             break;
                         }
                     }
-                    var unitMoveTween = unit.RunTo(attackUnitPosX, moveSettings.attackMoveSpeed).SetEase(Ease.Linear);
+                    var unitMoveTween = unit.RunTo(attackUnitPosX, moveSettings.attackMoveSpeed, true).SetEase(Ease.Linear);
                     if (wallUnit != null)
                     {
                         var wallUnitCopy = wallUnit;

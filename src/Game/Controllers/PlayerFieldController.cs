@@ -706,7 +706,7 @@ namespace Game.Controllers
             PlayerUnit unit = units[col, row].GetComponent<PlayerUnit>();
             if (unit != null)
             {
-                unit.RunTo(xDestination, Settings.GetTimingSettings().attackMoveSpeed)
+                unit.RunTo(xDestination, Settings.GetTimingSettings().attackMoveSpeed, true)
                     .OnComplete(() =>
                     {
                         // The cell is freed at once, so later loops over units skip this unit

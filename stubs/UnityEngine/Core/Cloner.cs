@@ -96,7 +96,7 @@ namespace UnityEngine
             if (value == null) return null;
             if (value is Object o) return m_Map.TryGetValue(o, out Object mapped) ? mapped : o;
             Type type = value.GetType();
-            if (value is string || type.IsPrimitive || type.IsEnum || type.IsValueType) return value;
+            if (value is string || type.IsPrimitive || type.IsEnum || (type.IsValueType && !type.IsDefined(typeof(SerializableAttribute), false))) return value;
             if (value is Delegate) return Skip;
             if (m_Copies.TryGetValue(value, out object done)) return done;
             if (value is Array array)

@@ -910,11 +910,10 @@ namespace Game.Base.Configs
                     Energie = currentEnergieValue;
                     if (Energie != maxEnergie)
                     {
-                        // Only one interval is added, whatever restoreHowMuch was, so the next
-                        // restore time can still be in the past and the next call restores more.
-                        // When energy reaches the maximum, the old time is written back, and the
-                        // getter then reports now.
-                        nextEnergieTime = nextEnergieTime.AddMinutes(settings.minutesForEnergieRestore);
+                        // One interval is added for each life restored, so the next restore time
+                        // is the first one still ahead. When energy reaches the maximum, the old
+                        // time is written back, and the getter then reports now.
+                        nextEnergieTime = nextEnergieTime.AddMinutes(settings.minutesForEnergieRestore * restoreHowMuch);
                     }
                     NextEnergieRestoreTime = nextEnergieTime;
                 }

@@ -105,8 +105,7 @@ namespace Game.UI.Menu {
 						}
 					}
 
-					// After a restore there is no wait, so several due refills are applied in
-					// consecutive loop passes within the same frame.
+					// After a restore there is no wait, so the loop re-checks the lives at once.
 					if (DateTime.Now >= PlayerParams.NextEnergieRestoreTime) {
 						PlayerParams.TryRestoreEnergie();
 						energie = PlayerParams.Energie;

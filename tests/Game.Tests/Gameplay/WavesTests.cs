@@ -1,0 +1,50 @@
+using System.Linq;
+using Game.Base.Configs;
+using Game.Behaviour;
+using Game.UI.Dialogs;
+using UnityEngine;
+using Xunit;
+using static Gameplay.GameplayTestSteps;
+
+namespace Gameplay
+{
+	// G12: a wave lost on level 25 (a test layout: an undead before a strong orc, a weak orc before a strong
+	// necromancer, a strong orc boss before a weak orc; two waves of 3 moves).
+	public class WavesTests : GameTest
+	{
+		[Fact]
+		public void ALostWaveRevivesTheUndeadRunsTheOrcBossRegroupsTheRowAndStartsTheNextWave()
+		{
+			GameplayScene.StartLevelPastTutorials(25);
+			Assert.True(GameplayScene.WaitForPlay());
+			GameplayScene.Click(GameplayScene.AttackButton);
+
+			Assert.True(WaitForNextWave());
+			Assert.Equal("2/2", GameplayScene.WaveNumText.text);
+			var enemies = GameplayScene.EnemyField;
+			Assert.True(enemies.GetUnit(0, 0) is UndeadUnit undead && undead.IsAlive());
+			Assert.True(enemies.GetUnit(0, 2) is EnemyUnit orc && !(orc is OrcBossUnit) && orc.IsAlive());
+			Assert.Contains(Enumerable.Range(0, 2).SelectMany(row => Enumerable.Range(0, 2).Select(col => enemies.GetUnit(col, row))), unit => unit is OrcBossUnit);
+			Assert.Equal("3", GameplayScene.MovesText.text);
+			Assert.Equal(24, Enumerable.Range(0, 8).Sum(col => Enumerable.Range(0, 3).Count(row => GameplayScene.Model.GetUnitData(col, row) != null)));
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		// The last wave lost: past level 3 an extra wave is offered first; up to level 3 the level is lost at once.
+		[Theory]
+		[InlineData(3, false)]
+		[InlineData(4, true)]
+		public void TheExtraWaveIsOfferedOnlyPastLevelThree(int availableLevel, bool offered)
+		{
+			PlayerParams.AvailableLevelNum = availableLevel;
+			GameplayScene.StartLevelPastTutorials(25);
+			Assert.True(GameplayScene.WaitForPlay());
+			GameplayScene.Click(GameplayScene.AttackButton);
+			Assert.True(WaitForNextWave());
+			GameplayScene.Click(GameplayScene.AttackButton);
+			Assert.True(Engine.RunUntil(() => ShownDialog<ContinueDialog>() != null || ShownDialog<LooseDialog>() != null, 120));
+			Assert.Equal(offered, ShownDialog<ContinueDialog>() != null);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+}
