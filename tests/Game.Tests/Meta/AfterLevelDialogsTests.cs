@@ -24,7 +24,7 @@ namespace Meta
 			Assert.Equal("1200", Find(win, "Panel/ScoresText").GetComponent<Text>().text);
 			Assert.Equal("+ 35", Find(win, "Panel/BonusCoinsText").GetComponent<Text>().text);
 			Sprite full = Resources.Load<Sprite>("Sprites/star_full");
-			Assert.Equal(new[] { full, full, null }, new[] { 1, 2, 3 }.Select(i => Find(win, "Panel/Stars/Star" + i).GetComponent<Image>().sprite == full ? full : null));
+			Assert.Equal(new[] { true, true, false }, new[] { 1, 2, 3 }.Select(i => Find(win, "Panel/Stars/Star" + i).GetComponent<Image>().sprite == full));
 
 			Click(win, "Panel/AcceptButton");
 			Assert.True(RunUntilScene("map"));
