@@ -17,20 +17,7 @@ public static class FirstScene
 
 	public static void Build()
 	{
-		var preloaderObject = new GameObject("Preloader");
-		preloaderObject.SetActive(false);
-		preloaderObject.AddComponent<Canvas>();
-		preloaderObject.AddComponent<GraphicRaycaster>();
-		var preloader = preloaderObject.AddComponent<Preloader>();
-		var splashCanvas = new GameObject("StartSplashCanvas").AddComponent<Canvas>();
-		Set(preloader, "preloaderImage", Child<Image>(preloaderObject, "PreloaderImage"));
-		Set(preloader, "fadeDuration", 0.3f);
-		Set(preloader, "normalImage", Resources.Load<Sprite>("Art/preloader"));
-		Set(preloader, "nightImage", Resources.Load<Sprite>("Art/preloader_night"));
-		Set(preloader, "startSplashCanvas", splashCanvas);
-		Set(preloader, "startSplash", Child<Image>(splashCanvas.gameObject, "StartSplash"));
-		Set(preloader, "checkingUpdatesText", Child<Text>(preloaderObject, "CheckingUpdatesText"));
-		preloaderObject.SetActive(true);
+		BuildPreloader();
 
 		var tutorialObject = new GameObject("Tutorial");
 		tutorialObject.SetActive(false);
@@ -68,7 +55,25 @@ public static class FirstScene
 		menuObject.SetActive(true);
 	}
 
-	static T Child<T>(GameObject parent, string name) where T : Component
+	public static void BuildPreloader()
+	{
+		var preloaderObject = new GameObject("Preloader");
+		preloaderObject.SetActive(false);
+		preloaderObject.AddComponent<Canvas>();
+		preloaderObject.AddComponent<GraphicRaycaster>();
+		var preloader = preloaderObject.AddComponent<Preloader>();
+		var splashCanvas = new GameObject("StartSplashCanvas").AddComponent<Canvas>();
+		Set(preloader, "preloaderImage", Child<Image>(preloaderObject, "PreloaderImage"));
+		Set(preloader, "fadeDuration", 0.3f);
+		Set(preloader, "normalImage", Resources.Load<Sprite>("Art/preloader"));
+		Set(preloader, "nightImage", Resources.Load<Sprite>("Art/preloader_night"));
+		Set(preloader, "startSplashCanvas", splashCanvas);
+		Set(preloader, "startSplash", Child<Image>(splashCanvas.gameObject, "StartSplash"));
+		Set(preloader, "checkingUpdatesText", Child<Text>(preloaderObject, "CheckingUpdatesText"));
+		preloaderObject.SetActive(true);
+	}
+
+	public static T Child<T>(GameObject parent, string name) where T : Component
 	{
 		var child = new GameObject(name);
 		child.AddComponent<RectTransform>();
@@ -76,7 +81,7 @@ public static class FirstScene
 		return child.AddComponent<T>();
 	}
 
-	static void Set(object target, string field, object value)
+	public static void Set(object target, string field, object value)
 	{
 		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
 	}

@@ -159,7 +159,7 @@ namespace Facebook.Unity
         public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
         {
             Debug.Log("FB: init");
-            FacebookDispatcher.NextFrame(() =>
+            NextFrameDispatcher.NextFrame(() =>
             {
                 IsInitialized = true;
                 onInitComplete?.Invoke();
@@ -176,7 +176,7 @@ namespace Facebook.Unity
         {
             string userId = loginUserId;
             Debug.Log("FB: login" + (userId == null ? " -> " + NetworkError : " -> " + userId + " (test)"));
-            FacebookDispatcher.NextFrame(() =>
+            NextFrameDispatcher.NextFrame(() =>
             {
                 if (!IsInitialized || userId == null)
                 {
@@ -203,7 +203,7 @@ namespace Facebook.Unity
             string raw = loggedIn && graphResponses.TryGetValue(Normalize(query), out string r) ? r
                 : loggedIn && graphResponses.TryGetValue(Normalize(query).Split('?')[0], out r) ? r : null;
             Debug.Log("FB: API " + method + " " + query + (raw == null ? " -> error" : ""));
-            FacebookDispatcher.NextFrame(() => callback?.Invoke(raw != null ? Result.FromJson(raw) : Result.Failed(loggedIn ? NetworkError : NotLoggedInError)));
+            NextFrameDispatcher.NextFrame(() => callback?.Invoke(raw != null ? Result.FromJson(raw) : Result.Failed(loggedIn ? NetworkError : NotLoggedInError)));
         }
 
         public static void AppRequest(string message, OGActionType actionType, string objectId, IEnumerable<string> to,
@@ -218,7 +218,7 @@ namespace Facebook.Unity
         {
             bool succeeds = IsLoggedIn && appRequestsSucceed;
             Debug.Log("FB: app request to " + string.Join(",", request.to) + (succeeds ? " (test)" : " -> error"));
-            FacebookDispatcher.NextFrame(() =>
+            NextFrameDispatcher.NextFrame(() =>
             {
                 if (!succeeds)
                 {
@@ -232,37 +232,6 @@ namespace Facebook.Unity
                 result.To = request.to;
                 callback?.Invoke(result);
             });
-        }
-    }
-
-    internal class FacebookDispatcher : MonoBehaviour
-    {
-        static FacebookDispatcher runner;
-        static readonly List<Action> queue = new List<Action>();
-
-        static FacebookDispatcher()
-        {
-            Engine.Resetting += () =>
-            {
-                queue.Clear();
-                runner = null;
-            };
-        }
-
-        internal static void NextFrame(Action action)
-        {
-            queue.Add(action);
-            if (runner != null) return;
-            var go = new GameObject("[Facebook]");
-            DontDestroyOnLoad(go);
-            runner = go.AddComponent<FacebookDispatcher>();
-        }
-
-        void Update()
-        {
-            Action[] due = queue.ToArray();
-            queue.Clear();
-            foreach (Action action in due) action();
         }
     }
 }

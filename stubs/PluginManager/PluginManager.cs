@@ -87,7 +87,7 @@ public static class PluginManager
     public static void StartPluginManager()
     {
         Debug.Log("PluginManager: start");
-        PluginManagerDispatcher.NextFrame(() =>
+        NextFrameDispatcher.NextFrame(() =>
         {
             IsPluginManagerReady = true;
             PluginManagerIsReadyEvent?.Invoke();
@@ -97,14 +97,14 @@ public static class PluginManager
     public static void InitInapps(string[] productIds)
     {
         Debug.Log("PluginManager: init in-apps " + string.Join(", ", productIds ?? new string[0]));
-        PluginManagerDispatcher.NextFrame(() => InitInappsSuccessfullEvent?.Invoke());
+        NextFrameDispatcher.NextFrame(() => InitInappsSuccessfullEvent?.Invoke());
     }
 
     public static void BuyInapp(string productId, bool consumable)
     {
         bool succeeds = purchasableProducts.Contains(productId);
         Debug.Log("PluginManager: buy " + productId + (succeeds ? " -> paid (test)" : " -> not paid"));
-        PluginManagerDispatcher.NextFrame(() =>
+        NextFrameDispatcher.NextFrame(() =>
         {
             if (!succeeds)
             {
@@ -128,7 +128,7 @@ public static class PluginManager
     {
         Debug.Log("PluginManager: cache video " + placement + (videoAvailable ? "" : " -> no ad"));
         if (!videoAvailable) return;
-        PluginManagerDispatcher.NextFrame(() =>
+        NextFrameDispatcher.NextFrame(() =>
         {
             VideoRequestedEvent?.Invoke(AdSource);
             if (videoAvailable) VideoAvailableEvent?.Invoke(AdSource);
@@ -139,7 +139,7 @@ public static class PluginManager
     {
         bool available = videoAvailable;
         Debug.Log("PluginManager: show video " + placement + (available ? "" : " -> no ad"));
-        PluginManagerDispatcher.NextFrame(() =>
+        NextFrameDispatcher.NextFrame(() =>
         {
             if (!available)
             {
@@ -149,36 +149,5 @@ public static class PluginManager
             VideoDisplayedEvent?.Invoke(AdSource);
             VideoWatchedWithSuccessEvent?.Invoke(videoReward);
         });
-    }
-}
-
-internal class PluginManagerDispatcher : MonoBehaviour
-{
-    static PluginManagerDispatcher runner;
-    static readonly List<Action> queue = new List<Action>();
-
-    static PluginManagerDispatcher()
-    {
-        Engine.Resetting += () =>
-        {
-            queue.Clear();
-            runner = null;
-        };
-    }
-
-    internal static void NextFrame(Action action)
-    {
-        queue.Add(action);
-        if (runner != null) return;
-        var go = new GameObject("[PluginManager]");
-        DontDestroyOnLoad(go);
-        runner = go.AddComponent<PluginManagerDispatcher>();
-    }
-
-    void Update()
-    {
-        Action[] due = queue.ToArray();
-        queue.Clear();
-        foreach (Action action in due) action();
     }
 }

@@ -278,7 +278,7 @@ namespace Gameplay
 			if (!File.Exists(Path.Combine(Application.persistentDataPath, "Levels", "1.xml")))
 				PutConfigsInPlace();
 			if (Preloader.Instance == null)
-				BuildPreloader();
+				FirstScene.BuildPreloader();
 			PlayerParams.FinalLevelLoaded = true;
 			PlayerParams.LastLoadedLevelNum = level;
 			LevelData.SetCurrent(ConfigLoader.LoadFinalLevelConfig(level.ToString()), startupBoosters);
@@ -308,22 +308,6 @@ namespace Gameplay
 			var lowerUI = (CanvasGroup)Field(UI, "lowerUI");
 			return Engine.RunUntil(() => !WaveImage.gameObject.activeSelf && InputPanel.Enabled && lowerUI.interactable && !PlayerField.MovementPlaying
 				&& (!(bool)Field(PlayerField, "dragBlocked") || !(bool)Field(PlayerField, "fieldActive")), maxSeconds);
-		}
-
-		static void BuildPreloader()
-		{
-			var preloaderObject = new GameObject("Preloader");
-			preloaderObject.SetActive(false);
-			preloaderObject.AddComponent<Canvas>();
-			preloaderObject.AddComponent<GraphicRaycaster>();
-			var preloader = preloaderObject.AddComponent<Preloader>();
-			var splashCanvas = new GameObject("StartSplashCanvas").AddComponent<Canvas>();
-			Set(preloader, "preloaderImage", Add<Image>(preloaderObject, "PreloaderImage"));
-			Set(preloader, "fadeDuration", 0.3f);
-			Set(preloader, "startSplashCanvas", splashCanvas);
-			Set(preloader, "startSplash", Add<Image>(splashCanvas.gameObject, "StartSplash"));
-			Set(preloader, "checkingUpdatesText", Add<Text>(preloaderObject, "CheckingUpdatesText"));
-			preloaderObject.SetActive(true);
 		}
 
 		// ---- the player's input ----

@@ -4,7 +4,6 @@
 // its ScoresBarBg, MapChestItem, MapQuestsItem), an EventSystem and the MapLoader that builds the location's map.
 // Each root is wired while inactive, then activated: camera first, so the map finds it when MapLoader wakes.
 using System;
-using System.Reflection;
 using Game.Base.Configs;
 using Game.Controllers;
 using Game.UI.Menu;
@@ -15,6 +14,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static FirstScene;
 
 namespace Map
 {
@@ -171,19 +171,6 @@ namespace Map
 			var root = new GameObject(name);
 			root.SetActive(false);
 			return root;
-		}
-
-		static T Child<T>(GameObject parent, string name) where T : Component
-		{
-			var child = new GameObject(name);
-			child.AddComponent<RectTransform>();
-			child.transform.SetParent(parent.transform, false);
-			return child.AddComponent<T>();
-		}
-
-		static void Set(object target, string field, object value)
-		{
-			target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
 		}
 	}
 }
