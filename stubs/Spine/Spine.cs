@@ -30,7 +30,6 @@ namespace Spine
     public class AtlasPage
     {
         public string name;
-        public object rendererObject;
         public int width, height;
     }
 
@@ -99,7 +98,6 @@ namespace Spine
         public bool loop;
         public float time, timeScale = 1f;
         public Animation Animation => animation;
-        public bool Loop { get => loop; set => loop = value; }
     }
 
     public class AnimationState

@@ -13,8 +13,6 @@ namespace UnityEngine
         readonly Dictionary<string, bool> m_Bools = new Dictionary<string, bool>();
         readonly HashSet<string> m_Triggers = new HashSet<string>();
 
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-
         public void SetBool(string name, bool value) => m_Bools[name] = value;
         public void SetTrigger(string name) => m_Triggers.Add(name);
     }
