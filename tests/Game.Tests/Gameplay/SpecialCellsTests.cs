@@ -1,0 +1,151 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Game.Base;
+using Game.Base.Configs;
+using Game.Base.Units;
+using Game.Behaviour;
+using Game.UI.Dialogs;
+using UnityEngine;
+using Xunit;
+using static Gameplay.GameplayTestSteps;
+
+namespace Gameplay
+{
+	// G19: special cells and enemies — magic fire, mist, move blockers and stone, coloured walls and ogres, bosses.
+	public class SpecialCellsTests : GameTest
+	{
+		static int KnightsAttack(int row, PlayerUnitData.Color color)
+		{
+			return Enumerable.Range(0, 8).Select(col => GameplayScene.Model.GetUnitData(col, row))
+				.Where(unit => unit != null && unit.color == color).Sum(unit => unit.AttackValue);
+		}
+
+		static List<UnitData> Enemies()
+		{
+			EnemyField enemies = GameplayScene.EnemyModel;
+			return Enumerable.Range(0, enemies.Cols).SelectMany(col => Enumerable.Range(0, enemies.Rows).Select(row => enemies.GetUnitData(col, row)))
+				.Where(unit => unit != null).ToList();
+		}
+
+		static bool AttackOver()
+		{
+			return ShownDialog<LooseDialog>() != null || ShownDialog<ContinueDialog>() != null || ShownDialog<WinDialog>() != null;
+		}
+
+		static List<CellIndex> MistCells()
+		{
+			return Enumerable.Range(0, 8).SelectMany(col => Enumerable.Range(0, 3).Select(row => new CellIndex(col, row)))
+				.Where(cell => GameplayScene.Model.GetCellEffect(cell.col, cell.row) == CellType.MIST).ToList();
+		}
+
+		// Level 17: red magic fire before the enemies of the middle row, and no wizard to put it out.
+		[Fact]
+		public void MagicFireBurnsTheKnightsOfOtherColoursAndLetsItsOwnColourThrough()
+		{
+			GameplayScene.StartLevelPastTutorials(17);
+			Assert.True(GameplayScene.WaitForPlay());
+			MagicFire fire = GameplayScene.EnemyField.GetMagicWall(0, 1);
+			Assert.True(fire.Active);
+			int redAttack = KnightsAttack(1, PlayerUnitData.Color.RED);
+			var burnt = Enumerable.Range(0, 8).Select(col => GameplayScene.PlayerField.GetUnit(col, 1))
+				.Where(unit => unit != null && unit.Color() != PlayerUnitData.Color.RED).ToList();
+
+			GameplayScene.Click(GameplayScene.AttackButton);
+			Assert.True(Engine.RunUntil(AttackOver, 120));
+			Assert.All(burnt, unit => Assert.False(unit.IsAlive()));
+			Assert.True(fire.Active);
+			Assert.Equal(CellType.MAGIC_WALL_RED, GameplayScene.EnemyModel.GetCellEffect(0, 1));
+			Assert.Equal(2 - redAttack, GameplayScene.EnemyModel.GetUnitData(1, 1).AttackValue);
+			Assert.Equal(2, GameplayScene.EnemyModel.GetUnitData(2, 1).AttackValue);
+			Assert.All(new[] { 0, 2 }, row => Assert.Equal(0, GameplayScene.EnemyModel.GetUnitData(0, row).AttackValue));
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		// Level 10: two cells of mist in the middle row.
+		[Fact]
+		public void MistSpreadsAfterAMoveThatClearsNoneAndItsKnightsStayOutOfTheAttack()
+		{
+			GameplayScene.StartLevelPastTutorials(10);
+			Assert.True(GameplayScene.WaitForPlay());
+			List<CellIndex> mist = MistCells();
+			Assert.Equal(2, mist.Count);
+			Assert.True(GameplayScene.FindDrag(false, false, out int row, out int cols));
+			GameplayScene.DragRow(row, cols);
+
+			List<CellIndex> spread = MistCells();
+			Assert.Equal(3, spread.Count);
+			Assert.All(mist, cell => Assert.Contains(cell, spread));
+			CellIndex added = spread.Single(cell => !mist.Contains(cell));
+			Assert.Contains(mist, cell => Math.Abs(cell.col - added.col) + Math.Abs(cell.row - added.row) == 1);
+
+			var afraid = spread.Select(cell => GameplayScene.PlayerField.GetUnit(cell.col, cell.row)).ToList();
+			var places = afraid.Select(unit => unit.transform.position).ToList();
+			GameplayScene.Click(GameplayScene.AttackButton);
+			Assert.True(Engine.RunUntil(AttackOver, 120));
+			Assert.All(afraid, unit => Assert.True(unit.IsAlive()));
+			Assert.Equal(places, afraid.Select(unit => unit.transform.position).ToList());
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Theory]
+		[InlineData(9, 6)]  // a move blocker
+		[InlineData(8, 2)]  // a petrified knight
+		public void AMoveBlockerOrAPetrifiedKnightHoldsItsCellWhenItsRowIsDragged(int level, int col)
+		{
+			GameplayScene.StartLevelPastTutorials(level);
+			Assert.True(GameplayScene.WaitForPlay());
+			PlayerUnitData held = GameplayScene.Model.GetUnitData(col, 0);
+			Assert.False(held.CanMove());
+			var before = Enumerable.Range(0, 8).Select(c => GameplayScene.Model.GetUnitData(c, 0)).ToList();
+
+			GameplayScene.DragRow(0, 1);
+			Assert.Same(held, GameplayScene.Model.GetUnitData(col, 0));
+			Assert.NotEqual(before, Enumerable.Range(0, 8).Select(c => GameplayScene.Model.GetUnitData(c, 0)).ToList());
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		// Level 14: a blue and a green wall; level 15: a green and a yellow ogre.
+		[Theory]
+		[InlineData(14)]
+		[InlineData(15)]
+		public void ColouredWallsAndOgresAreHurtOnlyByKnightsOfTheirColour(int level)
+		{
+			GameplayScene.StartLevelPastTutorials(level);
+			Assert.True(GameplayScene.WaitForPlay());
+			var expected = new Dictionary<UnitData, int>();
+			for (int col = 0; col < GameplayScene.EnemyModel.Cols; col++)
+				for (int row = 0; row < 3; row++)
+				{
+					UnitData enemy = GameplayScene.EnemyModel.GetUnitData(col, row);
+					PlayerUnitData.Color color = enemy is ColorWallUnitData wall ? wall.wallColor : enemy is MightyUnitData ogre ? ogre.color : PlayerUnitData.Color.NONE;
+					if (color != PlayerUnitData.Color.NONE)
+						expected[enemy] = Math.Max(0, enemy.AttackValue - KnightsAttack(row, color));
+				}
+			Assert.Equal(2, expected.Count);
+
+			GameplayScene.Click(GameplayScene.AttackButton);
+			Assert.True(Engine.RunUntil(AttackOver, 120));
+			Assert.All(expected, pair => Assert.Equal(pair.Value, pair.Key.AttackValue));
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		// Level 24: a skeleton boss and an ogre boss among plain enemies, two waves.
+		[Fact]
+		public void ABossLevelIsWonOnceItsBossesDieThoughOtherEnemiesLive()
+		{
+			PlayerParams.AvailableLevelNum = 24;
+			GameplayScene.StartLevelPastTutorials(24);
+			Assert.True(GameplayScene.WaitForPlay());
+			List<UnitData> enemies = Enemies();
+			Assert.Equal(2, enemies.Count(enemy => enemy is IBossData));
+
+			GameplayScene.Click(GameplayScene.AttackButton);
+			Assert.NotNull(WaitForDialog<WinDialog>(120));
+			Assert.Equal("1/2", GameplayScene.WaveNumText.text);
+			Assert.All(enemies.Where(enemy => enemy is IBossData), boss => Assert.False(boss.IsAlive()));
+			Assert.Contains(enemies, enemy => !(enemy is IBossData) && enemy.IsAlive());
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+}
