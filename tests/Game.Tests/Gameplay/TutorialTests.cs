@@ -76,6 +76,19 @@ namespace Gameplay
 				Assert.Equal(next, Tutorial.TutorialStep);
 			}
 
+			// G6: the hand hint loops the taught drag along the middle row, from its first knight to the last column.
+			var uiCamera = GameObject.Find("UICamera").GetComponent<Camera>();
+			Vector2 from = GameplayScene.CellOnScreen(GameplayScene.PlayerField, 0, 1), to = GameplayScene.CellOnScreen(GameplayScene.PlayerField, 7, 1);
+			float handLeft = float.MaxValue, handRight = float.MinValue;
+			for (int frame = 0; frame < 60; frame++, Engine.Step())
+			{
+				Vector3 hand = uiCamera.WorldToScreenPoint(GameObject.Find("Hand(Clone)").transform.position);
+				Assert.InRange(hand.y, from.y - 1, from.y + 1);
+				(handLeft, handRight) = (Mathf.Min(handLeft, hand.x), Mathf.Max(handRight, hand.x));
+			}
+			Assert.InRange(handLeft, from.x, from.x + GameplayScene.PlayerField.SpacingHorizontal / 2);
+			Assert.InRange(handRight, to.x - 1, to.x + 1);
+
 			// Only the taught move is taken: here a drag of the middle row.
 			PlayerUnitData front = GameplayScene.Model.GetUnitData(7, 0);
 			GameplayScene.DragRow(0, 1);
