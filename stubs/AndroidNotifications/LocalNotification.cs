@@ -11,7 +11,6 @@ namespace AndroidNotifications
     {
         public int id;
         public TimeSpan delay;
-        public DateTime scheduledAt;
         public string title, message;
         public Color32 bgColor;
         public bool sound, vibrate, lights;
@@ -32,7 +31,7 @@ namespace AndroidNotifications
             Scheduled.RemoveAll(n => n.id == id);
             Scheduled.Add(new ScheduledNotification
             {
-                id = id, delay = delay, scheduledAt = DateTime.Now, title = title, message = message,
+                id = id, delay = delay, title = title, message = message,
                 bgColor = bgColor, sound = sound, vibrate = vibrate, lights = lights,
             });
             Debug.Log("LocalNotification: #" + id + " in " + delay + ": " + title + " - " + message);

@@ -1,6 +1,7 @@
-// Stand-in for the Exponea analytics SDK (global Exponea, ExponeaProvider): nothing leaves the machine; tracked events,
-// the customer's parameters and the identified customer are kept in memory (read by tests) and logged. Identifying a
-// customer asks the game for the customer's parameters (UpdateExponeaParametersEvent). Cleared on Engine.Resetting.
+// Stand-in for the Exponea analytics SDK (global Exponea, ExponeaProvider): nothing leaves the machine; tracked events
+// are kept in memory (read by tests) and logged, the customer's parameters and the identified customer are logged.
+// Identifying a customer asks the game for the customer's parameters (UpdateExponeaParametersEvent). Cleared on
+// Engine.Resetting.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -8,8 +9,6 @@ using UnityEngine;
 public static class Exponea
 {
     public static readonly List<KeyValuePair<string, Dictionary<string, object>>> TrackedEvents = new List<KeyValuePair<string, Dictionary<string, object>>>();
-    public static Dictionary<string, object> CustomerParameters;
-    public static string CustomerId;
 
     public static event Action UpdateExponeaParametersEvent;
 
@@ -18,8 +17,6 @@ public static class Exponea
         Engine.Resetting += () =>
         {
             TrackedEvents.Clear();
-            CustomerParameters = null;
-            CustomerId = null;
             UpdateExponeaParametersEvent = null;
         };
     }
@@ -39,7 +36,6 @@ public static class Exponea
 
     public static void UpdateExponeaParemeters(Dictionary<string, object> parameters)
     {
-        CustomerParameters = parameters;
         Debug.Log("Exponea: customer parameters " + Describe(parameters));
     }
 
@@ -50,7 +46,6 @@ public static class ExponeaProvider
 {
     public static void Identify(string customerId)
     {
-        Exponea.CustomerId = customerId;
         Debug.Log("Exponea: identify " + customerId);
         Exponea.RequestParameters();
     }

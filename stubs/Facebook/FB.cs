@@ -2,7 +2,6 @@
 // reaches the network, so a login, a Graph API call or an app request fails with a network error on the next frame.
 // Only a test's own call (the Test* hooks) logs a user in, makes a login succeed, or gives Graph answers (friends,
 // requests, scores...) and app request results. Reset on Engine.Resetting.
-using System;
 using System.Collections.Generic;
 using System.Text.Json;
 using UnityEngine;
@@ -10,78 +9,56 @@ using UnityEngine;
 namespace Facebook.Unity
 {
     public delegate void InitDelegate();
-    public delegate void HideUnityDelegate(bool isUnityShown);
     public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
     public enum HttpMethod { GET, POST, DELETE }
-    public enum OGActionType { SEND, ASKFOR, TURN }
 
     public interface IResult
     {
         string Error { get; }
         IDictionary<string, object> ResultDictionary { get; }
-        string RawResult { get; }
         bool Cancelled { get; }
     }
 
     public interface ILoginResult : IResult
     {
-        AccessToken AccessToken { get; }
     }
 
     public interface IGraphResult : IResult
     {
-        IList<object> ResultList { get; }
         Texture2D Texture { get; }
     }
 
     public interface IAppRequestResult : IResult
     {
-        string RequestID { get; }
-        IEnumerable<string> To { get; }
     }
 
     public class AccessToken
     {
-        public AccessToken(string tokenString, string userId, DateTime expirationTime, IEnumerable<string> permissions)
+        public AccessToken(string userId)
         {
-            TokenString = tokenString;
             UserId = userId;
-            ExpirationTime = expirationTime;
-            Permissions = permissions ?? new string[0];
         }
 
         public static AccessToken CurrentAccessToken { get; internal set; }
-        public string TokenString { get; }
         public string UserId { get; }
-        public DateTime ExpirationTime { get; }
-        public IEnumerable<string> Permissions { get; }
     }
 
     internal class Result : ILoginResult, IGraphResult, IAppRequestResult
     {
         public string Error { get; set; }
         public IDictionary<string, object> ResultDictionary { get; set; }
-        public string RawResult { get; set; }
         public bool Cancelled { get; set; }
-        public AccessToken AccessToken { get; set; }
-        public IList<object> ResultList { get; set; }
         public Texture2D Texture { get; set; }
-        public string RequestID { get; set; }
-        public IEnumerable<string> To { get; set; }
 
         internal static Result Failed(string error) =>
-            new Result { Error = error, RawResult = "{\"error\":" + JsonSerializer.Serialize(error) + "}", ResultDictionary = new Dictionary<string, object> { { "error", error } } };
+            new Result { Error = error, ResultDictionary = new Dictionary<string, object> { { "error", error } } };
 
         internal static Result FromJson(string rawResult)
         {
-            var result = new Result { RawResult = rawResult };
+            var result = new Result();
             using (JsonDocument document = JsonDocument.Parse(rawResult))
-            {
-                object value = Convert(document.RootElement);
-                result.ResultDictionary = value as IDictionary<string, object> ?? new Dictionary<string, object>();
-                result.ResultList = value as IList<object> ?? (result.ResultDictionary.TryGetValue("data", out object data) ? data as IList<object> : null);
-            }
+                result.ResultDictionary = Convert(document.RootElement) as IDictionary<string, object> ?? new Dictionary<string, object>();
             return result;
         }
 
@@ -108,8 +85,7 @@ namespace Facebook.Unity
 
     public class AppRequestRecord
     {
-        public string message, objectId, data, title;
-        public OGActionType? actionType;
+        public string message, data, title;
         public List<string> to;
     }
 
@@ -145,8 +121,8 @@ namespace Facebook.Unity
         }
 
         // Test hooks.
-        public static void TestSetLoggedIn(string userId, IEnumerable<string> permissions = null) =>
-            AccessToken.CurrentAccessToken = userId == null ? null : new AccessToken("test-token-" + userId, userId, DateTime.Now.AddDays(60), permissions);
+        public static void TestSetLoggedIn(string userId) =>
+            AccessToken.CurrentAccessToken = userId == null ? null : new AccessToken(userId);
 
         public static void TestSetLoginUser(string userId) => loginUserId = userId;
 
@@ -156,7 +132,7 @@ namespace Facebook.Unity
 
         static string Normalize(string query) => (query ?? "").Trim().TrimStart('/');
 
-        public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
+        public static void Init(InitDelegate onInitComplete = null)
         {
             Debug.Log("FB: init");
             NextFrameDispatcher.NextFrame(() =>
@@ -166,10 +142,7 @@ namespace Facebook.Unity
             });
         }
 
-        public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null) =>
-            LogIn(permissions, callback);
-
-        static void LogIn(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
+        public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
             string userId = loginUserId;
             Debug.Log("FB: login" + (userId == null ? " -> " + NetworkError : " -> " + userId + " (test)"));
@@ -180,10 +153,8 @@ namespace Facebook.Unity
                     callback?.Invoke(Result.Failed(IsInitialized ? NetworkError : "FB.Init() has not been called"));
                     return;
                 }
-                TestSetLoggedIn(userId, permissions);
-                Result result = Result.FromJson("{\"user_id\":" + JsonSerializer.Serialize(userId) + "}");
-                result.AccessToken = AccessToken.CurrentAccessToken;
-                callback?.Invoke(result);
+                TestSetLoggedIn(userId);
+                callback?.Invoke(Result.FromJson("{\"user_id\":" + JsonSerializer.Serialize(userId) + "}"));
             });
         }
 
@@ -203,16 +174,10 @@ namespace Facebook.Unity
             NextFrameDispatcher.NextFrame(() => callback?.Invoke(raw != null ? Result.FromJson(raw) : Result.Failed(loggedIn ? NetworkError : NotLoggedInError)));
         }
 
-        public static void AppRequest(string message, OGActionType actionType, string objectId, IEnumerable<string> to,
-            string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null) =>
-            SendAppRequest(new AppRequestRecord { message = message, actionType = actionType, objectId = objectId, to = new List<string>(to ?? new string[0]), data = data, title = title }, callback);
-
         public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null, IEnumerable<string> excludeIds = null,
-            int? maxRecipients = null, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null) =>
-            SendAppRequest(new AppRequestRecord { message = message, to = new List<string>(to ?? new string[0]), data = data, title = title }, callback);
-
-        static void SendAppRequest(AppRequestRecord request, FacebookDelegate<IAppRequestResult> callback)
+            int? maxRecipients = null, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
         {
+            var request = new AppRequestRecord { message = message, to = new List<string>(to ?? new string[0]), data = data, title = title };
             bool succeeds = IsLoggedIn && appRequestsSucceed;
             Debug.Log("FB: app request to " + string.Join(",", request.to) + (succeeds ? " (test)" : " -> error"));
             NextFrameDispatcher.NextFrame(() =>
@@ -224,10 +189,7 @@ namespace Facebook.Unity
                 }
                 TestSentAppRequests.Add(request);
                 string id = "test-request-" + (++requestCounter);
-                Result result = Result.FromJson("{\"request\":\"" + id + "\",\"to\":" + JsonSerializer.Serialize(request.to) + "}");
-                result.RequestID = id;
-                result.To = request.to;
-                callback?.Invoke(result);
+                callback?.Invoke(Result.FromJson("{\"request\":\"" + id + "\",\"to\":" + JsonSerializer.Serialize(request.to) + "}"));
             });
         }
     }

@@ -18,17 +18,17 @@ public static class PluginManager
 
     public static event Action PluginManagerIsReadyEvent;
     public static event Action InitInappsSuccessfullEvent;
-#pragma warning disable CS0414 // never raised: in-apps always initialise and no video is ever being watched
-    public static event Action InitInappsFailEvent;
     public static event PM.PMAction<string, bool> PurchaseInappSucesfullEvent;
     public static event PM.PMActionString PurchaseInappFailEvent;
     public static event PM.PMActionString VideoAvailableEvent;
     public static event PM.PMActionString VideoDisplayedEvent;
     public static event PM.PMActionString VideoRequestedEvent;
     public static event Action<int> VideoWatchedWithSuccessEvent;
+    public static event Action FailWhileWathchingVideoEvent;
+#pragma warning disable CS0414 // never raised: in-apps always initialise and no video is ever being watched
+    public static event Action InitInappsFailEvent;
     public static event Action VideoWatchingCancelledEvent;
 #pragma warning restore CS0414
-    public static event Action FailWhileWathchingVideoEvent;
 
     static readonly HashSet<string> purchasableProducts = new HashSet<string>();
     static readonly HashSet<string> boughtProducts = new HashSet<string>();
@@ -67,12 +67,6 @@ public static class PluginManager
     {
         if (succeeds) purchasableProducts.Add(productId);
         else purchasableProducts.Remove(productId);
-    }
-
-    public static void TestSetInappBought(string productId, bool bought = true)
-    {
-        if (bought) boughtProducts.Add(productId);
-        else boughtProducts.Remove(productId);
     }
 
     public static void TestSetInappPrice(string productId, string formattedPrice, string currencyCode) =>

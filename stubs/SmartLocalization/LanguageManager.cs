@@ -25,18 +25,8 @@ namespace SmartLocalization
     public class LanguageManager : MonoBehaviour
     {
         const string DefaultLanguage = "en";
-        static readonly Dictionary<string, string> languageCodes = new Dictionary<string, string>
-        {
-            { "Afrikaans", "af" }, { "Arabic", "ar" }, { "Basque", "eu" }, { "Belarusian", "be" }, { "Bulgarian", "bg" },
-            { "Catalan", "ca" }, { "Chinese", "zh-CHS" }, { "ChineseSimplified", "zh-CHS" }, { "ChineseTraditional", "zh-CHT" },
-            { "Czech", "cs" }, { "Danish", "da" }, { "Dutch", "nl" }, { "English", "en" }, { "Estonian", "et" },
-            { "Faroese", "fo" }, { "Finnish", "fi" }, { "French", "fr" }, { "German", "de" }, { "Greek", "el" },
-            { "Hebrew", "he" }, { "Hungarian", "hu" }, { "Icelandic", "is" }, { "Indonesian", "id" }, { "Italian", "it" },
-            { "Japanese", "ja" }, { "Korean", "ko" }, { "Latvian", "lv" }, { "Lithuanian", "lt" }, { "Norwegian", "no" },
-            { "Polish", "pl" }, { "Portuguese", "pt" }, { "Romanian", "ro" }, { "Russian", "ru" }, { "SerboCroatian", "sr" },
-            { "Slovak", "sk" }, { "Slovenian", "sl" }, { "Spanish", "es" }, { "Swedish", "sv" }, { "Thai", "th" },
-            { "Turkish", "tr" }, { "Ukrainian", "uk" }, { "Vietnamese", "vi" },
-        };
+        // Codes of the system languages the engine stand-in reports.
+        static readonly Dictionary<string, string> languageCodes = new Dictionary<string, string> { { "English", "en" } };
 
         static LanguageManager instance;
         static bool dontDestroyOnLoad;

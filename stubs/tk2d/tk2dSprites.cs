@@ -59,8 +59,6 @@ public class tk2dBaseSprite : MonoBehaviour
         return true;
     }
 
-    public void SetSprite(int newSpriteId) => _spriteId = newSpriteId;
-
     public bool SetSprite(tk2dSpriteCollectionData newCollection, string spriteName)
     {
         collection = newCollection;

@@ -37,14 +37,9 @@ namespace UI.Menu
 		/// Half the visible width in world units, from the main camera as CameraController takes
 		/// it.
 		/// </summary>
-		float HalfScreenWidth
-		{
-			get { return Camera.main.GetComponent<tk2dCamera>().ScreenExtents.width / 2; }
-		}
-
 		float MinX
 		{
-			get { return HalfScreenWidth; }
+			get { return Camera.main.GetComponent<tk2dCamera>().ScreenExtents.width / 2; }
 		}
 
 		/// <summary>
@@ -52,16 +47,13 @@ namespace UI.Menu
 		/// </summary>
 		float MaxX
 		{
-			get { return Mathf.Max(MinX, mapSize - HalfScreenWidth); }
+			get { return Mathf.Max(MinX, mapSize - MinX); }
 		}
 
 		public void SetMapSize(float mapSize)
 		{
 			this.mapSize = mapSize;
-			if (smoothDrag != null)
-			{
-				smoothDrag.SetBounds(new Vector2(MinX, transform.position.y), new Vector2(MaxX, transform.position.y));
-			}
+			smoothDrag.SetBounds(new Vector2(MinX, transform.position.y), new Vector2(MaxX, transform.position.y));
 		}
 
 		/// <summary>

@@ -29,7 +29,6 @@ namespace UnityEngine
         public Material(Shader shader) { this.shader = shader; }
 
         public void SetColor(string name, Color value) => m_Colors[name] = value;
-        public Color GetColor(string name) => m_Colors.TryGetValue(name, out Color value) ? value : Color.white;
     }
 
     public class MaterialPropertyBlock
@@ -37,7 +36,6 @@ namespace UnityEngine
         readonly Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
 
         public void SetColor(string name, Color value) => m_Colors[name] = value;
-        public Color GetColor(string name) => m_Colors.TryGetValue(name, out Color value) ? value : default;
 
         internal void CopyFrom(MaterialPropertyBlock other)
         {

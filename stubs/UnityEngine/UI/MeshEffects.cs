@@ -47,8 +47,6 @@ namespace UnityEngine.UI
 
     public abstract class BaseMeshEffect : UIBehaviour, IMeshModifier
     {
-        public Graphic graphic => GetComponent<Graphic>();
-
         public abstract void ModifyMesh(VertexHelper vh);
     }
 
