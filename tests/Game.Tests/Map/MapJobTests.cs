@@ -31,7 +31,7 @@ namespace Map
 
 			MapScene.Open();
 
-			Assert.Equal(12, MapScene.Map.GetComponentsInChildren<MapLevelItem>().Length);
+			Assert.Equal(40, MapScene.Map.GetComponentsInChildren<MapLevelItem>().Length);
 			Assert.Equal(new[] { 3, 2, 0, 0, 0 }, Enumerable.Range(1, 5).Select(Stars));
 			Assert.True(MapScene.Part(MapScene.LevelItem(2), "TwoStars").activeSelf);
 			Assert.Equal(new[] { "03_point", "03_point", "03_point", "03_point", "04_point" }, Enumerable.Range(1, 5).Select(PointSprite));
@@ -71,10 +71,10 @@ namespace Map
 		[Fact]
 		public void M3_MoveToAnotherLocationThroughTheNavigationDialogAndThePassedPaywall()
 		{
-			MapScene.PlayerAt(14);
+			MapScene.PlayerAt(42);
 			MapScene.Open();
 			Assert.Equal(LOCATION_TYPE.VILLAGE, MapLoader.LastLoadedLocation);
-			Assert.NotNull(MapScene.LevelItem(14));
+			Assert.NotNull(MapScene.LevelItem(42));
 
 			EventSystem.Click(MapScene.LocationsButton.gameObject);
 			Engine.Step(15);
@@ -82,12 +82,12 @@ namespace Map
 			EventSystem.Click(MapScene.Part(dialog, "Forest").GetComponentInChildren<Button>().gameObject);
 			Assert.True(MapScene.RunUntilLoaded("map"));
 			Assert.Equal(LOCATION_TYPE.FOREST, MapLoader.LastLoadedLocation);
-			Assert.NotEqual("04_point", PointSprite(12));
+			Assert.NotEqual("04_point", PointSprite(40));
 
 			EventSystem.Click(MapScene.Map.GetComponentInChildren<PaywallMapItem>().gameObject);
 			Assert.True(MapScene.RunUntilLoaded("map"));
 			Assert.Equal(LOCATION_TYPE.VILLAGE, MapLoader.LastLoadedLocation);
-			Assert.NotNull(MapScene.LevelItem(13));
+			Assert.NotNull(MapScene.LevelItem(41));
 			Assert.Empty(Engine.Exceptions);
 		}
 
@@ -115,7 +115,7 @@ namespace Map
 		[Fact]
 		public void M21_AllLevelsCompleteNoticeOncePerRun()
 		{
-			MapScene.PlayerAt(25);
+			MapScene.PlayerAt(121);
 			MapScene.Open();
 			Assert.Equal(LOCATION_TYPE.HILLS, MapLoader.LastLoadedLocation);
 			var dialog = UnityEngine.Object.FindObjectOfType<AllLevelsCompleteDialog>();

@@ -100,7 +100,7 @@ namespace Map
 		public void LevelsRunOnAcrossLocationsAndLevelsPastTheLastFallIntoTheLastLocation()
 		{
 			Assert.Equal(new[] { LOCATION_TYPE.FOREST, LOCATION_TYPE.FOREST, LOCATION_TYPE.VILLAGE, LOCATION_TYPE.VILLAGE, LOCATION_TYPE.HILLS, LOCATION_TYPE.HILLS },
-				new[] { 1, 12, 13, 18, 19, 500 }.Select(MapLoader.GetLocationForLevel));
+				new[] { 1, 40, 41, 80, 81, 500 }.Select(MapLoader.GetLocationForLevel));
 		}
 	}
 }

@@ -50,7 +50,7 @@ namespace Map
 		{
 			Engine.SceneBuilders.Remove("gameplay_scene");
 			Engine.SceneBuilders.Remove("menu");
-			MapScene.PlayerAt(14);
+			MapScene.PlayerAt(42);
 			FB.TestSetLoggedIn("1001");
 			FB.TestSetGraphResponse("me/friends", "{\"data\":[{\"id\":\"2002\",\"name\":\"Ann\"}]}");
 			MapScene.Open();

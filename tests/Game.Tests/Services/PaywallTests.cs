@@ -26,9 +26,9 @@ namespace Services
 		[Fact]
 		public void PaywallLevelStaysLockedUntilPaidWithCoinsAndTooFewCoinsOpenTheShop()
 		{
-			StartToMap(13);
+			StartToMap(41);
 
-			Assert.Equal(12, PlayerParams.AvailableLevelNum);
+			Assert.Equal(40, PlayerParams.AvailableLevelNum);
 			PaywallDialog dialog = Shown<PaywallDialog>();
 			int price = ShopManager.Instance.PaywallUnlockPrice;
 			Assert.Equal(price.ToString(), Find(dialog, "Panel/BuyUnlockButton/PriceText").GetComponent<UnityEngine.UI.Text>().text);
@@ -36,18 +36,18 @@ namespace Services
 			PlayerParams.SubstractCoins(PlayerParams.Coins - (price - 1));
 			Click(dialog, "Panel/BuyUnlockButton");
 			Assert.NotNull(Shown<ShopDialog>());
-			Assert.Equal(12, PlayerParams.AvailableLevelNum);
+			Assert.Equal(40, PlayerParams.AvailableLevelNum);
 			Assert.Equal(price - 1, PlayerParams.Coins);
 
 			PlayerParams.AddCoins(1);
 			Click(dialog, "Panel/BuyUnlockButton");
-			Assert.Equal(13, PlayerParams.AvailableLevelNum);
+			Assert.Equal(41, PlayerParams.AvailableLevelNum);
 			Assert.Equal(0, PlayerParams.Coins);
 			Assert.False(PlayerParams.PaywallActive);
 			Assert.Null(Shown<PaywallDialog>());
-			// The map tells the block is gone; continuing reloads the map with level 13 open.
+			// The map tells the block is gone; continuing reloads the map with level 41 open.
 			Click(Shown<YesNoDialog>(), "Panel/Buttons/YesButton", 120);
-			Assert.True(MapScene.LevelItem(13).GetComponent<BoxCollider>().enabled);
+			Assert.True(MapScene.LevelItem(41).GetComponent<BoxCollider>().enabled);
 			Assert.Empty(Engine.Exceptions);
 		}
 
@@ -56,23 +56,23 @@ namespace Services
 		{
 			FB.TestSetLoggedIn("me");
 			HelpFrom("f1", "f2");
-			StartToMap(13);
+			StartToMap(41);
 
 			Assert.Equal(new[] { "f1", "f2" }, PlayerParams.PaywallHelpFriends);
-			Assert.Equal(12, PlayerParams.AvailableLevelNum);
+			Assert.Equal(40, PlayerParams.AvailableLevelNum);
 
 			// GAPS 3: the paywall keys are written with PlayerPrefsElite and read with PlayerPrefs, under the same key.
 			PlayerPrefs.Save();
 			Engine.Reset();
 			ResetGameStatics();
 			Assert.True(PlayerParams.PaywallActive);
-			Assert.Equal(12, PlayerParams.AvailableLevelNum);
+			Assert.Equal(40, PlayerParams.AvailableLevelNum);
 
 			FB.TestSetLoggedIn("me");
 			HelpFrom("f1", "f2", "f2", "f3");
 			StartToMap();
 
-			Assert.Equal(13, PlayerParams.AvailableLevelNum);
+			Assert.Equal(41, PlayerParams.AvailableLevelNum);
 			Assert.False(PlayerParams.PaywallActive);
 			Assert.NotNull(Shown<YesNoDialog>());
 			Assert.Empty(Engine.Exceptions);

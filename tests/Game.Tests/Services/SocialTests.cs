@@ -30,7 +30,7 @@ namespace Services
 			FB.TestSetAppRequestsSucceed(true);
 			FB.TestSetGraphResponse("me/friends", "{\"data\":[" + string.Join(",", new[] { "f1", "f2", "f3" }.Select(Friend)) + "]}");
 			Requests(("r1", "f1", "send_help"));
-			StartToMap(13);
+			StartToMap(41);
 
 			Click(Shown<PaywallDialog>(), "Panel/AskFriendsButton", 60);
 			PaywallHelpListDialog list = Shown<PaywallHelpListDialog>();
@@ -87,7 +87,7 @@ namespace Services
 		public void WithoutFacebookTheMailboxAsksToConnectAndAFailedRequestOffersARetry()
 		{
 			PlayerParams.SetGamplayTutorialPassed(TutorialMain.PlayerTutorialEventType.TUTORIAL_PAYWALL, true);
-			StartToMap(13);
+			StartToMap(41);
 			Click(MapScene.Menu, "MailButton");
 			Assert.NotNull(Shown<NoConnectionToFBDialog>());
 			Assert.Null(Shown<PostDialog>());
