@@ -1,6 +1,6 @@
 // Stand-in for DOTween (DG.Tweening): the DOTween entry points, Ease/LoopType, the callbacks, and the manager that
 // advances every running tween by Time.deltaTime from a hidden DontDestroyOnLoad object (made again when destroyed;
-// all tweens dropped on Engine.Resetting).
+// all tweens dropped on Engine.Resetting). As in the library's safe mode, a tween that throws is killed with a warning.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -73,7 +73,11 @@ namespace DG.Tweening
         internal static void Update(float deltaTime)
         {
             foreach (Tween t in tweens.ToArray())
-                if (t.active && !t.inSequence) t.Advance(deltaTime);
+            {
+                if (!t.active || t.inSequence) continue;
+                try { t.Advance(deltaTime); }
+                catch (Exception e) { Debug.LogWarning("DOTween: an error inside a tween was taken care of, the tween is killed: " + e); t.KillQuietly(); }
+            }
         }
     }
 

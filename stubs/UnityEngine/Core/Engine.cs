@@ -92,6 +92,8 @@ namespace UnityEngine
 
         static void Frame()
         {
+            // Destroys made outside a frame (a scene builder, a test) are carried out before it, as Unity does.
+            ProcessDestroys();
             Time.BeginFrame();
             foreach (MonoBehaviour mb in ActiveBehaviours(true))
             {

@@ -126,14 +126,15 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             var result = new List<T>();
-            Collect(this, includeInactive, result);
+            Collect(this, includeInactive, result, true);
             return result.ToArray();
         }
 
+        // The object searched is always included, active or not; inactive children only when includeInactive.
         // Prefab templates are never active in the hierarchy; they are searched as if they were in the scene.
-        static void Collect<T>(GameObject go, bool includeInactive, List<T> result)
+        static void Collect<T>(GameObject go, bool includeInactive, List<T> result, bool self = false)
         {
-            if (!includeInactive && !(go.m_IsTemplate ? go.ActiveChain : go.activeInHierarchy)) return;
+            if (!self && !includeInactive && !(go.m_IsTemplate ? go.ActiveChain : go.activeInHierarchy)) return;
             foreach (Component c in go.m_Components)
                 if (!c.m_Destroyed && c is T t) result.Add(t);
             foreach (Transform child in go.m_Transform.m_Children) Collect(child.gameObject, includeInactive, result);

@@ -105,6 +105,24 @@ namespace Gameplay
 			Assert.Empty(Engine.Exceptions);
 		}
 
+		// Level 8, seed 4: a drag of column 3 upwards makes a run of three yellow knights beside the double stone at (5, 2).
+		[Fact]
+		public void AMergeBesideADoubleStoneLeavesASingleStone()
+		{
+			GameplayScene.StartLevelPastTutorials(8, 4);
+			Assert.True(GameplayScene.WaitForPlay());
+			PlayerUnitData stone = GameplayScene.Model.GetUnitData(5, 2);
+			Assert.True(stone.HasEffect(PlayerUnitEffect.PETRIFICATION_LEVEL2));
+
+			GameplayScene.DragColumn(3, -1);
+			Assert.True(GameplayScene.WaitForPlay());
+			Assert.Equal(PlayerUnitData.Color.YELLOW, GameplayScene.Model.GetUnitData(4, 2).color);
+			Assert.Equal(2, GameplayScene.Model.GetUnitData(4, 2).Level);
+			Assert.False(stone.HasEffect(PlayerUnitEffect.PETRIFICATION_LEVEL2));
+			Assert.True(stone.HasEffect(PlayerUnitEffect.PETRIFICATION_LEVEL1));
+			Assert.Empty(Engine.Exceptions);
+		}
+
 		// Level 14: a blue and a green wall; level 15: a green and a yellow ogre.
 		[Theory]
 		[InlineData(14)]

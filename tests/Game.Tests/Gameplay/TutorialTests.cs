@@ -134,5 +134,20 @@ namespace Gameplay
 			Assert.False(MessageText("evilChar").gameObject.activeInHierarchy);
 			Assert.Empty(Engine.Exceptions);
 		}
+
+		// Level 7, the first night level: three messages on the highlighted field, then the wave banner and play.
+		[Fact]
+		public void TheNightTutorialShowsItsMessagesThenTheLevelPlays()
+		{
+			PlayerParams.SetUnitTutorialPassed("WallUnit", true);
+			Map.MapScene.PlayerAt(7);
+			StartFresh();
+			GameplayScene.StartLevel(7);
+			for (int message = 1; message <= 3; message++)
+				Tap("areaSelectionButton", "tutorial_night_message" + message);
+			Assert.True(PlayerParams.GetCustomTutorialEventPassed(TutorialMain.PlayerTutorialEventType.TUTORIAL_NIGHT));
+			Assert.True(GameplayScene.WaitForPlay());
+			Assert.Empty(Engine.Exceptions);
+		}
 	}
 }

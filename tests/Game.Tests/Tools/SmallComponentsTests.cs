@@ -54,16 +54,20 @@ namespace Tools
 			Assert.Equal(new Vector2(323f, 50f), ((RectTransform)go.transform).sizeDelta);
 		}
 
+		// Without a text mesh of its own, the shadow removes itself in Awake and gets no Update.
 		[Fact]
-		public void TextShadowFollowsTheSourceText()
+		public void TextShadowFollowsTheSourceTextOrRemovesItselfWithoutOne()
 		{
 			GameObject go = Build("""
 				{ "name": "Title", "components": [ {"type": "tk2dTextMesh"}, {"type": "tk2dTextShadow", "fields": {"shadowGO": {"ref": "Shadow"}}} ],
 				  "children": [ { "name": "Shadow", "components": [ {"type": "tk2dTextMesh"} ] } ] }
 				""");
+			GameObject bare = Build("""{ "name": "Bare", "components": [ {"type": "tk2dTextShadow"} ] }""");
 			go.GetComponent<tk2dTextMesh>().text = "Level 7";
 			Engine.Step();
 			Assert.Equal("Level 7", go.GetComponent<tk2dTextShadow>().ShadowText.text);
+			Assert.Null(bare.GetComponent<tk2dTextShadow>());
+			Assert.Empty(Engine.Exceptions);
 		}
 
 		[Fact]
