@@ -9,8 +9,8 @@ using Xunit;
 
 namespace Gameplay
 {
-	// Each enemy kind with a tutorial, on the first map level it appears in: the level's layout gives the cells its
-	// tutorial highlights, the tutorial shows its steps and is saved.
+	// Each enemy kind and each field element (stone, move blocker, mist) with a tutorial, on the first map level it appears
+	// in: the level's layout gives the cells its tutorial highlights, the tutorial shows its steps and is saved.
 	public class EnemyTutorialsTests : GameTest
 	{
 		static TutorialMain Tutorial => TutorialMain.Instance;
@@ -65,6 +65,33 @@ namespace Gameplay
 			Assert.False(Tutorial.EnemyUnitTutorialActive);
 			Assert.True(GameplayScene.WaitForPlay());
 			Assert.Empty(Engine.Exceptions);
+		}
+
+		// The first levels of stone, move blockers and mist: the cells the element's tutorial highlights hold it, and
+		// the tutorial shows its messages (each tapped on the highlighted area) and is saved.
+		[Theory]
+		[InlineData(20, "TUTORIAL_PETRIFICATION", "tutorial_gameplay_element_TUTORIAL_PETRIFICATION_message_step_", 3)]
+		[InlineData(9, "MOVE_BLOCKER_UNIT", "tutorial_gameplay_element_MOVE_BLOCKER_UNIT_message_step_", 2)]
+		[InlineData(10, "TUTORIAL_MIST", "tutorial_mist_message", 3)]
+		public void AnElementsTutorialShowsOnItsFirstLevelOverTheCellsItHighlights(int level, string tutorial, string key, int steps)
+		{
+			foreach (var meeting in FirstMeetings)
+				PlayerParams.SetUnitTutorialPassed(meeting.unit, meeting.level < level);
+			PlayerParams.SetGamplayTutorialPassed(TutorialMain.PlayerTutorialEventType.MOVE_BLOCKER_UNIT, level > 9);
+			Map.MapScene.PlayerAt(level);
+			Map.MapScene.Open();
+			GameplayScene.StartLevel(level);
+			PlayerField model = GameplayScene.Model;
+			Assert.True(level == 20 ? model.UnitHasPetrification(7, 0) && model.UnitHasPetrification(7, 1) && model.UnitHasPetrification(7, 2)
+				: level == 9 ? model.UnitIsMoveBlocker(0, 1) : Array.Exists(new[] { 0, 1, 2 }, row => model.GetCellEffect(4, row) == CellType.MIST));
+
+			for (int step = 1; step <= steps; step++)
+			{
+				Assert.True(Engine.RunUntil(() => MessageShown(key + step), 10), tutorial + " step " + step);
+				Assert.True(EventSystem.Click(((Button)GameplayScene.Field(Tutorial, "areaSelectionButton")).gameObject));
+				Engine.Step(90);
+			}
+			Assert.Equal(1, PlayerPrefs.GetInt(tutorial, 0));
 		}
 	}
 }

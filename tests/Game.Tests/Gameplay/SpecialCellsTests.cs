@@ -12,7 +12,7 @@ using static Gameplay.GameplayTestSteps;
 
 namespace Gameplay
 {
-	// G19: special cells and enemies — magic fire, mist, move blockers and stone, coloured walls and ogres, bosses.
+	// G19: special cells and enemies — magic fire, mist, night, move blockers and stone, coloured walls and ogres, bosses.
 	public class SpecialCellsTests : GameTest
 	{
 		static int KnightsAttack(int row, PlayerUnitData.Color color)
@@ -85,6 +85,22 @@ namespace Gameplay
 			Assert.True(Engine.RunUntil(AttackOver, 120));
 			Assert.All(afraid, unit => Assert.True(unit.IsAlive()));
 			Assert.Equal(places, afraid.Select(unit => unit.transform.position).ToList());
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		// Level 16, a night level: some cells lie in the dark, their knights asleep; only the other cells have a light.
+		[Fact]
+		public void ANightLevelsDarkCellsPutTheirKnightsToSleepAndTheOthersAreLit()
+		{
+			GameplayScene.StartLevelPastTutorials(16);
+			Assert.True(GameplayScene.WaitForPlay());
+			var lights = (NightLight[,])GameplayScene.Field(GameplayScene.PlayerField, "lightCells");
+			var cells = Enumerable.Range(0, 8).SelectMany(col => Enumerable.Range(0, 3).Select(row => new CellIndex(col, row))).ToList();
+			var dark = cells.Where(cell => GameplayScene.Model.GetCellEffect(cell.col, cell.row) == CellType.MATCHING_BLOCKER).ToList();
+			Assert.NotEmpty(dark);
+			Assert.All(cells, cell => Assert.Equal(dark.Contains(cell), lights[cell.col, cell.row] == null));
+			Assert.All(dark, cell => Assert.Equal("zzz", ((Spine.Unity.SkeletonAnimation)GameplayScene.Field(GameplayScene.PlayerField.GetUnit(cell.col, cell.row),
+				"animationComponent")).state.GetCurrent(0).animation.name));
 			Assert.Empty(Engine.Exceptions);
 		}
 
