@@ -92,6 +92,8 @@ namespace Gameplay
 				Engine.Step(90);
 			}
 			Assert.Equal(1, PlayerPrefs.GetInt(tutorial, 0));
+			Assert.True(GameplayScene.WaitForPlay());
+			Assert.Empty(Engine.Exceptions);
 		}
 	}
 }
