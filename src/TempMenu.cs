@@ -29,6 +29,7 @@ public class TempMenu : MonoBehaviour
 
 	void Awake ()
 	{
+		UpdateManager.PutShippedConfigsInPlace ();
 		ShopManager.PreInitialize ();
 
 		ObserversRegisterer.Init ();

@@ -66,8 +66,7 @@ namespace Game.Base
         /// </summary>
         public IEnumerator CheckUpdatesConfigsOnStartup(Action onDone)
         {
-            PutBundledConfigsInPlace(BUNDLED_GAME_CONFIGS_PATH, GameConfigsFolder);
-            PutBundledConfigsInPlace(BUNDLED_LEVELS_PATH, LevelsFolder);
+            PutShippedConfigsInPlace();
             LoadVersions();
 
             yield return CheckWebUpdate(GAME_CONFIGS_TYPE, GameConfigsFolder);
@@ -98,6 +97,16 @@ namespace Game.Base
             {
                 onDone();
             }
+        }
+
+        /// <summary>
+        /// Puts the shipped configs and levels in place where missing; the game's start calls it
+        /// before anything reads them.
+        /// </summary>
+        public static void PutShippedConfigsInPlace()
+        {
+            PutBundledConfigsInPlace(BUNDLED_GAME_CONFIGS_PATH, GameConfigsFolder);
+            PutBundledConfigsInPlace(BUNDLED_LEVELS_PATH, LevelsFolder);
         }
 
         private static string GameConfigsFolder

@@ -35,8 +35,11 @@ namespace Gameplay
 			Assert.Empty(Engine.Exceptions);
 		}
 
+		static bool Played(string clip) =>
+			AudioManager.Instance.GetComponents<AudioSource>().Any(source => source.clip != null && source.clip.name.StartsWith(clip));
+
 		[Fact]
-		public void TheLevelPlaysItsMusicAndTheAttackItsSounds()
+		public void TheLevelPlaysItsMusicAndTheAttackItsSoundsEachStrikeTheUnitsOwn()
 		{
 			GameplayScene.StartLevelPastTutorials(3);
 			Assert.True(GameplayScene.WaitForPlay());
@@ -46,7 +49,9 @@ namespace Gameplay
 			GameplayScene.Click(GameplayScene.AttackButton);
 			Assert.Equal("attack", music.clip.name);
 			Assert.True(music.isPlaying);
-			Assert.Contains(AudioManager.Instance.GetComponents<AudioSource>(), source => source.clip != null && source.clip.name == "attack_start");
+			Assert.True(Played("attack_start"));
+			// A strike plays the striking units' own sounds: the knight's sword and the orc's axe.
+			Assert.True(Engine.RunUntil(() => Played("knight_sword") && Played("orc_axe_attack"), 30));
 			Assert.Empty(Engine.Exceptions);
 		}
 

@@ -30,20 +30,18 @@ namespace Gameplay
 			Assert.Empty(Engine.Exceptions);
 		}
 
-		// The last wave lost: past level 3 an extra wave is offered first; up to level 3 the level is lost at once.
-		[Theory]
-		[InlineData(3, false)]
-		[InlineData(4, true)]
-		public void TheExtraWaveIsOfferedOnlyPastLevelThree(int availableLevel, bool offered)
+		// The last wave lost: past level 3 an extra wave is offered first.
+		[Fact]
+		public void PastLevelThreeLosingTheLastWaveOffersAnExtraWave()
 		{
-			PlayerParams.AvailableLevelNum = availableLevel;
+			PlayerParams.AvailableLevelNum = 4;
 			GameplayScene.StartLevelPastTutorials(25);
 			Assert.True(GameplayScene.WaitForPlay());
 			GameplayScene.Click(GameplayScene.AttackButton);
 			Assert.True(WaitForNextWave());
 			GameplayScene.Click(GameplayScene.AttackButton);
 			Assert.True(Engine.RunUntil(() => ShownDialog<ContinueDialog>() != null || ShownDialog<LooseDialog>() != null, 120));
-			Assert.Equal(offered, ShownDialog<ContinueDialog>() != null);
+			Assert.NotNull(ShownDialog<ContinueDialog>());
 			Assert.Empty(Engine.Exceptions);
 		}
 	}

@@ -33,13 +33,19 @@ namespace Gameplay
 		}
 
 		[Fact]
-		public void LeavingAfterAMoveAsksShowsTheLoseDialogAndItsRetryStartsTheLevelAgain()
+		public void LeavingAfterAMoveAsksContinuingKeepsTheLevelLeavingShowsTheLoseDialogAndItsRetryStartsItAgain()
 		{
 			GameplayScene.StartLevelPastTutorials(2);
 			Assert.True(GameplayScene.WaitForPlay());
 			GameplayScene.DragRow(0, 1);
 			int lives = PlayerParams.Energie;
 
+			GameplayScene.Click(GameplayScene.SettingsButton);
+			Assert.True(Press(WaitForDialog<SettingsDialog>(), "exitLevelButton"));
+			// "Continue" keeps the level; the confirmation, shown again, then leaves it.
+			Assert.True(Press(WaitForDialog<YesNoDialog>(), "acceptButton"));
+			Engine.Step(30);
+			Assert.Null(ShownDialog<YesNoDialog>());
 			GameplayScene.Click(GameplayScene.SettingsButton);
 			Assert.True(Press(WaitForDialog<SettingsDialog>(), "exitLevelButton"));
 			Assert.True(Press(WaitForDialog<YesNoDialog>(), "dismissButton"));

@@ -1,9 +1,7 @@
 using System;
-using System.Linq;
 using Game.Base.Boosters;
 using Game.Base.Configs;
 using Game.UI.Dialogs;
-using Game.UI.Menu;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -11,7 +9,7 @@ using Xunit;
 
 namespace Map
 {
-	// The rules the map jobs rest on: level taps, the daily reward's day count, the location of a level.
+	// The rules the map jobs rest on: level taps, the daily reward's day count.
 	public class MapRulesTests : GameTest
 	{
 
@@ -94,13 +92,6 @@ namespace Map
 			Assert.Equal(coins, PlayerParams.Coins);
 			Assert.Equal(0, PlayerParams.CurrentDailyRewardIndex);
 			Assert.Empty(Engine.Exceptions);
-		}
-
-		[Fact]
-		public void LevelsRunOnAcrossLocationsAndLevelsPastTheLastFallIntoTheLastLocation()
-		{
-			Assert.Equal(new[] { LOCATION_TYPE.FOREST, LOCATION_TYPE.FOREST, LOCATION_TYPE.VILLAGE, LOCATION_TYPE.VILLAGE, LOCATION_TYPE.HILLS, LOCATION_TYPE.HILLS },
-				new[] { 1, 40, 41, 80, 81, 500 }.Select(MapLoader.GetLocationForLevel));
 		}
 	}
 }

@@ -19,13 +19,9 @@ namespace Map
 	{
 
 		[Fact]
-		public void S3_FacebookConnectFromTheStartScreenOffersRetryAfterAnErrorThenShowsSuccess()
+		public void S3_FacebookConnectFromTheStartScreenOnAFirstStartOffersRetryAfterAnErrorThenShowsSuccessAndPays()
 		{
-			// A returning player past the tutorial: an earlier run reached the map, so the game configs are in place.
-			PlayerParams.TutorialStage = 100;
-			MapScene.Open();
-			Engine.Reset();
-			ResetGameStatics();
+			// A first start: no earlier run has put the configs under persistentDataPath.
 			FirstScene.Build();
 			var facebookButton = FirstScene.FacebookButton;
 			Assert.True(Engine.RunUntil(() => facebookButton.enabled && facebookButton.GetComponent<RectTransform>().anchoredPosition.y >= -100, 30));
@@ -37,10 +33,12 @@ namespace Map
 			Assert.False(FB.IsLoggedIn);
 
 			FB.TestSetLoginUser("1001");
+			int coins = PlayerParams.Coins;
 			EventSystem.Click(MapScene.Part(noConnection, "YesButton"));
 			Engine.Step(15);
 			Assert.True(FB.IsLoggedIn);
 			Assert.True(UnityEngine.Object.FindObjectOfType<FacebookConnectSuccessDialog>().Visible);
+			Assert.Equal(coins + 150, PlayerParams.Coins);
 			Assert.False(facebookButton.gameObject.activeSelf);
 			Assert.Empty(Engine.Exceptions);
 		}

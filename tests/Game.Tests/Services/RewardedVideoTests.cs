@@ -1,4 +1,3 @@
-using System.Linq;
 using Game.Base.Boosters;
 using Game.Base.Boosters.Startup;
 using Game.Base.Configs;
@@ -11,7 +10,7 @@ using Xunit;
 namespace Services
 {
 	// M17: the free "+moves" startup booster of the level dialog comes only after a watched rewarded video; the
-	// ads stand-in has none unless the test's own call makes one available.
+	// ads stand-in has none unless the test's own call makes one available. The undo after a video is in UndoTests.
 	public class RewardedVideoTests : ServicesTest
 	{
 		[Fact]
@@ -39,45 +38,6 @@ namespace Services
 			Assert.True(EventSystem.Click(Find(dialog, "Panel/PlayButton")));
 			Assert.Contains(BoosterType.STARTUP_ADDITIONAL_MOVES, LevelData.GetCurrent.GetBoostersByApplyTime(StartupBoosterBase.GetApplyTimeByType(BoosterType.STARTUP_ADDITIONAL_MOVES)));
 			Assert.Equal(0, PlayerParams.GetBoosterCount(BoosterType.STARTUP_ADDITIONAL_MOVES));
-			Assert.Empty(Engine.Exceptions);
-		}
-
-		[Fact]
-		public void ThreeMoveUndoAfterTheFreeOneRewindsOnlyAfterAWatchedAd()
-		{
-			PlayerParams.TutorialStage = 100;
-			PlayerParams.AvailableLevelNum = 5;
-			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-			Gameplay.GameplayScene.StartLevel(5);
-			Assert.True(Gameplay.GameplayScene.WaitForPlay());
-			var undo = Gameplay.GameplayScene.UndoButton;
-			Assert.True(Gameplay.GameplayScene.DragRow(0, 1));
-			Assert.True(Gameplay.GameplayScene.Click(undo));
-			Engine.Step(90);
-			string movesBefore = Gameplay.GameplayScene.MovesText.text;
-			Assert.True(Gameplay.GameplayScene.DragRow(0, 1));
-			Assert.True(Gameplay.GameplayScene.DragRow(1, 1));
-			string movesAfter = Gameplay.GameplayScene.MovesText.text;
-			Engine.Step(30);
-
-			// No ad: the button in its video mode stays greyed out, the moves stay spent.
-			Assert.False(undo.interactable);
-			Gameplay.GameplayScene.Click(undo);
-			Engine.Step(30);
-			Assert.Null(Shown<YesNoDialog>());
-			Assert.Equal(movesAfter, Gameplay.GameplayScene.MovesText.text);
-
-			// An ad there (the test's own call); the button looks again once the connection comes back.
-			PluginManager.TestSetVideoAvailable(true);
-			Application.internetReachability = NetworkReachability.NotReachable;
-			Engine.Step();
-			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-			Engine.Step();
-			Assert.True(undo.interactable);
-			Assert.True(Gameplay.GameplayScene.Click(undo));
-			Engine.Step(30);
-			Click(Shown<YesNoDialog>(), "Panel/Buttons/YesButton", 90);
-			Assert.Equal(movesBefore, Gameplay.GameplayScene.MovesText.text);
 			Assert.Empty(Engine.Exceptions);
 		}
 	}

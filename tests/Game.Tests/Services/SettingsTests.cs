@@ -2,18 +2,14 @@ using AndroidNotifications;
 using Facebook.Unity;
 using Game.Base.Configs;
 using Game.UI.Dialogs;
-using Gameplay;
 using Map;
-using SmartLocalization;
 using UnityEngine;
-using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Services
 {
-	// M15: the settings dialog on the map (sound, music, pushes, Facebook) and in a level (leaving asks first once
-	// the player has moved).
+	// M15: the settings dialog on the map (sound, music, pushes, Facebook); leaving a level from its settings is
+	// in WinLoseTests (G14).
 	public class SettingsTests : ServicesTest
 	{
 		[Fact]
@@ -39,27 +35,6 @@ namespace Services
 			Assert.False(PlayerParams.SoundEnabled);
 			Assert.False(PlayerParams.MusicEnabled);
 			Assert.False(PlayerParams.AllowPushes);
-			Assert.Empty(Engine.Exceptions);
-		}
-
-		[Fact]
-		public void LeavingALevelAfterAMoveAsksFirstAndContinuingKeepsTheLevel()
-		{
-			PlayerParams.TutorialStage = 100;
-			PlayerParams.AvailableLevelNum = 5;
-			GameplayScene.StartLevel(5);
-			Assert.True(GameplayScene.WaitForPlay());
-			Assert.True(GameplayScene.DragRow(0, 1));
-
-			GameplayScene.Click(GameplayScene.SettingsButton);
-			Engine.Step(15);
-			Click(Shown<SettingsDialog>(), "Panel/ExitLevelButton");
-			YesNoDialog confirmation = Shown<YesNoDialog>();
-			Assert.Equal(LanguageManager.Instance.GetTextValue("exit_level_confirm_dialog_text"), Find(confirmation, "Panel/DialogText").GetComponent<Text>().text);
-
-			Click(confirmation, "Panel/Buttons/YesButton");
-			Assert.Null(Shown<YesNoDialog>());
-			Assert.Equal("gameplay_scene", SceneManager.GetActiveScene().name);
 			Assert.Empty(Engine.Exceptions);
 		}
 	}

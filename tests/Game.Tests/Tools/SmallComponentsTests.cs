@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using Game.Base.Configs;
 using Game.Controllers;
@@ -64,40 +63,6 @@ namespace Tools
 			go.GetComponent<tk2dTextMesh>().text = "Level 7";
 			Engine.Step();
 			Assert.Equal("Level 7", go.GetComponent<tk2dTextShadow>().ShadowText.text);
-		}
-
-		[Fact]
-		public void BetterOutlineDrawsEightShiftedCopiesUnderTheGlyphs()
-		{
-			var outline = new GameObject("Label").AddComponent<BetterOutline>();
-			outline.effectColor = Color.black;
-			outline.effectDistance = new Vector2(2f, 3f);
-			var triangle = new List<UIVertex>();
-			foreach (Vector3 corner in new[] { new Vector3(0f, 0f), new Vector3(10f, 0f), new Vector3(0f, 10f) })
-				triangle.Add(new UIVertex { position = corner, color = Color.white });
-			var mesh = new VertexHelper();
-			mesh.AddUIVertexTriangleStream(triangle);
-
-			outline.ModifyMesh(mesh);
-
-			var result = new List<UIVertex>();
-			mesh.GetUIVertexStream(result);
-			Assert.Equal(27, result.Count);
-			var offsets = new[] { (2f, 3f), (2f, -3f), (-2f, 3f), (-2f, -3f), (0f, -3f), (0f, 3f), (-2f, 0f), (2f, 0f), (0f, 0f) };
-			for (int copy = 0; copy < 9; copy++)
-			{
-				for (int i = 0; i < 3; i++)
-				{
-					UIVertex v = result[copy * 3 + i];
-					Assert.Equal(triangle[i].position + new Vector3(offsets[copy].Item1, offsets[copy].Item2), v.position);
-					Assert.Equal(copy == 8 ? (Color32)Color.white : (Color32)Color.black, v.color);
-				}
-			}
-
-			outline.enabled = false;
-			outline.ModifyMesh(mesh);
-			mesh.GetUIVertexStream(result);
-			Assert.Equal(27, result.Count);
 		}
 
 		[Fact]

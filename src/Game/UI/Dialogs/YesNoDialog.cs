@@ -42,7 +42,7 @@ namespace Game.UI.Dialogs
 				cancelButton.gameObject.SetActive(true);
 				// A null override keeps the label text already on the cancel button.
 				if(dialogData.noButtonText != null)
-					cancelButton.GetComponentInChildren<Text>().text = dialogData.noButtonText;
+					cancelButton.GetComponentInChildren<Text>(true).text = dialogData.noButtonText;
 			}
 
 			if(dialogData.yesButtonText != null)
