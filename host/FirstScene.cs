@@ -1,11 +1,13 @@
 // The engine's part for the game's first scene (no scene files here): builds its root objects with the game's
 // own classes — the Preloader with its image, sprites, splash canvas and text, the tutorial (kept across scenes) with
-// its blackout, highlight and message views, and TempMenu with its StartScreenUI and the Play and Facebook buttons,
-// whose clicks the scene wires to GoToMap and LoginToFB.
+// its blackout, highlight and message views, the NotificationsHelper and the log Console (both keep themselves across
+// scenes), and the menu: TempMenu with its StartScreenUI and the Play and Facebook buttons, whose clicks the scene
+// wires to GoToMap and LoginToFB. The "menu" scene, loaded again later, builds the menu part only.
 using System.Reflection;
 using Game.Base;
 using Game.Base.TutorialComponents;
 using Game.UI;
+using Game.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -40,6 +42,13 @@ public static class FirstScene
 		Set(tutorial, "messageComponent", messages);
 		tutorialObject.SetActive(true);
 
+		new GameObject("NotificationsHelper").AddComponent<NotificationsHelper>();
+		new GameObject("Console").AddComponent<Console>();
+		BuildMenu();
+	}
+
+	public static void BuildMenu()
+	{
 		var menuObject = new GameObject("TempMenu");
 		menuObject.SetActive(false);
 		var canvas = Child<Canvas>(menuObject, "StartScreen");

@@ -20,7 +20,7 @@ public abstract class GameTest : IDisposable
 		Directory.CreateDirectory(DataPath);
 		Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", DataPath);
 		Engine.Reset();
-		Engine.SceneBuilders.Clear();
+		Program.RegisterScenes();
 		ResetGameStatics();
 	}
 

@@ -3,8 +3,9 @@
 // template GameObject tree (no Awake; Instantiate clones it into the scene), and fills serialized fields from JSON for
 // prefabs, .asset files and JsonUtility. Values: numbers, strings, enums by name or number, [x,y(,z(,w))] for vectors
 // and colours, arrays/List<T>, nested [Serializable] objects, {"ref":"A/B"(,"type":"T")} for an object of the same
-// prefab by path from its root, {"res":"path"} for Resources.Load(path, fieldType). Engine types also take their
-// public settable properties (e.g. Text.text, Graphic.color), also when a game class derives from them.
+// prefab by path from its root, {"res":"path"(,"type":"T")} for Resources.Load(path, T or the field's type). Engine
+// types also take their public settable properties (e.g. Text.text, Graphic.color), also when a game class derives
+// from them.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -166,7 +167,8 @@ namespace UnityEngine
 
         object ReadObjectReference(JsonElement e, Type type)
         {
-            if (e.TryGetProperty("res", out JsonElement res)) return Resources.Load(res.GetString(), type);
+            if (e.TryGetProperty("res", out JsonElement res))
+                return Resources.Load(res.GetString(), e.TryGetProperty("type", out JsonElement resType) ? SerializedFields.FindType(resType.GetString()) : type);
             if (!e.TryGetProperty("ref", out JsonElement path)) throw new FormatException("Expected {\"ref\"} or {\"res\"}: " + e.GetRawText());
             if (m_Root == null)
             {

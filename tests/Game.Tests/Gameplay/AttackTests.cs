@@ -16,10 +16,10 @@ namespace Gameplay
 		static List<UnitData> Enemies()
 		{
 			var enemies = new List<UnitData>();
-			for (int col = 0; col < GameplayScene.EnemyModel.Cols; col++)
-				for (int row = 0; row < GameplayScene.EnemyModel.Rows; row++)
-					if (GameplayScene.EnemyModel.GetUnitData(col, row) != null)
-						enemies.Add(GameplayScene.EnemyModel.GetUnitData(col, row));
+			for (int col = 0; col < GameplayTestSteps.EnemyModel.Cols; col++)
+				for (int row = 0; row < GameplayTestSteps.EnemyModel.Rows; row++)
+					if (GameplayTestSteps.EnemyModel.GetUnitData(col, row) != null)
+						enemies.Add(GameplayTestSteps.EnemyModel.GetUnitData(col, row));
 			return enemies;
 		}
 
@@ -32,17 +32,17 @@ namespace Gameplay
 		[Fact]
 		public void TheEnemyViewMarksTheEnemiesTheArmyWouldKillAndTheAttackIsAvailable()
 		{
-			GameplayScene.StartLevelPastTutorials(1);
-			Assert.True(GameplayScene.WaitForPlay());
-			Assert.True(GameplayScene.Click(GameplayScene.WatchEnemyButton));
-			var hint = (AttackHelperHint)GameplayScene.Field(GameplayScene.Game, "attackHelperHint");
+			GameplayTestSteps.StartLevelPastTutorials(1);
+			Assert.True(GameplayTestSteps.WaitForPlay());
+			Assert.True(GameplayTestSteps.Click(GameplayScene.WatchEnemyButton));
+			var hint = (AttackHelperHint)GameplayTestSteps.Field(GameplayScene.Game, "attackHelperHint");
 			Assert.True(hint.AllEnemiesKilled);
 			for (int col = 0; col < GameplayScene.EnemyField.Cols; col++)
 				for (int row = 0; row < GameplayScene.EnemyField.Rows; row++)
 				{
 					EnemyUnit enemy = GameplayScene.EnemyField.GetUnit(col, row);
 					if (enemy != null)
-						Assert.True(((Component)GameplayScene.Field(enemy, "killHint")).gameObject.activeSelf);
+						Assert.True(((Component)GameplayTestSteps.Field(enemy, "killHint")).gameObject.activeSelf);
 				}
 			Assert.Empty(Engine.Exceptions);
 		}
@@ -50,11 +50,11 @@ namespace Gameplay
 		[Fact]
 		public void TheHelpButtonTogglesTheStrengthLabelsAndTheNextLevelStartsWithThem()
 		{
-			GameplayScene.StartLevelPastTutorials(3);
-			Assert.True(GameplayScene.WaitForPlay());
-			Assert.True(GameplayScene.FindDrag(true, false, out int row, out int cols));
-			GameplayScene.DragRow(row, cols);
-			Assert.True(GameplayScene.Click(GameplayScene.HelpButton));
+			GameplayTestSteps.StartLevelPastTutorials(3);
+			Assert.True(GameplayTestSteps.WaitForPlay());
+			Assert.True(GameplayTestSteps.FindDrag(true, false, out int row, out int cols));
+			GameplayTestSteps.DragRow(row, cols);
+			Assert.True(GameplayTestSteps.Click(GameplayScene.HelpButton));
 			Assert.True(PlayerParams.ShowHelp);
 			var strong = new List<PlayerUnit>();
 			for (int col = 0; col < 8; col++)
@@ -62,32 +62,32 @@ namespace Gameplay
 					if (GameplayScene.PlayerField.GetUnit(col, line) is PlayerUnit unit && unit.GetAttackValue() > 1)
 						strong.Add(unit);
 			Assert.NotEmpty(strong);
-			Assert.All(strong, unit => Assert.True(((Component)GameplayScene.Field(unit, "attackValueSprite")).gameObject.activeSelf));
-			Assert.True(GameplayScene.Click(GameplayScene.HelpButton));
+			Assert.All(strong, unit => Assert.True(((Component)GameplayTestSteps.Field(unit, "attackValueSprite")).gameObject.activeSelf));
+			Assert.True(GameplayTestSteps.Click(GameplayScene.HelpButton));
 			Assert.False(PlayerParams.ShowHelp);
-			Assert.All(strong, unit => Assert.False(((Component)GameplayScene.Field(unit, "attackValueSprite")).gameObject.activeSelf));
+			Assert.All(strong, unit => Assert.False(((Component)GameplayTestSteps.Field(unit, "attackValueSprite")).gameObject.activeSelf));
 
-			GameplayScene.Click(GameplayScene.HelpButton);
+			GameplayTestSteps.Click(GameplayScene.HelpButton);
 			PlayerPrefs.Save();
 			Engine.Reset();
 			ResetGameStatics();
-			GameplayScene.StartLevelPastTutorials(3);
-			Assert.True((bool)GameplayScene.Field(GameplayScene.PlayerField, "helpActive"));
+			GameplayTestSteps.StartLevelPastTutorials(3);
+			Assert.True((bool)GameplayTestSteps.Field(GameplayScene.PlayerField, "helpActive"));
 			Assert.Empty(Engine.Exceptions);
 		}
 
 		[Fact]
 		public void TheViewSwitchesBetweenTheOwnAndTheEnemyArmy()
 		{
-			GameplayScene.StartLevelPastTutorials(3);
-			Assert.True(GameplayScene.WaitForPlay());
+			GameplayTestSteps.StartLevelPastTutorials(3);
+			Assert.True(GameplayTestSteps.WaitForPlay());
 			float playerFieldX = GameplayScene.CameraRig.transform.position.x;
-			Assert.True(GameplayScene.Click(GameplayScene.WatchEnemyButton));
+			Assert.True(GameplayTestSteps.Click(GameplayScene.WatchEnemyButton));
 			Engine.Step(30);
 			Assert.True(GameplayScene.CameraRig.transform.position.x >= GameplayScene.EnemyField.transform.position.x);
 			Assert.True(GameplayScene.WatchPlayerButton.gameObject.activeSelf);
 			Assert.True(GameplayScene.Boosters[Game.Base.Boosters.BoosterType.LIGHTING].gameObject.activeInHierarchy);
-			Assert.True(GameplayScene.Click(GameplayScene.WatchPlayerButton));
+			Assert.True(GameplayTestSteps.Click(GameplayScene.WatchPlayerButton));
 			Engine.Step(30);
 			Assert.Equal(playerFieldX, GameplayScene.CameraRig.transform.position.x);
 			Assert.True(GameplayScene.WatchEnemyButton.gameObject.activeSelf);
@@ -97,15 +97,15 @@ namespace Gameplay
 		[Fact]
 		public void TheAttackFightsRowByRowDamagesWallsKillsAndScoresTheUnusedMoves()
 		{
-			GameplayScene.StartLevelPastTutorials(3);
-			Assert.True(GameplayScene.WaitForPlay());
+			GameplayTestSteps.StartLevelPastTutorials(3);
+			Assert.True(GameplayTestSteps.WaitForPlay());
 			List<UnitData> enemies = Enemies();
 			var strength = enemies.ConvertAll(enemy => enemy.AttackValue);
-			Assert.True(GameplayScene.Click(GameplayScene.AttackButton));
+			Assert.True(GameplayTestSteps.Click(GameplayScene.AttackButton));
 			Assert.Equal(5 * ConfigLoader.GetGameSettingsConfig().scoresForUnusedMove, ScoresManager.Scores);
 			Assert.True(Engine.RunUntil(() => GameplayScene.MovesText.text == "0", 3));
 			Assert.True(Engine.RunUntil(LoseDialogShown, 120));
-			Assert.Equal(0, GameplayScene.Model.UnitsLeft);
+			Assert.Equal(0, GameplayTestSteps.Model.UnitsLeft);
 			Assert.Contains(enemies, enemy => !enemy.IsAlive());
 			Assert.Contains(enemies, enemy => enemy is WallUnitData && enemy.AttackValue < strength[enemies.IndexOf(enemy)]);
 			Assert.True(ScoresManager.Scores > 5 * ConfigLoader.GetGameSettingsConfig().scoresForUnusedMove);
@@ -115,13 +115,13 @@ namespace Gameplay
 		[Fact]
 		public void TheSpeedButtonCyclesTheAttackSpeedAndKeepsIt()
 		{
-			GameplayScene.StartLevelPastTutorials(3);
-			Assert.True(GameplayScene.WaitForPlay());
-			GameplayScene.Click(GameplayScene.AttackButton);
+			GameplayTestSteps.StartLevelPastTutorials(3);
+			Assert.True(GameplayTestSteps.WaitForPlay());
+			GameplayTestSteps.Click(GameplayScene.AttackButton);
 			Assert.True(Engine.RunUntil(() => GameplayScene.SpeedButton.enabled, 5));
 			foreach (float speed in new[] { 1.5f, 2.5f, 1f, 1.5f })
 			{
-				Assert.True(GameplayScene.Click(GameplayScene.SpeedButton));
+				Assert.True(GameplayTestSteps.Click(GameplayScene.SpeedButton));
 				Assert.Equal(speed, Time.timeScale);
 				Assert.Equal(speed, PlayerPrefs.GetFloat("attack_speed", 0f));
 			}
@@ -133,15 +133,15 @@ namespace Gameplay
 		[Fact]
 		public void TheScoreBarFillsAndLightsItsStarsAsTheScoreGrows()
 		{
-			GameplayScene.StartLevelPastTutorials(1);
-			Assert.True(GameplayScene.WaitForPlay());
+			GameplayTestSteps.StartLevelPastTutorials(1);
+			Assert.True(GameplayTestSteps.WaitForPlay());
 			var stars = new List<Image>();
 			for (int i = 1; i <= 3; i++)
-				stars.Add((Image)GameplayScene.Field(GameplayScene.ScoresBar, "star" + i));
-			Sprite full = (Sprite)GameplayScene.Field(GameplayScene.ScoresBar, "filledStarImage");
+				stars.Add((Image)GameplayTestSteps.Field(GameplayScene.ScoresBar, "star" + i));
+			Sprite full = (Sprite)GameplayTestSteps.Field(GameplayScene.ScoresBar, "filledStarImage");
 			Assert.DoesNotContain(stars, star => star.sprite == full);
-			GameplayScene.Click(GameplayScene.AttackButton);
-			Image fill = (Image)GameplayScene.Field(GameplayScene.ScoresBar, "fillImage");
+			GameplayTestSteps.Click(GameplayScene.AttackButton);
+			Image fill = (Image)GameplayTestSteps.Field(GameplayScene.ScoresBar, "fillImage");
 			Assert.True(Engine.RunUntil(() => fill.fillAmount >= 0.5f, 10));
 			Assert.True(Engine.RunUntil(() => stars[1].sprite == full, 1));
 			Assert.Same(full, stars[0].sprite);

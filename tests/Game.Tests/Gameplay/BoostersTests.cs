@@ -14,14 +14,14 @@ namespace Gameplay
 	// G16: boosters on the player field; G17: boosters on the enemy field; their stock and lock rules.
 	public class BoostersTests : GameTest
 	{
-		static PlayerField Model => GameplayScene.Model;
+		static PlayerField Model => GameplayTestSteps.Model;
 
 		static void UsePlayerBooster(BoosterType type, params (int col, int row)[] picks)
 		{
-			GameplayScene.Click(GameplayScene.Boosters[type]);
+			GameplayTestSteps.Click(GameplayScene.Boosters[type]);
 			foreach (var (col, row) in picks)
-				GameplayScene.TapCell(GameplayScene.PlayerField, col, row);
-			Assert.True(GameplayScene.WaitForPlay());
+				GameplayTestSteps.TapCell(GameplayScene.PlayerField, col, row);
+			Assert.True(GameplayTestSteps.WaitForPlay());
 			Assert.Equal(2, PlayerParams.GetBoosterCount(type));
 		}
 
@@ -29,8 +29,8 @@ namespace Gameplay
 		public void PlayerFieldBoostersCleanseTrainColourAndUniteKnightsTakingOneEach()
 		{
 			PlayerParams.AvailableLevelNum = 19;
-			GameplayScene.StartLevelPastTutorials(10);
-			Assert.True(GameplayScene.WaitForPlay());
+			GameplayTestSteps.StartLevelPastTutorials(10);
+			Assert.True(GameplayTestSteps.WaitForPlay());
 			Assert.True(Model.FieldHasEffects());
 
 			UsePlayerBooster(BoosterType.CLEANSE);
@@ -54,9 +54,9 @@ namespace Gameplay
 
 		static void UseEnemyBooster(BoosterType type, int col = -1, int row = -1)
 		{
-			GameplayScene.Click(GameplayScene.Boosters[type]);
+			GameplayTestSteps.Click(GameplayScene.Boosters[type]);
 			if (col >= 0)
-				GameplayScene.TapCell(GameplayScene.EnemyField, col, row);
+				GameplayTestSteps.TapCell(GameplayScene.EnemyField, col, row);
 			Engine.RunUntil(() => GameplayScene.InputPanel.Enabled, 20);
 			Engine.Step(60);
 			Assert.Equal(2, PlayerParams.GetBoosterCount(type));
@@ -66,15 +66,15 @@ namespace Gameplay
 		public void EnemyFieldBoostersStrikeStunFreezeAndBombardTheEnemiesTakingOneEach()
 		{
 			PlayerParams.AvailableLevelNum = 17;
-			GameplayScene.StartLevelPastTutorials(23);
-			Assert.True(GameplayScene.WaitForPlay());
-			GameplayScene.Click(GameplayScene.WatchEnemyButton);
+			GameplayTestSteps.StartLevelPastTutorials(23);
+			Assert.True(GameplayTestSteps.WaitForPlay());
+			GameplayTestSteps.Click(GameplayScene.WatchEnemyButton);
 			Engine.Step(60);
 			var enemies = GameplayScene.EnemyField;
 
 			UseEnemyBooster(BoosterType.LIGHTING, 0, 0);
 			Assert.False(enemies.GetUnit(0, 0).IsAlive());
-			Assert.Equal(8, GameplayScene.EnemyModel.UnitsCount);
+			Assert.Equal(8, GameplayTestSteps.EnemyModel.UnitsCount);
 
 			EnemyUnit stunned = enemies.GetUnit(2, 1);
 			UseEnemyBooster(BoosterType.STUN, 2, 1);
@@ -84,7 +84,7 @@ namespace Gameplay
 			Assert.All(Enumerable.Range(0, 9).Select(i => enemies.GetUnit(i / 3, i % 3)).Where(unit => unit != null && unit.IsAlive()), unit => Assert.True(unit.Frozen));
 
 			UseEnemyBooster(BoosterType.METEORS);
-			Assert.True(GameplayScene.EnemyModel.UnitsCount < 8);
+			Assert.True(GameplayTestSteps.EnemyModel.UnitsCount < 8);
 			Assert.Empty(Engine.Exceptions);
 		}
 
@@ -94,15 +94,15 @@ namespace Gameplay
 		{
 			PlayerParams.AvailableLevelNum = 8;
 			PlayerParams.SubstractBooster(BoosterType.TRAINING, 3);
-			GameplayScene.StartLevelPastTutorials(8);
-			Assert.True(GameplayScene.WaitForPlay());
+			GameplayTestSteps.StartLevelPastTutorials(8);
+			Assert.True(GameplayTestSteps.WaitForPlay());
 
-			GameplayScene.Click(GameplayScene.Boosters[BoosterType.COLORING]);
-			GameplayScene.TapCell(GameplayScene.PlayerField, 7, 0);
+			GameplayTestSteps.Click(GameplayScene.Boosters[BoosterType.COLORING]);
+			GameplayTestSteps.TapCell(GameplayScene.PlayerField, 7, 0);
 			Assert.Equal(3, PlayerParams.GetBoosterCount(BoosterType.COLORING));
 			Assert.Null(ShownDialog<BoosterShopDialog>());
 
-			GameplayScene.Click(GameplayScene.Boosters[BoosterType.TRAINING]);
+			GameplayTestSteps.Click(GameplayScene.Boosters[BoosterType.TRAINING]);
 			Assert.NotNull(WaitForDialog<BoosterShopDialog>());
 			Assert.Empty(Engine.Exceptions);
 		}

@@ -26,7 +26,7 @@ namespace Gameplay
 
 		static bool MessageShown(string key) => Array.Exists(new[] { "tutorialChar", "evilChar" }, character =>
 		{
-			var text = (Text)GameplayScene.Field(GameplayScene.Field(Tutorial, "messageComponent"), character + "MessageText");
+			var text = (Text)GameplayTestSteps.Field(GameplayTestSteps.Field(Tutorial, "messageComponent"), character + "MessageText");
 			return text.gameObject.activeInHierarchy && text.text == LanguageManager.Instance.GetTextValue(key);
 		});
 
@@ -46,11 +46,11 @@ namespace Gameplay
 			foreach (var meeting in FirstMeetings)
 				if (meeting.level < level)
 					PlayerParams.SetUnitTutorialPassed(meeting.unit, true);
-			Map.MapScene.PlayerAt(level);
+			Map.MapSteps.PlayerAt(level);
 			Screen.width = 1920;
 			Screen.height = 1080;
-			Map.MapScene.Open();
-			GameplayScene.StartLevel(level);
+			Map.MapSteps.Open();
+			GameplayTestSteps.StartLevel(level);
 			Assert.Empty(Engine.Exceptions);
 			Assert.True(Tutorial.EnemyUnitTutorialActive);
 
@@ -58,12 +58,12 @@ namespace Gameplay
 			{
 				Assert.Equal(0, PlayerPrefs.GetInt("unit_tutorial_" + unit, 0));
 				Assert.True(Engine.RunUntil(() => MessageShown("tutorial_new_enemy_" + unit + "_message_step_" + step), 10), unit + " step " + step);
-				Assert.True(EventSystem.Click(((Button)GameplayScene.Field(Tutorial, steps[step - 1] == 'A' ? "areaSelectionButton" : "blackoutImage")).gameObject));
+				Assert.True(EventSystem.Click(((Button)GameplayTestSteps.Field(Tutorial, steps[step - 1] == 'A' ? "areaSelectionButton" : "blackoutImage")).gameObject));
 				Engine.Step(90);
 			}
 			Assert.Equal(1, PlayerPrefs.GetInt("unit_tutorial_" + unit, 0));
 			Assert.False(Tutorial.EnemyUnitTutorialActive);
-			Assert.True(GameplayScene.WaitForPlay());
+			Assert.True(GameplayTestSteps.WaitForPlay());
 			Assert.Empty(Engine.Exceptions);
 		}
 	}

@@ -16,31 +16,31 @@ namespace Gameplay
 			var board = new PlayerUnitData[8, 3];
 			for (int col = 0; col < 8; col++)
 				for (int row = 0; row < 3; row++)
-					board[col, row] = GameplayScene.Model.GetUnitData(col, row);
+					board[col, row] = GameplayTestSteps.Model.GetUnitData(col, row);
 			return board;
 		}
 
-		static bool Drag(bool column, int line, int cells) => column ? GameplayScene.DragColumn(line, cells) : GameplayScene.DragRow(line, cells);
+		static bool Drag(bool column, int line, int cells) => column ? GameplayTestSteps.DragColumn(line, cells) : GameplayTestSteps.DragRow(line, cells);
 
 		[Fact]
 		public void DraggingARowAndAColumnRearrangesTheBoardAndCountsEachMove()
 		{
-			GameplayScene.StartLevelPastTutorials(3);
-			Assert.True(GameplayScene.WaitForPlay());
+			GameplayTestSteps.StartLevelPastTutorials(3);
+			Assert.True(GameplayTestSteps.WaitForPlay());
 			int moves = 5;
 			foreach (bool column in new[] { false, true })
 			{
-				Assert.True(GameplayScene.FindDrag(false, column, out int line, out int cells));
+				Assert.True(GameplayTestSteps.FindDrag(false, column, out int line, out int cells));
 				PlayerUnitData[,] before = Board();
 				Assert.True(Drag(column, line, cells));
 				for (int col = 0; col < 8; col++)
 					for (int row = 0; row < 3; row++)
 						if (column && col == line)
-							Assert.Same(before[col, row], GameplayScene.Model.GetUnitData(col, (row + cells + 3) % 3));
+							Assert.Same(before[col, row], GameplayTestSteps.Model.GetUnitData(col, (row + cells + 3) % 3));
 						else if (!column && row == line)
-							Assert.Same(before[col, row], GameplayScene.Model.GetUnitData((col + cells + 8) % 8, row));
+							Assert.Same(before[col, row], GameplayTestSteps.Model.GetUnitData((col + cells + 8) % 8, row));
 						else
-							Assert.Same(before[col, row], GameplayScene.Model.GetUnitData(col, row));
+							Assert.Same(before[col, row], GameplayTestSteps.Model.GetUnitData(col, row));
 				Assert.Equal((--moves).ToString(), GameplayScene.MovesText.text);
 			}
 			Assert.Empty(Engine.Exceptions);
@@ -49,14 +49,14 @@ namespace Gameplay
 		[Fact]
 		public void AMatchMergesIntoAStrongerKnightScoresAndPlaysOutItsCascades()
 		{
-			GameplayScene.StartLevelPastTutorials(3);
-			Assert.True(GameplayScene.WaitForPlay());
-			Assert.True(GameplayScene.FindDrag(true, false, out int row, out int cols));
-			Assert.True(GameplayScene.DragRow(row, cols));
+			GameplayTestSteps.StartLevelPastTutorials(3);
+			Assert.True(GameplayTestSteps.WaitForPlay());
+			Assert.True(GameplayTestSteps.FindDrag(true, false, out int row, out int cols));
+			Assert.True(GameplayTestSteps.DragRow(row, cols));
 			PlayerUnitData[,] after = Board();
 			Assert.Contains(after.Cast<PlayerUnitData>(), unit => unit.Level > 1);
 			Assert.True(ScoresManager.Scores >= ConfigLoader.GetGameSettingsConfig().scoresForMatchingLevelOne);
-			Assert.False(GameplayScene.HasMatch(after));
+			Assert.False(GameplayTestSteps.HasMatch(after));
 			Assert.Equal("4", GameplayScene.MovesText.text);
 			Assert.Empty(Engine.Exceptions);
 		}
@@ -64,13 +64,13 @@ namespace Gameplay
 		[Fact]
 		public void TheKnightsLeftShiftToTheFrontAndTheRearIsRefilledWithNewKnights()
 		{
-			GameplayScene.StartLevelPastTutorials(3);
-			Assert.True(GameplayScene.WaitForPlay());
+			GameplayTestSteps.StartLevelPastTutorials(3);
+			Assert.True(GameplayTestSteps.WaitForPlay());
 			var before = new HashSet<PlayerUnitData>();
 			foreach (PlayerUnitData unit in Board())
 				before.Add(unit);
-			Assert.True(GameplayScene.FindDrag(true, false, out int row, out int cols));
-			Assert.True(GameplayScene.DragRow(row, cols));
+			Assert.True(GameplayTestSteps.FindDrag(true, false, out int row, out int cols));
+			Assert.True(GameplayTestSteps.DragRow(row, cols));
 			PlayerUnitData[,] after = Board();
 			for (int line = 0; line < 3; line++)
 			{
@@ -90,18 +90,18 @@ namespace Gameplay
 		[Fact]
 		public void TheWaveHasItsMovesAndTheBoardStopsAtZero()
 		{
-			GameplayScene.StartLevelPastTutorials(3);
-			Assert.True(GameplayScene.WaitForPlay());
+			GameplayTestSteps.StartLevelPastTutorials(3);
+			Assert.True(GameplayTestSteps.WaitForPlay());
 			Assert.Equal(LevelData.GetCurrent.LevelConfig.rounds[0].moves.ToString(), GameplayScene.MovesText.text);
 			for (int moves = 4; moves >= 0; moves--)
 			{
-				Assert.True(GameplayScene.FindDrag(false, false, out int row, out int cols));
-				GameplayScene.DragRow(row, cols);
+				Assert.True(GameplayTestSteps.FindDrag(false, false, out int row, out int cols));
+				GameplayTestSteps.DragRow(row, cols);
 				Assert.Equal(moves.ToString(), GameplayScene.MovesText.text);
 			}
 			PlayerUnitData[,] stopped = Board();
-			GameplayScene.DragRow(0, 1);
-			GameplayScene.DragColumn(0, 1);
+			GameplayTestSteps.DragRow(0, 1);
+			GameplayTestSteps.DragColumn(0, 1);
 			Assert.Equal(stopped, Board());
 			Assert.Equal("0", GameplayScene.MovesText.text);
 			Assert.Empty(Engine.Exceptions);
@@ -110,12 +110,12 @@ namespace Gameplay
 		[Fact]
 		public void AnIdlePlayerIsShownAMatchAndATouchHidesIt()
 		{
-			GameplayScene.StartLevelPastTutorials(3);
-			Assert.True(GameplayScene.WaitForPlay());
+			GameplayTestSteps.StartLevelPastTutorials(3);
+			Assert.True(GameplayTestSteps.WaitForPlay());
 			Engine.Step(30);
 			Assert.Null(GameObject.Find("HighlightObject(Clone)"));
 			Assert.True(Engine.RunUntil(() => GameObject.Find("HighlightObject(Clone)") != null, 6));
-			GameplayScene.TapCell(GameplayScene.PlayerField, 0, 0);
+			GameplayTestSteps.TapCell(GameplayScene.PlayerField, 0, 0);
 			Assert.Null(GameObject.Find("HighlightObject(Clone)"));
 			Assert.Empty(Engine.Exceptions);
 		}

@@ -13,23 +13,23 @@ namespace Gameplay
 		public void LevelStartSpendsALifeBuildsBothArmiesPansToThePlayerAndTurnsInputOn()
 		{
 			int lives = PlayerParams.Energie;
-			GameplayScene.StartLevelPastTutorials(3);
+			GameplayTestSteps.StartLevelPastTutorials(3);
 			Assert.Equal(lives - 1, PlayerParams.Energie);
 			LevelConfig config = LevelData.GetCurrent.LevelConfig;
 			for (int col = 0; col < 8; col++)
 				for (int row = 0; row < 3; row++)
 				{
 					PlayerCell cell = config.rounds[0].playerCells[col][row];
-					Assert.Equal(cell.unitLevel, GameplayScene.Model.GetUnitData(col, row).Level);
+					Assert.Equal(cell.unitLevel, GameplayTestSteps.Model.GetUnitData(col, row).Level);
 					if (cell.unitColor != Game.Base.Units.PlayerUnitData.Color.NONE)
-						Assert.Equal(cell.unitColor, GameplayScene.Model.GetUnitData(col, row).color);
+						Assert.Equal(cell.unitColor, GameplayTestSteps.Model.GetUnitData(col, row).color);
 				}
-			Assert.Equal(config.enemyField.Sum(row => row.Count(cell => cell.unitData != null)), GameplayScene.EnemyModel.UnitsCount);
+			Assert.Equal(config.enemyField.Sum(row => row.Count(cell => cell.unitData != null)), GameplayTestSteps.EnemyModel.UnitsCount);
 			Assert.True(GameplayScene.CameraRig.transform.position.x > GameplayScene.EnemyField.transform.position.x);
 			Assert.False(GameplayScene.WaveImage.gameObject.activeSelf);
 			Assert.True(Engine.RunUntil(() => GameplayScene.WaveImage.gameObject.activeSelf, 5));
 			Assert.Equal("1/1", GameplayScene.WaveNumText.text);
-			Assert.True(GameplayScene.WaitForPlay());
+			Assert.True(GameplayTestSteps.WaitForPlay());
 			Assert.True(GameplayScene.CameraRig.transform.position.x < GameplayScene.EnemyField.transform.position.x);
 			Assert.Equal(config.rounds[0].moves.ToString(), GameplayScene.MovesText.text);
 			Assert.Empty(Engine.Exceptions);
@@ -38,12 +38,12 @@ namespace Gameplay
 		[Fact]
 		public void TheLevelPlaysItsMusicAndTheAttackItsSounds()
 		{
-			GameplayScene.StartLevelPastTutorials(3);
-			Assert.True(GameplayScene.WaitForPlay());
-			var music = (AudioSource)GameplayScene.Field(AudioManager.Instance, "musicSource");
+			GameplayTestSteps.StartLevelPastTutorials(3);
+			Assert.True(GameplayTestSteps.WaitForPlay());
+			var music = (AudioSource)GameplayTestSteps.Field(AudioManager.Instance, "musicSource");
 			Assert.Equal("matching", music.clip.name);
 			Assert.True(music.isPlaying);
-			GameplayScene.Click(GameplayScene.AttackButton);
+			GameplayTestSteps.Click(GameplayScene.AttackButton);
 			Assert.Equal("attack", music.clip.name);
 			Assert.True(music.isPlaying);
 			Assert.Contains(AudioManager.Instance.GetComponents<AudioSource>(), source => source.clip != null && source.clip.name == "attack_start");
@@ -54,13 +54,13 @@ namespace Gameplay
 		public void TheFirstMoveOnTheNewestLevelCountsOneAttempt()
 		{
 			PlayerParams.AvailableLevelNum = 3;
-			GameplayScene.StartLevelPastTutorials(3);
-			Assert.True(GameplayScene.WaitForPlay());
+			GameplayTestSteps.StartLevelPastTutorials(3);
+			Assert.True(GameplayTestSteps.WaitForPlay());
 			Assert.Equal(0, PlayerParams.GetTriesNum(3));
 			for (int moves = 0; moves < 2; moves++)
 			{
-				Assert.True(GameplayScene.FindDrag(false, false, out int row, out int cols));
-				GameplayScene.DragRow(row, cols);
+				Assert.True(GameplayTestSteps.FindDrag(false, false, out int row, out int cols));
+				GameplayTestSteps.DragRow(row, cols);
 				Assert.Equal(1, PlayerParams.GetTriesNum(3));
 			}
 			Assert.Empty(Engine.Exceptions);

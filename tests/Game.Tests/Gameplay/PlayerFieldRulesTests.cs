@@ -51,7 +51,7 @@ namespace Gameplay
 
 		public PlayerFieldRulesTests()
 		{
-			GameplayScene.PutConfigsInPlace();
+			GameplayTestSteps.PutConfigsInPlace();
 		}
 
 		[Fact]

@@ -17,13 +17,13 @@ namespace Gameplay
 	{
 		static int KnightsAttack(int row, PlayerUnitData.Color color)
 		{
-			return Enumerable.Range(0, 8).Select(col => GameplayScene.Model.GetUnitData(col, row))
+			return Enumerable.Range(0, 8).Select(col => GameplayTestSteps.Model.GetUnitData(col, row))
 				.Where(unit => unit != null && unit.color == color).Sum(unit => unit.AttackValue);
 		}
 
 		static List<UnitData> Enemies()
 		{
-			EnemyField enemies = GameplayScene.EnemyModel;
+			EnemyField enemies = GameplayTestSteps.EnemyModel;
 			return Enumerable.Range(0, enemies.Cols).SelectMany(col => Enumerable.Range(0, enemies.Rows).Select(row => enemies.GetUnitData(col, row)))
 				.Where(unit => unit != null).ToList();
 		}
@@ -36,29 +36,29 @@ namespace Gameplay
 		static List<CellIndex> MistCells()
 		{
 			return Enumerable.Range(0, 8).SelectMany(col => Enumerable.Range(0, 3).Select(row => new CellIndex(col, row)))
-				.Where(cell => GameplayScene.Model.GetCellEffect(cell.col, cell.row) == CellType.MIST).ToList();
+				.Where(cell => GameplayTestSteps.Model.GetCellEffect(cell.col, cell.row) == CellType.MIST).ToList();
 		}
 
 		// Level 17: red magic fire before the enemies of the middle row, and no wizard to put it out.
 		[Fact]
 		public void MagicFireBurnsTheKnightsOfOtherColoursAndLetsItsOwnColourThrough()
 		{
-			GameplayScene.StartLevelPastTutorials(17);
-			Assert.True(GameplayScene.WaitForPlay());
+			GameplayTestSteps.StartLevelPastTutorials(17);
+			Assert.True(GameplayTestSteps.WaitForPlay());
 			MagicFire fire = GameplayScene.EnemyField.GetMagicWall(0, 1);
 			Assert.True(fire.Active);
 			int redAttack = KnightsAttack(1, PlayerUnitData.Color.RED);
 			var burnt = Enumerable.Range(0, 8).Select(col => GameplayScene.PlayerField.GetUnit(col, 1))
 				.Where(unit => unit != null && unit.Color() != PlayerUnitData.Color.RED).ToList();
 
-			GameplayScene.Click(GameplayScene.AttackButton);
+			GameplayTestSteps.Click(GameplayScene.AttackButton);
 			Assert.True(Engine.RunUntil(AttackOver, 120));
 			Assert.All(burnt, unit => Assert.False(unit.IsAlive()));
 			Assert.True(fire.Active);
-			Assert.Equal(CellType.MAGIC_WALL_RED, GameplayScene.EnemyModel.GetCellEffect(0, 1));
-			Assert.Equal(2 - redAttack, GameplayScene.EnemyModel.GetUnitData(1, 1).AttackValue);
-			Assert.Equal(2, GameplayScene.EnemyModel.GetUnitData(2, 1).AttackValue);
-			Assert.All(new[] { 0, 2 }, row => Assert.Equal(0, GameplayScene.EnemyModel.GetUnitData(0, row).AttackValue));
+			Assert.Equal(CellType.MAGIC_WALL_RED, GameplayTestSteps.EnemyModel.GetCellEffect(0, 1));
+			Assert.Equal(2 - redAttack, GameplayTestSteps.EnemyModel.GetUnitData(1, 1).AttackValue);
+			Assert.Equal(2, GameplayTestSteps.EnemyModel.GetUnitData(2, 1).AttackValue);
+			Assert.All(new[] { 0, 2 }, row => Assert.Equal(0, GameplayTestSteps.EnemyModel.GetUnitData(0, row).AttackValue));
 			Assert.Empty(Engine.Exceptions);
 		}
 
@@ -66,12 +66,12 @@ namespace Gameplay
 		[Fact]
 		public void MistSpreadsAfterAMoveThatClearsNoneAndItsKnightsStayOutOfTheAttack()
 		{
-			GameplayScene.StartLevelPastTutorials(10);
-			Assert.True(GameplayScene.WaitForPlay());
+			GameplayTestSteps.StartLevelPastTutorials(10);
+			Assert.True(GameplayTestSteps.WaitForPlay());
 			List<CellIndex> mist = MistCells();
 			Assert.Equal(2, mist.Count);
-			Assert.True(GameplayScene.FindDrag(false, false, out int row, out int cols));
-			GameplayScene.DragRow(row, cols);
+			Assert.True(GameplayTestSteps.FindDrag(false, false, out int row, out int cols));
+			GameplayTestSteps.DragRow(row, cols);
 
 			List<CellIndex> spread = MistCells();
 			Assert.Equal(3, spread.Count);
@@ -81,7 +81,7 @@ namespace Gameplay
 
 			var afraid = spread.Select(cell => GameplayScene.PlayerField.GetUnit(cell.col, cell.row)).ToList();
 			var places = afraid.Select(unit => unit.transform.position).ToList();
-			GameplayScene.Click(GameplayScene.AttackButton);
+			GameplayTestSteps.Click(GameplayScene.AttackButton);
 			Assert.True(Engine.RunUntil(AttackOver, 120));
 			Assert.All(afraid, unit => Assert.True(unit.IsAlive()));
 			Assert.Equal(places, afraid.Select(unit => unit.transform.position).ToList());
@@ -93,15 +93,15 @@ namespace Gameplay
 		[InlineData(8, 2)]  // a petrified knight
 		public void AMoveBlockerOrAPetrifiedKnightHoldsItsCellWhenItsRowIsDragged(int level, int col)
 		{
-			GameplayScene.StartLevelPastTutorials(level);
-			Assert.True(GameplayScene.WaitForPlay());
-			PlayerUnitData held = GameplayScene.Model.GetUnitData(col, 0);
+			GameplayTestSteps.StartLevelPastTutorials(level);
+			Assert.True(GameplayTestSteps.WaitForPlay());
+			PlayerUnitData held = GameplayTestSteps.Model.GetUnitData(col, 0);
 			Assert.False(held.CanMove());
-			var before = Enumerable.Range(0, 8).Select(c => GameplayScene.Model.GetUnitData(c, 0)).ToList();
+			var before = Enumerable.Range(0, 8).Select(c => GameplayTestSteps.Model.GetUnitData(c, 0)).ToList();
 
-			GameplayScene.DragRow(0, 1);
-			Assert.Same(held, GameplayScene.Model.GetUnitData(col, 0));
-			Assert.NotEqual(before, Enumerable.Range(0, 8).Select(c => GameplayScene.Model.GetUnitData(c, 0)).ToList());
+			GameplayTestSteps.DragRow(0, 1);
+			Assert.Same(held, GameplayTestSteps.Model.GetUnitData(col, 0));
+			Assert.NotEqual(before, Enumerable.Range(0, 8).Select(c => GameplayTestSteps.Model.GetUnitData(c, 0)).ToList());
 			Assert.Empty(Engine.Exceptions);
 		}
 
@@ -111,20 +111,20 @@ namespace Gameplay
 		[InlineData(15)]
 		public void ColouredWallsAndOgresAreHurtOnlyByKnightsOfTheirColour(int level)
 		{
-			GameplayScene.StartLevelPastTutorials(level);
-			Assert.True(GameplayScene.WaitForPlay());
+			GameplayTestSteps.StartLevelPastTutorials(level);
+			Assert.True(GameplayTestSteps.WaitForPlay());
 			var expected = new Dictionary<UnitData, int>();
-			for (int col = 0; col < GameplayScene.EnemyModel.Cols; col++)
+			for (int col = 0; col < GameplayTestSteps.EnemyModel.Cols; col++)
 				for (int row = 0; row < 3; row++)
 				{
-					UnitData enemy = GameplayScene.EnemyModel.GetUnitData(col, row);
+					UnitData enemy = GameplayTestSteps.EnemyModel.GetUnitData(col, row);
 					PlayerUnitData.Color color = enemy is ColorWallUnitData wall ? wall.wallColor : enemy is MightyUnitData ogre ? ogre.color : PlayerUnitData.Color.NONE;
 					if (color != PlayerUnitData.Color.NONE)
 						expected[enemy] = Math.Max(0, enemy.AttackValue - KnightsAttack(row, color));
 				}
 			Assert.Equal(2, expected.Count);
 
-			GameplayScene.Click(GameplayScene.AttackButton);
+			GameplayTestSteps.Click(GameplayScene.AttackButton);
 			Assert.True(Engine.RunUntil(AttackOver, 120));
 			Assert.All(expected, pair => Assert.Equal(pair.Value, pair.Key.AttackValue));
 			Assert.Empty(Engine.Exceptions);
@@ -135,12 +135,12 @@ namespace Gameplay
 		public void ABossLevelIsWonOnceItsBossesDieThoughOtherEnemiesLive()
 		{
 			PlayerParams.AvailableLevelNum = 24;
-			GameplayScene.StartLevelPastTutorials(24);
-			Assert.True(GameplayScene.WaitForPlay());
+			GameplayTestSteps.StartLevelPastTutorials(24);
+			Assert.True(GameplayTestSteps.WaitForPlay());
 			List<UnitData> enemies = Enemies();
 			Assert.Equal(2, enemies.Count(enemy => enemy is IBossData));
 
-			GameplayScene.Click(GameplayScene.AttackButton);
+			GameplayTestSteps.Click(GameplayScene.AttackButton);
 			Assert.NotNull(WaitForDialog<WinDialog>(120));
 			Assert.Equal("1/2", GameplayScene.WaveNumText.text);
 			Assert.All(enemies.Where(enemy => enemy is IBossData), boss => Assert.False(boss.IsAlive()));

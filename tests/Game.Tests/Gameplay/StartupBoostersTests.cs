@@ -12,15 +12,15 @@ namespace Gameplay
 		[Fact]
 		public void StartupBoostersAddThreeMovesGiveEveryKnightAnAuraAndFireCatapultsAtTheAttack()
 		{
-			GameplayScene.StartLevelPastTutorials(23, 1, BoosterType.STARTUP_ADDITIONAL_MOVES, BoosterType.STARTUP_ATTACK_AURA, BoosterType.STARTUP_KILL_ENEMIES);
-			Assert.True(GameplayScene.WaitForPlay());
+			GameplayTestSteps.StartLevelPastTutorials(23, 1, BoosterType.STARTUP_ADDITIONAL_MOVES, BoosterType.STARTUP_ATTACK_AURA, BoosterType.STARTUP_KILL_ENEMIES);
+			Assert.True(GameplayTestSteps.WaitForPlay());
 			Assert.True(Engine.RunUntil(() => GameplayScene.MovesText.text == "7", 10));
-			Assert.All(Enumerable.Range(0, 24).Select(i => GameplayScene.Model.GetUnitData(i / 3, i % 3)), unit => Assert.True(unit.AttackAura > 0));
-			Assert.Equal(9, GameplayScene.EnemyModel.UnitsCount);
+			Assert.All(Enumerable.Range(0, 24).Select(i => GameplayTestSteps.Model.GetUnitData(i / 3, i % 3)), unit => Assert.True(unit.AttackAura > 0));
+			Assert.Equal(9, GameplayTestSteps.EnemyModel.UnitsCount);
 
-			GameplayScene.Click(GameplayScene.AttackButton);
-			Assert.True(Engine.RunUntil(() => GameplayScene.EnemyModel.UnitsCount == 6, 30));
-			Assert.Equal(24, GameplayScene.Model.UnitsLeft);
+			GameplayTestSteps.Click(GameplayScene.AttackButton);
+			Assert.True(Engine.RunUntil(() => GameplayTestSteps.EnemyModel.UnitsCount == 6, 30));
+			Assert.Equal(24, GameplayTestSteps.Model.UnitsLeft);
 			Assert.Empty(Engine.Exceptions);
 		}
 	}

@@ -19,14 +19,14 @@ namespace Gameplay
 		// reads its levels and plays it: the level's own strength helper.
 		static StrengthCalculationHelper Play(Action<LevelConfig> layOut)
 		{
-			GameplayScene.PutConfigsInPlace();
+			GameplayTestSteps.PutConfigsInPlace();
 			string path = Path.Combine(Application.persistentDataPath, "Levels", "3.xml");
 			LevelConfig level = ConfigLoader.LoadConfigAtPath(path, false);
 			layOut(level);
 			ConfigLoader.SerializeObject(level, path);
-			GameplayScene.StartLevelPastTutorials(3);
-			Assert.True(GameplayScene.WaitForPlay());
-			return (StrengthCalculationHelper)GameplayScene.Field(GameplayScene.Game, "progressCalculation");
+			GameplayTestSteps.StartLevelPastTutorials(3);
+			Assert.True(GameplayTestSteps.WaitForPlay());
+			return (StrengthCalculationHelper)GameplayTestSteps.Field(GameplayScene.Game, "progressCalculation");
 		}
 
 		static void Knight(LevelConfig level, int col, int row, int unitLevel, int attackAura = 0, params CellType[] effects)
@@ -43,8 +43,8 @@ namespace Gameplay
 			Knight(level, 3, 1, 3);
 		}
 
-		static int EnemyFieldStrength() => Enumerable.Range(0, GameplayScene.EnemyModel.Cols)
-			.SelectMany(col => Enumerable.Range(0, GameplayScene.EnemyModel.Rows).Select(row => GameplayScene.EnemyModel.GetUnitData(col, row)))
+		static int EnemyFieldStrength() => Enumerable.Range(0, GameplayTestSteps.EnemyModel.Cols)
+			.SelectMany(col => Enumerable.Range(0, GameplayTestSteps.EnemyModel.Rows).Select(row => GameplayTestSteps.EnemyModel.GetUnitData(col, row)))
 			.Where(unit => unit != null).Sum(unit => unit.AttackValue);
 
 		[Fact]
@@ -70,7 +70,7 @@ namespace Gameplay
 				level.enemyField[0][0] = new EnemyCell(new UndeadUnitData(), CellType.NONE);
 				level.enemyField[0][1] = new EnemyCell(new NecromancerUnitData(), CellType.NONE);
 			});
-			var skeleton = (UndeadUnitData)GameplayScene.EnemyModel.GetUnitData(0, 0);
+			var skeleton = (UndeadUnitData)GameplayTestSteps.EnemyModel.GetUnitData(0, 0);
 			Assert.True(skeleton.Immortal);
 			int planned = 21 * Knights.attackLevel1 + Knights.attackLevel2 + Knights.attackLevel3 + 2;
 			float skeletonExtra = skeleton.AttackValue * (Settings.GetSkeletonSettings().strengthMultiplyer - 1);
@@ -101,9 +101,9 @@ namespace Gameplay
 			Assert.Equal(0f, strength.GetLevelProgress());
 			Assert.Equal(100f, strength.GetMovesLeftPercent());
 
-			Assert.True(GameplayScene.FindDrag(true, false, out int row, out int cols));
-			GameplayScene.DragRow(row, cols);
-			Assert.True(GameplayScene.WaitForPlay());
+			Assert.True(GameplayTestSteps.FindDrag(true, false, out int row, out int cols));
+			GameplayTestSteps.DragRow(row, cols);
+			Assert.True(GameplayTestSteps.WaitForPlay());
 			int gain = Enumerable.Range(0, 3).Sum(line => strength.CalcPlayerRowStrength(line, true)) - 24 * Knights.attackLevel1;
 			Assert.True(gain > 0);
 			Assert.Equal(gain, strength.PlayerStrength);

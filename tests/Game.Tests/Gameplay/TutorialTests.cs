@@ -15,7 +15,7 @@ namespace Gameplay
 	{
 		static TutorialMain Tutorial => TutorialMain.Instance;
 
-		static Text MessageText(string character) => (Text)GameplayScene.Field(GameplayScene.Field(Tutorial, "messageComponent"), character + "MessageText");
+		static Text MessageText(string character) => (Text)GameplayTestSteps.Field(GameplayTestSteps.Field(Tutorial, "messageComponent"), character + "MessageText");
 
 		// The message of a key shown by the tutorial's guide or by the villain.
 		static bool MessageShown(string key) => System.Array.Exists(new[] { MessageText("tutorialChar"), MessageText("evilChar") },
@@ -26,14 +26,14 @@ namespace Gameplay
 		static void Tap(string button, string key)
 		{
 			Assert.True(Engine.RunUntil(() => MessageShown(key), 10));
-			Assert.True(EventSystem.Click(((Button)GameplayScene.Field(Tutorial, button)).gameObject));
+			Assert.True(EventSystem.Click(((Button)GameplayTestSteps.Field(Tutorial, button)).gameObject));
 			Engine.Step(90);
 		}
 
 		// The drag of a row (or a column) the tutorial teaches: it makes a run of three in the cells it leaves open.
 		static int TaughtDrag(bool column, int line)
 		{
-			PlayerField model = GameplayScene.Model;
+			PlayerField model = GameplayTestSteps.Model;
 			for (int cells = 1; cells < (column ? 3 : 8); cells++)
 			{
 				var grid = new PlayerUnitData[8, 3];
@@ -44,7 +44,7 @@ namespace Gameplay
 						if (model.GetCellEffect(toCol, toRow) != CellType.MATCHING_BLOCKER)
 							grid[toCol, toRow] = model.GetUnitData(col, row);
 					}
-				if (GameplayScene.HasMatch(grid))
+				if (GameplayTestSteps.HasMatch(grid))
 					return cells;
 			}
 			return 0;
@@ -54,10 +54,9 @@ namespace Gameplay
 		{
 			Screen.width = 1920;
 			Screen.height = 1080;
-			Engine.SceneBuilders["gameplay_scene"] = GameplayScene.Build;
 			PlayerParams.ForceSeed = true;
 			PlayerParams.PreviousRandomSeed = 1;
-			Map.MapScene.Open();
+			Map.MapSteps.Open();
 		}
 
 		[Fact]
@@ -67,7 +66,7 @@ namespace Gameplay
 			Assert.Equal((1, 2), (Tutorial.TutorialNumber, Tutorial.TutorialStep));
 			Tap("blackoutImage", "tutorial_1_2_message");
 			Assert.Equal(3, Tutorial.TutorialStep);
-			Assert.True(EventSystem.Click(Map.MapScene.LevelItem(1).gameObject));
+			Assert.True(EventSystem.Click(Map.MapSteps.LevelItem(1).gameObject));
 			Assert.True(Engine.RunUntil(() => GameplayScene.Game != null, 20));
 			Assert.Equal((2, 1), (Tutorial.TutorialNumber, Tutorial.TutorialStep));
 			foreach (var (message, next) in new[] { ("2_1", 3), ("2_3", 4), ("2_4", 5) })
@@ -78,7 +77,7 @@ namespace Gameplay
 
 			// G6: the hand hint loops the taught drag along the middle row, from its first knight to the last column.
 			var uiCamera = GameObject.Find("UICamera").GetComponent<Camera>();
-			Vector2 from = GameplayScene.CellOnScreen(GameplayScene.PlayerField, 0, 1), to = GameplayScene.CellOnScreen(GameplayScene.PlayerField, 7, 1);
+			Vector2 from = GameplayTestSteps.CellOnScreen(GameplayScene.PlayerField, 0, 1), to = GameplayTestSteps.CellOnScreen(GameplayScene.PlayerField, 7, 1);
 			float handLeft = float.MaxValue, handRight = float.MinValue;
 			for (int frame = 0; frame < 60; frame++, Engine.Step())
 			{
@@ -90,24 +89,24 @@ namespace Gameplay
 			Assert.InRange(handRight, to.x - 1, to.x + 1);
 
 			// Only the taught move is taken: here a drag of the middle row.
-			PlayerUnitData front = GameplayScene.Model.GetUnitData(7, 0);
-			GameplayScene.DragRow(0, 1);
-			Assert.Same(front, GameplayScene.Model.GetUnitData(7, 0));
-			GameplayScene.DragRow(1, TaughtDrag(false, 1) - 8);
+			PlayerUnitData front = GameplayTestSteps.Model.GetUnitData(7, 0);
+			GameplayTestSteps.DragRow(0, 1);
+			Assert.Same(front, GameplayTestSteps.Model.GetUnitData(7, 0));
+			GameplayTestSteps.DragRow(1, TaughtDrag(false, 1) - 8);
 			Engine.Step(90);
 			Assert.Equal(6, Tutorial.TutorialStep);
 			Tap("areaSelectionButton", "tutorial_2_6_message");
 			Tap("blackoutImage", "tutorial_2_7_message");
 			Assert.Equal(8, Tutorial.TutorialStep);
-			GameplayScene.DragColumn(4, TaughtDrag(true, 4));
+			GameplayTestSteps.DragColumn(4, TaughtDrag(true, 4));
 			Engine.Step(90);
 			Assert.Equal(9, Tutorial.TutorialStep);
-			GameplayScene.DragColumn(4, TaughtDrag(true, 4) - 3);
+			GameplayTestSteps.DragColumn(4, TaughtDrag(true, 4) - 3);
 			Engine.Step(90);
 			Assert.Equal(10, Tutorial.TutorialStep);
 			Tap("blackoutImage", "tutorial_2_10_message");
 			Assert.Equal(11, Tutorial.TutorialStep);
-			Assert.True(GameplayScene.Click(GameplayScene.AttackButton));
+			Assert.True(GameplayTestSteps.Click(GameplayScene.AttackButton));
 
 			Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "map" && MessageShown("tutorial_3_1_message"), 120));
 			Assert.Equal((3, 1), (Tutorial.TutorialNumber, Tutorial.TutorialStep));
@@ -120,9 +119,9 @@ namespace Gameplay
 		[Fact]
 		public void TheNewEnemyTutorialShowsItsStepsOnceAndIsSaved()
 		{
-			Map.MapScene.PlayerAt(3);
+			Map.MapSteps.PlayerAt(3);
 			StartFresh();
-			GameplayScene.StartLevel(3);
+			GameplayTestSteps.StartLevel(3);
 			foreach (var (step, button) in new[] { (1, "blackoutImage"), (2, "blackoutImage"), (3, "areaSelectionButton") })
 			{
 				Assert.Equal(0, PlayerPrefs.GetInt("unit_tutorial_WallUnit", 0));
@@ -130,7 +129,7 @@ namespace Gameplay
 			}
 			Assert.Equal(1, PlayerPrefs.GetInt("unit_tutorial_WallUnit", 0));
 			Assert.False(Tutorial.EnemyUnitTutorialActive);
-			Assert.True(GameplayScene.WaitForPlay());
+			Assert.True(GameplayTestSteps.WaitForPlay());
 			Assert.False(MessageText("evilChar").gameObject.activeInHierarchy);
 			Assert.Empty(Engine.Exceptions);
 		}

@@ -13,20 +13,20 @@ namespace Gameplay
 	// G15: undo — the first one free, later ones after a rewarded video.
 	public class UndoTests : GameTest
 	{
-		static string Board() => string.Join(",", Enumerable.Range(0, 24).Select(i => GameplayScene.Model.GetUnitData(i / 3, i % 3)).Select(unit => unit == null ? "-" : unit.color + "" + unit.Level));
+		static string Board() => string.Join(",", Enumerable.Range(0, 24).Select(i => GameplayTestSteps.Model.GetUnitData(i / 3, i % 3)).Select(unit => unit == null ? "-" : unit.color + "" + unit.Level));
 
 		// The field is rebuilt from the model with a 0.5 s appear animation before it takes input again.
 		static void Undo()
 		{
-			GameplayScene.Click(GameplayScene.UndoButton);
-			Assert.True(GameplayScene.WaitForPlay());
+			GameplayTestSteps.Click(GameplayScene.UndoButton);
+			Assert.True(GameplayTestSteps.WaitForPlay());
 			Engine.Step(30);
 		}
 
 		static void Start()
 		{
-			GameplayScene.StartLevelPastTutorials(23);
-			Assert.True(GameplayScene.WaitForPlay());
+			GameplayTestSteps.StartLevelPastTutorials(23);
+			Assert.True(GameplayTestSteps.WaitForPlay());
 		}
 
 		[Fact]
@@ -36,7 +36,7 @@ namespace Gameplay
 			PluginManager.TestSetVideoAvailable(true);
 			Start();
 			string before = Board();
-			GameplayScene.DragRow(1, 2);
+			GameplayTestSteps.DragRow(1, 2);
 			Assert.Equal("3", GameplayScene.MovesText.text);
 
 			Undo();
@@ -44,15 +44,15 @@ namespace Gameplay
 			Assert.Equal("4", GameplayScene.MovesText.text);
 			Assert.Equal(0, ScoresManager.Scores);
 
-			GameplayScene.DragRow(1, 2);
+			GameplayTestSteps.DragRow(1, 2);
 			string afterOneMove = Board();
-			GameplayScene.DragRow(0, 3);
+			GameplayTestSteps.DragRow(0, 3);
 			Assert.Equal("2", GameplayScene.MovesText.text);
 			Engine.Step(30);
-			GameplayScene.Click(GameplayScene.UndoButton);
+			GameplayTestSteps.Click(GameplayScene.UndoButton);
 			Assert.True(Press(WaitForDialog<YesNoDialog>(), "acceptButton"));
 			Assert.True(Engine.RunUntil(() => GameplayScene.MovesText.text == "4", 10));
-			Assert.True(GameplayScene.WaitForPlay());
+			Assert.True(GameplayTestSteps.WaitForPlay());
 			Assert.Equal(before, Board());
 			Assert.NotEqual(afterOneMove, Board());
 			Assert.Empty(Engine.Exceptions);
@@ -62,12 +62,12 @@ namespace Gameplay
 		public void WithNoVideoToWatchALaterUndoRewindsNothing()
 		{
 			Start();
-			GameplayScene.DragRow(1, 2);
+			GameplayTestSteps.DragRow(1, 2);
 			Undo();
-			GameplayScene.DragRow(1, 2);
+			GameplayTestSteps.DragRow(1, 2);
 			string after = Board();
 
-			GameplayScene.Click(GameplayScene.UndoButton);
+			GameplayTestSteps.Click(GameplayScene.UndoButton);
 			Engine.Step(60);
 			Assert.Null(ShownDialog<YesNoDialog>());
 			Assert.Equal(after, Board());
@@ -81,13 +81,13 @@ namespace Gameplay
 		{
 			Start();
 			PlayerParams.AvailableLevelNum = 23;
-			GameplayScene.DragRow(1, 2);
-			GameplayScene.Click(GameplayScene.Boosters[BoosterType.TRAINING]);
-			GameplayScene.TapCell(GameplayScene.PlayerField, 7, 0);
-			Assert.True(GameplayScene.WaitForPlay());
+			GameplayTestSteps.DragRow(1, 2);
+			GameplayTestSteps.Click(GameplayScene.Boosters[BoosterType.TRAINING]);
+			GameplayTestSteps.TapCell(GameplayScene.PlayerField, 7, 0);
+			Assert.True(GameplayTestSteps.WaitForPlay());
 			string trained = Board();
 
-			GameplayScene.Click(GameplayScene.UndoButton);
+			GameplayTestSteps.Click(GameplayScene.UndoButton);
 			Assert.NotNull(WaitForDialog<YesNoDialog>(5));
 			Assert.Equal(trained, Board());
 			Assert.Equal("3", GameplayScene.MovesText.text);

@@ -15,9 +15,9 @@ namespace Gameplay
 		[Fact]
 		public void ALostWaveRevivesTheUndeadRunsTheOrcBossRegroupsTheRowAndStartsTheNextWave()
 		{
-			GameplayScene.StartLevelPastTutorials(25);
-			Assert.True(GameplayScene.WaitForPlay());
-			GameplayScene.Click(GameplayScene.AttackButton);
+			GameplayTestSteps.StartLevelPastTutorials(25);
+			Assert.True(GameplayTestSteps.WaitForPlay());
+			GameplayTestSteps.Click(GameplayScene.AttackButton);
 
 			Assert.True(WaitForNextWave());
 			Assert.Equal("2/2", GameplayScene.WaveNumText.text);
@@ -26,7 +26,7 @@ namespace Gameplay
 			Assert.True(enemies.GetUnit(0, 2) is EnemyUnit orc && !(orc is OrcBossUnit) && orc.IsAlive());
 			Assert.Contains(Enumerable.Range(0, 2).SelectMany(row => Enumerable.Range(0, 2).Select(col => enemies.GetUnit(col, row))), unit => unit is OrcBossUnit);
 			Assert.Equal("3", GameplayScene.MovesText.text);
-			Assert.Equal(24, Enumerable.Range(0, 8).Sum(col => Enumerable.Range(0, 3).Count(row => GameplayScene.Model.GetUnitData(col, row) != null)));
+			Assert.Equal(24, Enumerable.Range(0, 8).Sum(col => Enumerable.Range(0, 3).Count(row => GameplayTestSteps.Model.GetUnitData(col, row) != null)));
 			Assert.Empty(Engine.Exceptions);
 		}
 
@@ -37,11 +37,11 @@ namespace Gameplay
 		public void TheExtraWaveIsOfferedOnlyPastLevelThree(int availableLevel, bool offered)
 		{
 			PlayerParams.AvailableLevelNum = availableLevel;
-			GameplayScene.StartLevelPastTutorials(25);
-			Assert.True(GameplayScene.WaitForPlay());
-			GameplayScene.Click(GameplayScene.AttackButton);
+			GameplayTestSteps.StartLevelPastTutorials(25);
+			Assert.True(GameplayTestSteps.WaitForPlay());
+			GameplayTestSteps.Click(GameplayScene.AttackButton);
 			Assert.True(WaitForNextWave());
-			GameplayScene.Click(GameplayScene.AttackButton);
+			GameplayTestSteps.Click(GameplayScene.AttackButton);
 			Assert.True(Engine.RunUntil(() => ShownDialog<ContinueDialog>() != null || ShownDialog<LooseDialog>() != null, 120));
 			Assert.Equal(offered, ShownDialog<ContinueDialog>() != null);
 			Assert.Empty(Engine.Exceptions);

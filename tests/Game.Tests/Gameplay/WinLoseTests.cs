@@ -16,9 +16,9 @@ namespace Gameplay
 		{
 			PlayerParams.AvailableLevelNum = 23;
 			int coins = PlayerParams.Coins;
-			GameplayScene.StartLevelPastTutorials(23);
-			Assert.True(GameplayScene.WaitForPlay());
-			GameplayScene.Click(GameplayScene.AttackButton);
+			GameplayTestSteps.StartLevelPastTutorials(23);
+			Assert.True(GameplayTestSteps.WaitForPlay());
+			GameplayTestSteps.Click(GameplayScene.AttackButton);
 
 			Assert.NotNull(WaitForDialog<WinDialog>(60));
 			// Five unused moves and two unplayed waves score 500 + 1000 before the kills and the survivors.
@@ -35,19 +35,19 @@ namespace Gameplay
 		[Fact]
 		public void LeavingAfterAMoveAsksShowsTheLoseDialogAndItsRetryStartsTheLevelAgain()
 		{
-			GameplayScene.StartLevelPastTutorials(2);
-			Assert.True(GameplayScene.WaitForPlay());
-			GameplayScene.DragRow(0, 1);
+			GameplayTestSteps.StartLevelPastTutorials(2);
+			Assert.True(GameplayTestSteps.WaitForPlay());
+			GameplayTestSteps.DragRow(0, 1);
 			int lives = PlayerParams.Energie;
 
-			GameplayScene.Click(GameplayScene.SettingsButton);
+			GameplayTestSteps.Click(GameplayScene.SettingsButton);
 			Assert.True(Press(WaitForDialog<SettingsDialog>(), "exitLevelButton"));
 			Assert.True(Press(WaitForDialog<YesNoDialog>(), "dismissButton"));
 			var game = GameplayScene.Game;
 			Assert.True(Press(WaitForDialog<LooseDialog>(), "acceptButton"));
 
 			Assert.True(Engine.RunUntil(() => GameplayScene.Game != game && GameplayScene.Game != null, 10));
-			Assert.True(GameplayScene.WaitForPlay());
+			Assert.True(GameplayTestSteps.WaitForPlay());
 			Assert.Equal(lives - 1, PlayerParams.Energie);
 			Assert.Equal("5", GameplayScene.MovesText.text);
 			Assert.Empty(Engine.Exceptions);
@@ -57,10 +57,10 @@ namespace Gameplay
 		public void LeavingBeforeAnyActionGivesTheLifeBackAndGoesToTheMap()
 		{
 			int lives = PlayerParams.Energie;
-			GameplayScene.StartLevelPastTutorials(2);
-			Assert.True(GameplayScene.WaitForPlay());
+			GameplayTestSteps.StartLevelPastTutorials(2);
+			Assert.True(GameplayTestSteps.WaitForPlay());
 
-			GameplayScene.Click(GameplayScene.SettingsButton);
+			GameplayTestSteps.Click(GameplayScene.SettingsButton);
 			Assert.True(Press(WaitForDialog<SettingsDialog>(), "exitLevelButton"));
 
 			Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "map", 10));

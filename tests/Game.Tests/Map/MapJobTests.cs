@@ -16,28 +16,28 @@ namespace Map
 	// The map jobs (M1, M2, M3, M9, M21), each from the map scene as the game reaches it.
 	public class MapJobTests : GameTest
 	{
-		static string PointSprite(int level) => MapScene.Part(MapScene.LevelItem(level), "Point").GetComponent<tk2dSprite>().CurrentSprite.name;
-		static int Stars(int level) => MapScene.LevelItem(level).GetComponentsInChildren<tk2dSprite>().Count(sprite => sprite.name == "Star(Clone)");
+		static string PointSprite(int level) => MapSteps.Part(MapSteps.LevelItem(level), "Point").GetComponent<tk2dSprite>().CurrentSprite.name;
+		static int Stars(int level) => MapSteps.LevelItem(level).GetComponentsInChildren<tk2dSprite>().Count(sprite => sprite.name == "Star(Clone)");
 
 		[Fact]
 		public void M1_MapShowsSavedProgressOpenAndLockedLevelsStarsAndThePlayerAtTheCurrentLevel()
 		{
-			MapScene.PlayerAt(4);
+			MapSteps.PlayerAt(4);
 			PlayerParams.SetStarsForLevel(1, 3);
 			PlayerParams.SetStarsForLevel(2, 2);
 			PlayerPrefs.Save();
 			Engine.Reset();
 			ResetGameStatics();
 
-			MapScene.Open();
+			MapSteps.Open();
 
 			Assert.Equal(40, MapScene.Map.GetComponentsInChildren<MapLevelItem>().Length);
 			Assert.Equal(new[] { 3, 2, 0, 0, 0 }, Enumerable.Range(1, 5).Select(Stars));
-			Assert.True(MapScene.Part(MapScene.LevelItem(2), "TwoStars").activeSelf);
+			Assert.True(MapSteps.Part(MapSteps.LevelItem(2), "TwoStars").activeSelf);
 			Assert.Equal(new[] { "03_point", "03_point", "03_point", "03_point", "04_point" }, Enumerable.Range(1, 5).Select(PointSprite));
-			Assert.False(MapScene.LevelItem(5).GetComponent<BoxCollider>().enabled);
+			Assert.False(MapSteps.LevelItem(5).GetComponent<BoxCollider>().enabled);
 			var playerIcon = GameObject.Find("PlayerIcon(Clone)");
-			Assert.Equal(MapScene.LevelItem(4).transform.position + new Vector3(4, 113, -10), playerIcon.transform.position);
+			Assert.Equal(MapSteps.LevelItem(4).transform.position + new Vector3(4, 113, -10), playerIcon.transform.position);
 			Assert.Equal(PlayerParams.Coins.ToString(), MapScene.CoinsText.text);
 			Assert.Empty(Engine.Exceptions);
 		}
@@ -45,18 +45,17 @@ namespace Map
 		[Fact]
 		public void M2_OpenALevelPickAStartupBoosterAndPlay()
 		{
-			Engine.SceneBuilders.Remove("gameplay_scene");
-			MapScene.PlayerAt(12);
+			MapSteps.PlayerAt(12);
 			int auraBoosters = PlayerParams.GetBoosterCount(BoosterType.STARTUP_ATTACK_AURA);
-			MapScene.Open();
+			MapSteps.Open();
 
-			EventSystem.Click(MapScene.LevelItem(12).gameObject);
+			EventSystem.Click(MapSteps.LevelItem(12).gameObject);
 			Engine.Step(15);
 			var dialog = UnityEngine.Object.FindObjectOfType<OpenLevelDialog>();
 			Assert.True(dialog.Visible);
-			EventSystem.Click(MapScene.Part(dialog, "BoosterAura"));
-			EventSystem.Click(MapScene.Part(dialog, "PlayButton"));
-			Assert.True(MapScene.RunUntilLoaded("gameplay_scene"));
+			EventSystem.Click(MapSteps.Part(dialog, "BoosterAura"));
+			EventSystem.Click(MapSteps.Part(dialog, "PlayButton"));
+			Assert.True(MapSteps.RunUntilLoaded("gameplay_scene"));
 
 			Assert.Equal("gameplay_scene", SceneManager.GetActiveScene().name);
 			Assert.Equal("12", ConfigLoader.loadedLevelName);
@@ -71,41 +70,41 @@ namespace Map
 		[Fact]
 		public void M3_MoveToAnotherLocationThroughTheNavigationDialogAndThePassedPaywall()
 		{
-			MapScene.PlayerAt(42);
-			MapScene.Open();
+			MapSteps.PlayerAt(42);
+			MapSteps.Open();
 			Assert.Equal(LOCATION_TYPE.VILLAGE, MapLoader.LastLoadedLocation);
-			Assert.NotNull(MapScene.LevelItem(42));
+			Assert.NotNull(MapSteps.LevelItem(42));
 
 			EventSystem.Click(MapScene.LocationsButton.gameObject);
 			Engine.Step(15);
 			var dialog = UnityEngine.Object.FindObjectOfType<NavigationDialog>();
-			EventSystem.Click(MapScene.Part(dialog, "Forest").GetComponentInChildren<Button>().gameObject);
-			Assert.True(MapScene.RunUntilLoaded("map"));
+			EventSystem.Click(MapSteps.Part(dialog, "Forest").GetComponentInChildren<Button>().gameObject);
+			Assert.True(MapSteps.RunUntilLoaded("map"));
 			Assert.Equal(LOCATION_TYPE.FOREST, MapLoader.LastLoadedLocation);
 			Assert.NotEqual("04_point", PointSprite(40));
 
 			EventSystem.Click(MapScene.Map.GetComponentInChildren<PaywallMapItem>().gameObject);
-			Assert.True(MapScene.RunUntilLoaded("map"));
+			Assert.True(MapSteps.RunUntilLoaded("map"));
 			Assert.Equal(LOCATION_TYPE.VILLAGE, MapLoader.LastLoadedLocation);
-			Assert.NotNull(MapScene.LevelItem(41));
+			Assert.NotNull(MapSteps.LevelItem(41));
 			Assert.Empty(Engine.Exceptions);
 		}
 
 		[Fact]
 		public void M9_DailyRewardShownOnTheMapGrantsTodaysRewardAndMovesToTheNextDay()
 		{
-			MapScene.PlayerAt(9);
+			MapSteps.PlayerAt(9);
 			PlayerParams.LastDailyRewardReceiveTime = DateTime.Now.AddDays(-1);
 			int coins = PlayerParams.Coins;
 
-			MapScene.Open();
+			MapSteps.Open();
 
 			var dialog = UnityEngine.Object.FindObjectOfType<DailyRewardDialog>();
 			Assert.True(dialog.Visible);
 			Assert.Equal(coins + 20, PlayerParams.Coins);
 			Assert.Equal(1, PlayerParams.CurrentDailyRewardIndex);
 			Assert.Equal(DateTime.Today, PlayerParams.LastDailyRewardReceiveTime.Date);
-			EventSystem.Click(MapScene.Part(dialog, "AcceptButton"));
+			EventSystem.Click(MapSteps.Part(dialog, "AcceptButton"));
 			Engine.Step(15);
 			Assert.False(dialog.Visible);
 			Assert.Equal((coins + 20).ToString(), MapScene.CoinsText.text);
@@ -115,15 +114,15 @@ namespace Map
 		[Fact]
 		public void M21_AllLevelsCompleteNoticeOncePerRun()
 		{
-			MapScene.PlayerAt(121);
-			MapScene.Open();
+			MapSteps.PlayerAt(121);
+			MapSteps.Open();
 			Assert.Equal(LOCATION_TYPE.HILLS, MapLoader.LastLoadedLocation);
 			var dialog = UnityEngine.Object.FindObjectOfType<AllLevelsCompleteDialog>();
 			Assert.True(dialog.Visible);
 
-			EventSystem.Click(MapScene.Part(dialog, "AcceptButton"));
+			EventSystem.Click(MapSteps.Part(dialog, "AcceptButton"));
 			ScenesNavigator.GoToMapScene();
-			Assert.True(MapScene.RunUntilLoaded("map"));
+			Assert.True(MapSteps.RunUntilLoaded("map"));
 			Assert.Null(UnityEngine.Object.FindObjectOfType<AllLevelsCompleteDialog>());
 			Assert.Empty(Engine.Exceptions);
 		}

@@ -17,13 +17,13 @@ namespace Map
 
 		static void OpenMapAt(int level)
 		{
-			MapScene.PlayerAt(level);
-			MapScene.Open();
+			MapSteps.PlayerAt(level);
+			MapSteps.Open();
 		}
 
 		static void Tap(int level)
 		{
-			EventSystem.Click(MapScene.LevelItem(level).gameObject);
+			EventSystem.Click(MapSteps.LevelItem(level).gameObject);
 			Engine.Step(15);
 		}
 
@@ -33,13 +33,13 @@ namespace Map
 			OpenMapAt(12);
 			Tap(12);
 			var dialog = UnityEngine.Object.FindObjectOfType<OpenLevelDialog>();
-			var levelText = MapScene.Part(dialog, "LevelText").GetComponent<Text>();
+			var levelText = MapSteps.Part(dialog, "LevelText").GetComponent<Text>();
 			Assert.EndsWith("12", levelText.text);
 
 			Tap(10);
 			Assert.EndsWith("12", levelText.text);
 
-			EventSystem.Click(MapScene.Part(dialog, "DismissButton"));
+			EventSystem.Click(MapSteps.Part(dialog, "DismissButton"));
 			Engine.Step(15);
 			Assert.False(dialog.Visible);
 			Tap(10);
@@ -82,7 +82,7 @@ namespace Map
 			Assert.Equal(meteors + 1, PlayerParams.GetBoosterCount(BoosterType.METEORS));
 			Assert.Equal(0, PlayerParams.CurrentDailyRewardIndex);
 			var dialog = UnityEngine.Object.FindObjectOfType<DailyRewardDialog>();
-			EventSystem.Click(MapScene.Part(dialog, "AcceptButton"));
+			EventSystem.Click(MapSteps.Part(dialog, "AcceptButton"));
 			Engine.Step(15);
 			Assert.True(UnityEngine.Object.FindObjectOfType<ChestRewardDialog>().Visible);
 
@@ -90,7 +90,7 @@ namespace Map
 			EventSystem.Click(MapScene.DailyRewardButton.gameObject);
 			Engine.Step(15);
 			Assert.True(dialog.Visible);
-			Assert.False(MapScene.Part(dialog, "AcceptButton").GetComponent<Button>().interactable);
+			Assert.False(MapSteps.Part(dialog, "AcceptButton").GetComponent<Button>().interactable);
 			Assert.Equal(coins, PlayerParams.Coins);
 			Assert.Equal(0, PlayerParams.CurrentDailyRewardIndex);
 			Assert.Empty(Engine.Exceptions);

@@ -23,7 +23,7 @@ namespace Map
 		{
 			// A returning player past the tutorial: an earlier run reached the map, so the game configs are in place.
 			PlayerParams.TutorialStage = 100;
-			MapScene.Open();
+			MapSteps.Open();
 			Engine.Reset();
 			ResetGameStatics();
 			FirstScene.Build();
@@ -37,7 +37,7 @@ namespace Map
 			Assert.False(FB.IsLoggedIn);
 
 			FB.TestSetLoginUser("1001");
-			EventSystem.Click(MapScene.Part(noConnection, "YesButton"));
+			EventSystem.Click(MapSteps.Part(noConnection, "YesButton"));
 			Engine.Step(15);
 			Assert.True(FB.IsLoggedIn);
 			Assert.True(UnityEngine.Object.FindObjectOfType<FacebookConnectSuccessDialog>().Visible);
@@ -49,12 +49,11 @@ namespace Map
 		public void S4_EachSceneMoveLoadsBehindTheFadeResetsTheTutorialStepAndClearsFriends()
 		{
 			Engine.SceneBuilders.Remove("gameplay_scene");
-			Engine.SceneBuilders.Remove("menu");
-			MapScene.PlayerAt(42);
+			MapSteps.PlayerAt(42);
 			FB.TestSetLoggedIn("1001");
 			FB.TestSetGraphResponse("me/friends", "{\"data\":[{\"id\":\"2002\",\"name\":\"Ann\"}]}");
-			MapScene.Open();
-			var preloaderImage = MapScene.Part(Game.UI.Preloader.Instance, "PreloaderImage").GetComponent<Image>();
+			MapSteps.Open();
+			var preloaderImage = MapSteps.Part(Game.UI.Preloader.Instance, "PreloaderImage").GetComponent<Image>();
 			float fadeAtLoad = 0;
 			SceneManager.sceneLoaded += (scene, mode) => fadeAtLoad = preloaderImage.color.a;
 
@@ -77,7 +76,7 @@ namespace Map
 				move();
 				Assert.Null(FacebookManager.InGameFriends);
 				Assert.Equal(1, TutorialMain.Instance.TutorialStep);
-				Assert.True(MapScene.RunUntilLoaded(scene));
+				Assert.True(MapSteps.RunUntilLoaded(scene));
 				Assert.Equal(scene, SceneManager.GetActiveScene().name);
 				Assert.Equal(1f, fadeAtLoad);
 				Assert.Equal(location, MapLoader.LastLoadedLocation);

@@ -18,7 +18,7 @@ namespace Meta
 			PlayerParams.SubstractBooster(BoosterType.STARTUP_ATTACK_AURA, PlayerParams.GetBoosterCount(BoosterType.STARTUP_ATTACK_AURA));
 			PlayerParams.AddCoins(300);
 			StartToMap(11);
-			Click(MapScene.LevelItem(11), "");
+			Click(MapSteps.LevelItem(11), "");
 			OpenLevelDialog levelDialog = Shown<OpenLevelDialog>();
 
 			Click(levelDialog, "Panel/Boosters/BoosterKill");

@@ -18,7 +18,7 @@ namespace Meta
 		protected void StartToMap(int availableLevel)
 		{
 			ReturningPlayer(availableLevel);
-			MapScene.Open();
+			MapSteps.Open();
 			Engine.Step(30);
 		}
 
@@ -40,13 +40,12 @@ namespace Meta
 		{
 			Screen.width = 1920;
 			Screen.height = 1080;
-			Engine.SceneBuilders["gameplay_scene"] = GameplayScene.Build;
 			// The map takes input once its opening animations are over.
 			Assert.True(Engine.RunUntil(() => EventSystem.current != null, 10));
-			Click(MapScene.LevelItem(level), "");
+			Click(MapSteps.LevelItem(level), "");
 			Click(Shown<OpenLevelDialog>(), "Panel/PlayButton");
 			Assert.True(RunUntilScene("gameplay_scene"));
-			Assert.True(GameplayScene.WaitForPlay());
+			Assert.True(GameplayTestSteps.WaitForPlay());
 		}
 
 		// Runs frames until `scene` is the active one; a map load waits on the update check's real I/O, so by the clock.

@@ -20,15 +20,15 @@ namespace Services
 		{
 			PlayerParams.TutorialStage = 100;
 			PlayerParams.AvailableLevelNum = 5;
-			GameplayScene.StartLevel(5);
-			Assert.True(GameplayScene.WaitForPlay());
+			GameplayTestSteps.StartLevel(5);
+			Assert.True(GameplayTestSteps.WaitForPlay());
 
-			GameplayScene.Click(GameplayScene.WatchEnemyButton);
+			GameplayTestSteps.Click(GameplayScene.WatchEnemyButton);
 			Engine.Step(90);
-			var enemies = (EnemyUnit[,])GameplayScene.Field(GameplayScene.EnemyField, "units");
+			var enemies = (EnemyUnit[,])GameplayTestSteps.Field(GameplayScene.EnemyField, "units");
 			(int col, int row) = Enumerable.Range(0, enemies.GetLength(0)).SelectMany(c => Enumerable.Range(0, enemies.GetLength(1)).Select(r => (c, r))).First(cell => enemies[cell.c, cell.r] != null);
 			var enemy = enemies[col, row].GetDescriptionParams();
-			Assert.True(GameplayScene.TapCell(GameplayScene.EnemyField, col, row));
+			Assert.True(GameplayTestSteps.TapCell(GameplayScene.EnemyField, col, row));
 			Engine.Step(15);
 
 			DescriptionDialog dialog = Shown<DescriptionDialog>();
@@ -40,11 +40,11 @@ namespace Services
 			Click(dialog, "Panel/AcceptButton");
 			Assert.Null(Shown<DescriptionDialog>());
 
-			GameplayScene.Click(GameplayScene.WatchPlayerButton);
+			GameplayTestSteps.Click(GameplayScene.WatchPlayerButton);
 			Engine.Step(90);
-			Assert.True(GameplayScene.TapCell(GameplayScene.PlayerField, 0, 0));
+			Assert.True(GameplayTestSteps.TapCell(GameplayScene.PlayerField, 0, 0));
 			Engine.Step(15);
-			var knight = ((Transform[,])GameplayScene.Field(GameplayScene.PlayerField, "units"))[0, 0].GetComponent<Unit>().GetDescriptionParams();
+			var knight = ((Transform[,])GameplayTestSteps.Field(GameplayScene.PlayerField, "units"))[0, 0].GetComponent<Unit>().GetDescriptionParams();
 			Assert.Equal(LanguageManager.Instance.GetTextValue(knight.descriptionNameKey).ToUpper(), Text(Shown<DescriptionDialog>(), "Panel/BasePanel/NameText"));
 			Assert.Empty(Engine.Exceptions);
 		}

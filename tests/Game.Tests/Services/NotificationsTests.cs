@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using AndroidNotifications;
 using Game.Base.Configs;
-using Game.Utils;
 using SmartLocalization;
 using UnityEngine;
 using Xunit;
@@ -18,10 +17,6 @@ namespace Services
 		[Fact]
 		public void NotificationsAreRescheduledOnStartOnALifeSpentAndOnPause()
 		{
-			var helper = new GameObject("NotificationsHelper");
-			helper.SetActive(false);
-			helper.AddComponent<NotificationsHelper>();
-			helper.SetActive(true);
 			StartToMap(7);
 
 			// Return reminders (the chest one first below level 9) and the next daily reward; lives are full.

@@ -47,7 +47,7 @@ namespace Services
 			Assert.Null(Shown<PaywallDialog>());
 			// The map tells the block is gone; continuing reloads the map with level 41 open.
 			Click(Shown<YesNoDialog>(), "Panel/Buttons/YesButton", 120);
-			Assert.True(MapScene.LevelItem(41).GetComponent<BoxCollider>().enabled);
+			Assert.True(MapSteps.LevelItem(41).GetComponent<BoxCollider>().enabled);
 			Assert.Empty(Engine.Exceptions);
 		}
 

@@ -20,7 +20,7 @@ namespace Services
 			StartToMap(9);
 			PlayerParams.SubstractBooster(BoosterType.STARTUP_ADDITIONAL_MOVES, PlayerParams.GetBoosterCount(BoosterType.STARTUP_ADDITIONAL_MOVES));
 
-			Click(MapScene.LevelItem(9), "");
+			Click(MapSteps.LevelItem(9), "");
 			OpenLevelDialog dialog = Shown<OpenLevelDialog>();
 			var moves = Find(dialog, "Panel/Boosters/BoosterMoves").GetComponent<StartupBoosterCheckButton>();
 			EventSystem.Click(moves.gameObject);
@@ -30,7 +30,7 @@ namespace Services
 			Click(dialog, "Panel/DismissButton");
 
 			PluginManager.TestSetVideoAvailable(true);
-			Click(MapScene.LevelItem(9), "");
+			Click(MapSteps.LevelItem(9), "");
 			Click(dialog, "Panel/Boosters/BoosterMoves");
 			Assert.True(moves.Checked);
 			Assert.Contains(Exponea.TrackedEvents, tracked => tracked.Key == "ad_view" && (string)tracked.Value["action"] == "finished");
@@ -48,21 +48,21 @@ namespace Services
 			PlayerParams.TutorialStage = 100;
 			PlayerParams.AvailableLevelNum = 5;
 			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-			Gameplay.GameplayScene.StartLevel(5);
-			Assert.True(Gameplay.GameplayScene.WaitForPlay());
+			Gameplay.GameplayTestSteps.StartLevel(5);
+			Assert.True(Gameplay.GameplayTestSteps.WaitForPlay());
 			var undo = Gameplay.GameplayScene.UndoButton;
-			Assert.True(Gameplay.GameplayScene.DragRow(0, 1));
-			Assert.True(Gameplay.GameplayScene.Click(undo));
+			Assert.True(Gameplay.GameplayTestSteps.DragRow(0, 1));
+			Assert.True(Gameplay.GameplayTestSteps.Click(undo));
 			Engine.Step(90);
 			string movesBefore = Gameplay.GameplayScene.MovesText.text;
-			Assert.True(Gameplay.GameplayScene.DragRow(0, 1));
-			Assert.True(Gameplay.GameplayScene.DragRow(1, 1));
+			Assert.True(Gameplay.GameplayTestSteps.DragRow(0, 1));
+			Assert.True(Gameplay.GameplayTestSteps.DragRow(1, 1));
 			string movesAfter = Gameplay.GameplayScene.MovesText.text;
 			Engine.Step(30);
 
 			// No ad: the button in its video mode stays greyed out, the moves stay spent.
 			Assert.False(undo.interactable);
-			Gameplay.GameplayScene.Click(undo);
+			Gameplay.GameplayTestSteps.Click(undo);
 			Engine.Step(30);
 			Assert.Null(Shown<YesNoDialog>());
 			Assert.Equal(movesAfter, Gameplay.GameplayScene.MovesText.text);
@@ -74,7 +74,7 @@ namespace Services
 			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			Engine.Step();
 			Assert.True(undo.interactable);
-			Assert.True(Gameplay.GameplayScene.Click(undo));
+			Assert.True(Gameplay.GameplayTestSteps.Click(undo));
 			Engine.Step(30);
 			Click(Shown<YesNoDialog>(), "Panel/Buttons/YesButton", 90);
 			Assert.Equal(movesBefore, Gameplay.GameplayScene.MovesText.text);

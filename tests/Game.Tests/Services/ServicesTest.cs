@@ -37,7 +37,6 @@ namespace Services
 				PlayerParams.AvailableLevelNum = availableLevel;
 			PlayerParams.TutorialStage = 100;
 			PlayerParams.LastDailyRewardReceiveTime = DateTime.Now;
-			Engine.SceneBuilders["map"] = Map.MapScene.Build;
 			Assert.Equal("map", Program.Run());
 			Engine.Step(90);
 		}

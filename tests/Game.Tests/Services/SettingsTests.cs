@@ -47,11 +47,11 @@ namespace Services
 		{
 			PlayerParams.TutorialStage = 100;
 			PlayerParams.AvailableLevelNum = 5;
-			GameplayScene.StartLevel(5);
-			Assert.True(GameplayScene.WaitForPlay());
-			Assert.True(GameplayScene.DragRow(0, 1));
+			GameplayTestSteps.StartLevel(5);
+			Assert.True(GameplayTestSteps.WaitForPlay());
+			Assert.True(GameplayTestSteps.DragRow(0, 1));
 
-			GameplayScene.Click(GameplayScene.SettingsButton);
+			GameplayTestSteps.Click(GameplayScene.SettingsButton);
 			Engine.Step(15);
 			Click(Shown<SettingsDialog>(), "Panel/ExitLevelButton");
 			YesNoDialog confirmation = Shown<YesNoDialog>();

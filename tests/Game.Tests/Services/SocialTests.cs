@@ -64,7 +64,7 @@ namespace Services
 
 			Assert.Contains("POST /me/scores", FB.TestApiCalls);
 			// Each friend's icon beside the level the friend reached (Map.friendIconPosition).
-			Assert.Equal(new[] { 2, 3 }.Select(level => MapScene.LevelItem(level).transform.position + new Vector3(148, 29, -1)),
+			Assert.Equal(new[] { 2, 3 }.Select(level => MapSteps.LevelItem(level).transform.position + new Vector3(148, 29, -1)),
 				Object.FindObjectsOfType<FacebookUserIcon>().Where(icon => icon.name == "FriendIcon(Clone)").Select(icon => icon.transform.position).OrderBy(position => position.x));
 			Assert.Equal("3", MapScene.NotificationsCountText.text);
 

@@ -4,13 +4,14 @@ using Xunit;
 
 namespace Tools
 {
-	// T1: the in-game log console, driven through its Update (toggle key) and OnGUI (window buttons).
+	// T1: the in-game log console of the first scene, driven through its Update (toggle key) and OnGUI (window buttons).
 	public class ConsoleTests : GameTest
 	{
 		[Fact]
 		public void ToggleKeyShowsItErrorsOpenItAndCopyTakesTheLast50Entries()
 		{
-			var console = new GameObject("console").AddComponent<global::Console>();
+			FirstScene.Build();
+			var console = UnityEngine.Object.FindObjectOfType<global::Console>();
 			Input.SetKeyDown(KeyCode.BackQuote);
 			Engine.Step();
 			Assert.True(console.show);

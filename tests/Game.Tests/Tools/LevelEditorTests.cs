@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using AssetsMatchWarriorsEditor.Behaviours;
 using Game.Base;
@@ -10,34 +11,16 @@ using Xunit;
 
 namespace Tools
 {
-	// T4: the level editor's part done through EditorField's public API: load a level, edit it, read it back.
+	// T4: the level editor's part done through EditorField's public API (the field and views the host's editor start
+	// builds): load a level, edit it, read it back.
 	public class LevelEditorTests : GameTest
 	{
-		// The editor scene: the field and the editor unit prefabs it links (kept under an inactive holder).
-		const string EditorScene = """
-			{ "name": "Editor", "children": [
-				{ "name": "Field", "components": [ { "type": "MatchWarriorsEditor.EditorField", "fields": {
-					"spacingHorizontal": 1, "spacingVertical": 1,
-					"playerUnitEditorPrefab": {"ref": "Templates/PlayerUnit"}, "enemyUnitEditorPrefab": {"ref": "Templates/EnemyUnit"} } } ] },
-				{ "name": "Templates", "active": false, "children": [
-					{ "name": "PlayerUnit", "components": [ { "type": "AssetsMatchWarriorsEditor.Behaviours.EditorPlayerUnit", "fields": {
-						"spriteImage": {"ref": "Templates/PlayerUnit/Sprite"}, "mistGO": {"ref": "Templates/PlayerUnit/Mist"},
-						"rockLevel1GO": {"ref": "Templates/PlayerUnit/Rock1"}, "rockLevel2GO": {"ref": "Templates/PlayerUnit/Rock2"},
-						"matchingBlockerGO": {"ref": "Templates/PlayerUnit/Blocker"} } } ],
-					  "children": [ { "name": "Sprite", "components": [ {"type": "tk2dSprite"} ] },
-						{ "name": "Mist" }, { "name": "Rock1" }, { "name": "Rock2" }, { "name": "Blocker" } ] },
-					{ "name": "EnemyUnit", "components": [ { "type": "AssetsMatchWarriorsEditor.Behaviours.EditorEnemyUnit", "fields": {
-						"magicWallPrefab": {"ref": "Templates/MagicWall"}, "crownObject": {"ref": "Templates/EnemyUnit/Crown"} } } ],
-					  "children": [ { "name": "Crown" } ] },
-					{ "name": "MagicWall", "components": [ {"type": "tk2dSprite"} ] } ] } ] }
-			""";
-
 		[Fact]
 		public void BuildsALevelFromItsConfigAndReadsTheEditedLevelBack()
 		{
 			// Level 17: one round, enemy rows [simple, simple], [red magic wall, simple, simple], [simple, simple].
 			LevelConfig config = ConfigLoader.LoadLevelConfig("17");
-			EditorField field = Object.Instantiate(PrefabReader.Parse(EditorScene)).GetComponentInChildren<EditorField>();
+			EditorField field = LevelEditor.BuildField();
 			field.Initialize(config);
 			Assert.False(field.NightField());
 			Assert.False(field.BossLevel());
@@ -89,6 +72,21 @@ namespace Tools
 			Assert.IsType<OrcBossUnitData>(enemyRows[2][2].unitData);
 			Assert.Equal(1, enemyRows.Sum(row => row.Count(cell => cell.cellType != CellType.NONE)));
 			Assert.Empty(Engine.Exceptions);
+		}
+
+		// The editor's start on every shipped level (some with empty enemy cells): what it reads back and writes where
+		// the game reads final levels is the level as shipped.
+		[Fact]
+		public void TheEditorsStartWritesEveryShippedLevelBackAsItWas()
+		{
+			string shipped = Path.Combine(DataPath, "shipped.xml"), written = Path.Combine(DataPath, "written.xml");
+			foreach (TextAsset level in Resources.LoadAll<TextAsset>("Configs/Levels"))
+			{
+				Assert.Equal(0, LevelEditor.Run(level.name));
+				ConfigLoader.SerializeObject(ConfigLoader.LoadLevelConfig(level.name), shipped);
+				ConfigLoader.SerializeObject(ConfigLoader.LoadFinalLevelConfig(level.name), written);
+				Assert.Equal(File.ReadAllText(shipped), File.ReadAllText(written));
+			}
 		}
 
 		static void AssertCell(PlayerCell expected, PlayerCell actual)

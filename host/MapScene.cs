@@ -3,17 +3,13 @@
 // UICamera with the HUD canvas (MenuUIController and its buttons, HeartsTimer, CoinsCounter, RewardProgressBar with
 // its ScoresBarBg, MapChestItem, MapQuestsItem), an EventSystem and the MapLoader that builds the location's map.
 // Each root is wired while inactive, then activated: camera first, so the map finds it when MapLoader wakes.
-using System;
-using Game.Base.Configs;
 using Game.Controllers;
 using Game.UI.Menu;
 using Game.Utils;
 using UI.Menu;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Xunit;
 using static FirstScene;
 
 namespace Map
@@ -42,44 +38,8 @@ namespace Map
 		public static GameObject ChestItem { get; private set; }
 		public static GameObject QuestsItem { get; private set; }
 
-		// The location's map that MapLoader built, and its level points.
+		// The location's map that MapLoader built.
 		public static Game.UI.Menu.Map Map => UnityEngine.Object.FindObjectOfType<Game.UI.Menu.Map>();
-		public static MapLevelItem LevelItem(int level) => Array.Find(Map.GetComponentsInChildren<MapLevelItem>(), item => item.Level == level);
-
-		// A part of a dialog or map object by its name (inactive parts included).
-		public static GameObject Part(Component item, string name) => Array.Find(item.GetComponentsInChildren<Transform>(true), part => part.name == name).gameObject;
-
-		// A player past the tutorial who took today's daily reward, at `level` (then Open() shows the map as is).
-		public static void PlayerAt(int level)
-		{
-			PlayerParams.TutorialStage = 100;
-			PlayerParams.AvailableLevelNum = level;
-			PlayerParams.LastDailyRewardReceiveTime = DateTime.Now;
-		}
-
-		// Reaches the map as the game does: the whole start (host/Program.Run) with this scene's builder, then a second
-		// of frames for the map's Start and the preloader's fade.
-		public static void Open()
-		{
-			Engine.SceneBuilders["map"] = Build;
-			Assert.Equal("map", Program.Run());
-			Engine.Step(30);
-		}
-
-		// Runs frames until the game loads `scene` (again); the update check before a map load waits on real I/O, so
-		// the loop runs by the clock. Then a second more for the new scene's Start and fades.
-		public static bool RunUntilLoaded(string scene, double maxSeconds = 30)
-		{
-			bool loaded = false;
-			UnityEngine.Events.UnityAction<Scene, LoadSceneMode> onLoaded = (loadedScene, mode) => loaded |= loadedScene.name == scene;
-			SceneManager.sceneLoaded += onLoaded;
-			var clock = System.Diagnostics.Stopwatch.StartNew();
-			while (!loaded && clock.Elapsed.TotalSeconds < maxSeconds)
-				Engine.Step();
-			SceneManager.sceneLoaded -= onLoaded;
-			Engine.Step(30);
-			return loaded;
-		}
 
 		public static void Build()
 		{
