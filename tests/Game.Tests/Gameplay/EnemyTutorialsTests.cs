@@ -26,7 +26,7 @@ namespace Gameplay
 
 		static bool MessageShown(string key) => Array.Exists(new[] { "tutorialChar", "evilChar" }, character =>
 		{
-			var text = (Text)GameplayScene.Field(GameplayScene.Field(Tutorial, "messageComponent"), character + "MessageText");
+			var text = (Text)GameplayTestSteps.Field(GameplayTestSteps.Field(Tutorial, "messageComponent"), character + "MessageText");
 			return text.gameObject.activeInHierarchy && text.text == LanguageManager.Instance.GetTextValue(key);
 		});
 
@@ -46,11 +46,11 @@ namespace Gameplay
 			foreach (var meeting in FirstMeetings)
 				if (meeting.level < level)
 					PlayerParams.SetUnitTutorialPassed(meeting.unit, true);
-			Map.MapScene.PlayerAt(level);
+			Map.MapSteps.PlayerAt(level);
 			Screen.width = 1920;
 			Screen.height = 1080;
-			Map.MapScene.Open();
-			GameplayScene.StartLevel(level);
+			Map.MapSteps.Open();
+			GameplayTestSteps.StartLevel(level);
 			Assert.Empty(Engine.Exceptions);
 			Assert.True(Tutorial.EnemyUnitTutorialActive);
 
@@ -58,12 +58,12 @@ namespace Gameplay
 			{
 				Assert.Equal(0, PlayerPrefs.GetInt("unit_tutorial_" + unit, 0));
 				Assert.True(Engine.RunUntil(() => MessageShown("tutorial_new_enemy_" + unit + "_message_step_" + step), 10), unit + " step " + step);
-				Assert.True(EventSystem.Click(((Button)GameplayScene.Field(Tutorial, steps[step - 1] == 'A' ? "areaSelectionButton" : "blackoutImage")).gameObject));
+				Assert.True(EventSystem.Click(((Button)GameplayTestSteps.Field(Tutorial, steps[step - 1] == 'A' ? "areaSelectionButton" : "blackoutImage")).gameObject));
 				Engine.Step(90);
 			}
 			Assert.Equal(1, PlayerPrefs.GetInt("unit_tutorial_" + unit, 0));
 			Assert.False(Tutorial.EnemyUnitTutorialActive);
-			Assert.True(GameplayScene.WaitForPlay());
+			Assert.True(GameplayTestSteps.WaitForPlay());
 			Assert.Empty(Engine.Exceptions);
 		}
 
@@ -78,21 +78,21 @@ namespace Gameplay
 			foreach (var meeting in FirstMeetings)
 				PlayerParams.SetUnitTutorialPassed(meeting.unit, meeting.level < level);
 			PlayerParams.SetGamplayTutorialPassed(TutorialMain.PlayerTutorialEventType.MOVE_BLOCKER_UNIT, level > 9);
-			Map.MapScene.PlayerAt(level);
-			Map.MapScene.Open();
-			GameplayScene.StartLevel(level);
-			PlayerField model = GameplayScene.Model;
+			Map.MapSteps.PlayerAt(level);
+			Map.MapSteps.Open();
+			GameplayTestSteps.StartLevel(level);
+			PlayerField model = GameplayTestSteps.Model;
 			Assert.True(level == 20 ? model.UnitHasPetrification(7, 0) && model.UnitHasPetrification(7, 1) && model.UnitHasPetrification(7, 2)
 				: level == 9 ? model.UnitIsMoveBlocker(0, 1) : Array.Exists(new[] { 0, 1, 2 }, row => model.GetCellEffect(4, row) == CellType.MIST));
 
 			for (int step = 1; step <= steps; step++)
 			{
 				Assert.True(Engine.RunUntil(() => MessageShown(key + step), 10), tutorial + " step " + step);
-				Assert.True(EventSystem.Click(((Button)GameplayScene.Field(Tutorial, "areaSelectionButton")).gameObject));
+				Assert.True(EventSystem.Click(((Button)GameplayTestSteps.Field(Tutorial, "areaSelectionButton")).gameObject));
 				Engine.Step(90);
 			}
 			Assert.Equal(1, PlayerPrefs.GetInt(tutorial, 0));
-			Assert.True(GameplayScene.WaitForPlay());
+			Assert.True(GameplayTestSteps.WaitForPlay());
 			Assert.Empty(Engine.Exceptions);
 		}
 	}

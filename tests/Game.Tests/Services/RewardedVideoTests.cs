@@ -19,7 +19,7 @@ namespace Services
 			StartToMap(9);
 			PlayerParams.SubstractBooster(BoosterType.STARTUP_ADDITIONAL_MOVES, PlayerParams.GetBoosterCount(BoosterType.STARTUP_ADDITIONAL_MOVES));
 
-			Click(MapScene.LevelItem(9), "");
+			Click(MapSteps.LevelItem(9), "");
 			OpenLevelDialog dialog = Shown<OpenLevelDialog>();
 			var moves = Find(dialog, "Panel/Boosters/BoosterMoves").GetComponent<StartupBoosterCheckButton>();
 			EventSystem.Click(moves.gameObject);
@@ -29,7 +29,7 @@ namespace Services
 			Click(dialog, "Panel/DismissButton");
 
 			PluginManager.TestSetVideoAvailable(true);
-			Click(MapScene.LevelItem(9), "");
+			Click(MapSteps.LevelItem(9), "");
 			Click(dialog, "Panel/Boosters/BoosterMoves");
 			Assert.True(moves.Checked);
 			Assert.Contains(Exponea.TrackedEvents, tracked => tracked.Key == "ad_view" && (string)tracked.Value["action"] == "finished");
