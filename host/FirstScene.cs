@@ -1,8 +1,9 @@
 // The engine's part for the game's first scene (no scene files here): builds its root objects with the game's
 // own classes — the Preloader with its image, sprites, splash canvas and text, the tutorial (kept across scenes) with
-// its blackout, highlight and message views, the NotificationsHelper and the log Console (both keep themselves across
-// scenes), and the menu: TempMenu with its StartScreenUI and the Play and Facebook buttons, whose clicks the scene
-// wires to GoToMap and LoginToFB. The "menu" scene, loaded again later, builds the menu part only.
+// its blackout, highlight and message views, the NotificationsHelper, the log Console and IncreaseSleepTimeout (all
+// three keep themselves across scenes), and the menu: TempMenu with its StartScreenUI and the Play and Facebook
+// buttons, whose clicks the scene wires to GoToMap and LoginToFB. The "menu" scene, loaded again later, builds the
+// menu part only.
 using System.Reflection;
 using Game.Base;
 using Game.Base.TutorialComponents;
@@ -44,6 +45,7 @@ public static class FirstScene
 
 		new GameObject("NotificationsHelper").AddComponent<NotificationsHelper>();
 		new GameObject("Console").AddComponent<Console>();
+		new GameObject("IncreaseSleepTimeout").AddComponent<Game.IncreaseSleepTimeout>();
 		BuildMenu();
 	}
 

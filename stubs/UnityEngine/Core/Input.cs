@@ -1,6 +1,6 @@
-// Stand-in for the Unity engine's Input (UnityEngine): no device, so no touch and no mouse button; tests set the key
-// and pointer state with the Set* hooks. A key set down counts as pressed this frame, during the next Engine frame,
-// and is cleared after it.
+// Stand-in for the Unity engine's Input (UnityEngine): no device, so no mouse button; tests set the key and pointer
+// state with the Set* hooks. A key set down counts as pressed this frame, during the next Engine frame, and is cleared
+// after it. A touch the player makes through EventSystem.Click or Drag counts in touchCount the same way.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -11,7 +11,9 @@ namespace UnityEngine
 
         public static Vector3 mousePosition { get; private set; }
 
-        public static int touchCount => 0;
+        static bool s_Touched;
+
+        public static int touchCount => s_Touched ? 1 : 0;
 
         public static bool multiTouchEnabled { get; set; } = true;
 
@@ -23,7 +25,13 @@ namespace UnityEngine
 
         public static void SetMousePosition(Vector3 position) => mousePosition = position;
 
-        internal static void EndFrame() => s_KeysDown.Clear();
+        internal static void Touch() => s_Touched = true;
+
+        internal static void EndFrame()
+        {
+            s_KeysDown.Clear();
+            s_Touched = false;
+        }
 
         internal static void Reset()
         {

@@ -30,6 +30,7 @@ namespace UnityEngine.EventSystems
         public static bool Click(GameObject target)
         {
             if (target == null || !target.activeInHierarchy || InputBlocked || ColliderOff(target)) return false;
+            Input.Touch();
             var data = new PointerEventData(current) { position = Input.mousePosition };
             GameObject pressed = ExecuteHierarchy<IPointerDownHandler>(target, h => h.OnPointerDown(data))
                 ?? GetEventHandler<IPointerClickHandler>(target);
@@ -44,6 +45,7 @@ namespace UnityEngine.EventSystems
         public static bool Drag(GameObject target, Vector2 from, Vector2 to, int steps)
         {
             if (target == null || !target.activeInHierarchy || InputBlocked || ColliderOff(target)) return false;
+            Input.Touch();
             Input.SetMousePosition(from);
             var data = new PointerEventData(current) { position = from };
             GameObject pressed = ExecuteHierarchy<IPointerDownHandler>(target, h => h.OnPointerDown(data))

@@ -14,7 +14,8 @@ using Xunit;
 
 namespace Map
 {
-	// S3, S4: Facebook connect from the start screen, and the moves between scenes behind the preloader's fade.
+	// S3, S4: Facebook connect from the start screen, and the moves between scenes behind the preloader's fade; the
+	// first scene's IncreaseSleepTimeout keeping the screen awake while the player touches it.
 	public class StartAndNavigationTests : GameTest
 	{
 
@@ -79,6 +80,28 @@ namespace Map
 				Assert.Equal(1f, fadeAtLoad);
 				Assert.Equal(location, MapLoader.LastLoadedLocation);
 			}
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void TheScreenStaysAwakeUntilAMinuteWithoutATouchAndAClickOrDragWakesItAcrossSceneLoads()
+		{
+			FirstScene.Build();
+			Engine.Step();
+			Assert.Equal(SleepTimeout.NeverSleep, Screen.sleepTimeout);
+			Engine.Step(61 * 30);
+			Assert.Equal(SleepTimeout.SystemSetting, Screen.sleepTimeout);
+			EventSystem.Click(FirstScene.PlayButton.gameObject);
+			Engine.Step();
+			Assert.Equal(SleepTimeout.NeverSleep, Screen.sleepTimeout);
+
+			Assert.True(MapSteps.RunUntilLoaded("map"));
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<MonoBehaviour>(), behaviour => behaviour.GetType().Name == "IncreaseSleepTimeout");
+			Engine.Step(61 * 30);
+			Assert.Equal(SleepTimeout.SystemSetting, Screen.sleepTimeout);
+			EventSystem.Drag(MapScene.DragArea.gameObject, new Vector2(500, 900), new Vector2(300, 900), 4);
+			Engine.Step();
+			Assert.Equal(SleepTimeout.NeverSleep, Screen.sleepTimeout);
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
