@@ -193,9 +193,9 @@ namespace Game.Base
                         }
                         if (playerFieldController.CanUnitAttack(unitCol, unitRow))
                         {
-                            // The attack check uses the shifted column while the unit is fetched
-                            // from the unshifted one, with the shifted row.
-                            currentPlayerUnit = playerFieldController.GetUnit(playerCol, unitRow) as PlayerUnit;
+                            // The attack check and the unit fetch both use the shifted column
+                            // and the shifted row.
+                            currentPlayerUnit = playerFieldController.GetUnit(unitCol, unitRow) as PlayerUnit;
                             if (currentPlayerUnit != null)
                             {
                                 playerStrength = currentPlayerUnit.GetAttackValue();
