@@ -88,6 +88,7 @@ namespace Game.Base
         private List<AudioSource> busyAudioSources;
         private AudioSource musicSource;
         private Dictionary<string, AudioClip> loadedClips;
+        private Dictionary<AudioSource, Coroutine> freeWaitRoutines;
 
         private const string MUSIC_PATH = "Audio/Music/{0}";
         private const string MAP_MUSIC_CLIP_NAME = "Match Warriors (Soundtrack)2";
@@ -176,6 +177,12 @@ namespace Game.Base
                 AudioSource source = busyAudioSources.Find(iter => iter.clip == clip && iter.isPlaying);
                 if(source != null)
                 {
+                    Coroutine waitRoutine;
+                    if (freeWaitRoutines.TryGetValue(source, out waitRoutine))
+                    {
+                        StopCoroutine(waitRoutine);
+                        freeWaitRoutines.Remove(source);
+                    }
                     FreeAudioSource(source, activeSoundType);
                 }
             }
@@ -201,6 +208,7 @@ namespace Game.Base
                 // does not start silent.
                 musicTweener = musicSource.DOFade(0, 1.0f).OnComplete(() => {
                     musicSource.Stop();
+                    musicSource.clip = null;
                     musicTweener = null;
                     musicSource.volume = 1.0f;
                 });
@@ -292,7 +300,7 @@ namespace Game.Base
                 // StopSound.
                 if(!loop)
                 {
-                    StartCoroutine(WaitBeforeFreeAudiosource(clip.length, source, eventType));
+                    freeWaitRoutines[source] = StartCoroutine(WaitBeforeFreeAudiosource(clip.length, source, eventType));
                 }
                 if(playOneAtTime)
                 {
@@ -313,6 +321,7 @@ namespace Game.Base
             freeAudioSources = new List<AudioSource>();
             activeRestartableSounds = new Dictionary<SoundEvent, AudioSource>();
             loadedClips = new Dictionary<string, AudioClip>();
+            freeWaitRoutines = new Dictionary<AudioSource, Coroutine>();
             AddAudioSource();
             AddAudioSource();
             // Keeps the manager and its sources alive across scene loads.
@@ -450,6 +459,7 @@ namespace Game.Base
             {
                 yield return new WaitForSeconds(clipLength - source.time);
             }
+            freeWaitRoutines.Remove(source);
             FreeAudioSource(source, eventType);
         }
 
