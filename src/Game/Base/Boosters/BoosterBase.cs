@@ -164,6 +164,7 @@ namespace Game.Base.Boosters
     {
       // The border is handed back to the pool even when it was never shown and is still null.
       GameObjectsPool.ReturnObject(selectionBorderGO);
+      selectionBorderGO = null;
 
       ApplyListener = null;
       BoosterSelectionFailed = null;
