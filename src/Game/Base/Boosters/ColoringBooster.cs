@@ -29,7 +29,7 @@ namespace Game.Base.Boosters
       if (color == Base.Units.PlayerUnitData.Color.NONE)
         return;
 
-      // The flag is never cleared, so after a reset the next pick counts as the second colour.
+      // The flag is cleared with the selection, so after a reset the next pick counts as the first colour.
       if (!firstUnitSettedUp)
       {
         targetColor = color;
@@ -97,6 +97,13 @@ namespace Game.Base.Boosters
       HideSelection();
 
       AudioManager.Instance.Notify(AudioManager.SoundEvent.COLORING_BOOSTER);
+    }
+
+    override public void ResetSelection()
+    {
+      base.ResetSelection();
+
+      firstUnitSettedUp = false;
     }
 
     private void HideSelection()
