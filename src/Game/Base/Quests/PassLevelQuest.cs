@@ -26,6 +26,7 @@ namespace Game.Base.Quests
 			if (eventType == QuestEventType.LEVEL_PASS)
 			{
 				UpdateQuestRequiredValue(1);
+				acceptedEvent = true;
 			}
 
 			return acceptedEvent;
