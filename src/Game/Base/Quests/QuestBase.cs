@@ -131,7 +131,7 @@ namespace Game.Base.Quests
 		/// </summary>
 		protected T TryGetParamValue<T>(QuestEventParam paramName, Dictionary<QuestEventParam, object> paramsDictionary)
 		{
-			if (paramsDictionary.ContainsKey(paramName))
+			if (paramsDictionary != null && paramsDictionary.ContainsKey(paramName))
 			{
 				try
 				{
