@@ -282,11 +282,22 @@ namespace Game.Base.Quests
 			UnityEngine.Debug.Log("quests found " + questsConfigs.Count());
 
 			// When nothing is left, the used list is reset and the search runs again. If the
-			// config has no entry that passes the filters, this recurses forever.
+			// used list is already empty, the slot takes any config entry of its duration.
 			if (questsConfigs.Count() == 0)
 			{
-				PlayerPrefsElite.SetString("used_quests", string.Empty);
-				return CreateNewQuest(questNum);
+				if (usedQuestsIndices.Length > 0)
+				{
+					PlayerPrefsElite.SetString("used_quests", string.Empty);
+					return CreateNewQuest(questNum);
+				}
+
+				QuestsRewardsConfig allConfig = ConfigLoader.GetQuestsConfig();
+				questsConfigs = allConfig.matchKnightsQuests.Cast<QuestParams>()
+					.Concat(allConfig.createKnightsQuests.Cast<QuestParams>())
+					.Concat(allConfig.killEnemiesQuests.Cast<QuestParams>())
+					.Concat(allConfig.startAttackQuests.Cast<QuestParams>())
+					.Concat(allConfig.levelPassQuests.Cast<QuestParams>())
+					.Where(item => item.durationType == GetQuestDurationByNum(questNum));
 			}
 
 			questParams = questsConfigs.ElementAt(UnityEngine.Random.Range(0, questsConfigs.Count()));
