@@ -16,6 +16,8 @@ namespace Game.Base
         [SerializeField] private ParticleSystem[] childParticles;
         private int scoresToAdd;
         private GameObject parentGo;
+        private Vector3 initialScale;
+        private Vector3[] childInitialScales;
 
         private const float MOVE_TIME = 0.8f;
 
@@ -34,6 +36,12 @@ namespace Game.Base
             }
 
             childParticles = particlesParent.GetComponentsInChildren<ParticleSystem>();
+            initialScale = transform.localScale;
+            childInitialScales = new Vector3[childParticles.Length];
+            for (int i = 0; i < childParticles.Length; ++i)
+            {
+                childInitialScales[i] = childParticles[i].transform.localScale;
+            }
             particlesParent.Play(true);
         }
 
@@ -44,6 +52,11 @@ namespace Game.Base
             parentGo.transform.parent = setParent;
             parentGo.transform.position = startPosition;
             transform.localPosition = Vector3.zero;
+            transform.localScale = initialScale;
+            for (int i = 0; i < childParticles.Length; ++i)
+            {
+                childParticles[i].transform.localScale = childInitialScales[i];
+            }
         }
 
         public void MoveToAndCollect(Vector3 destination, float startRotate)
