@@ -121,7 +121,11 @@ namespace Game.Base
 
 					{
 
-						startEnemyStrength += CalculateEnemyRowStrength(row, out randomWallFound, true);
+						bool rowColorUnitsFound;
+
+						startEnemyStrength += CalculateEnemyRowStrength(row, out rowColorUnitsFound, true);
+
+						randomWallFound |= rowColorUnitsFound;
 
 					}
 
@@ -203,8 +207,7 @@ namespace Game.Base
 
 			{
 
-				// randomWallFound holds only the result for the last row of the first round, since
-				// each call overwrites it.
+				// randomWallFound is set when any row of the first round has a coloured enemy.
 				startEnemyStrength -= (int)(totalPlayerStrength / ConfigLoader.GetDynamicDifficultyConfig().colorUnitsPowerMultiplyer);
 
 			}
