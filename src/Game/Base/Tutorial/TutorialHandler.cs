@@ -40,12 +40,13 @@ namespace Game.Base.Tutorial {
                     // The final step of the stage finished, so the next stage begins at step 1.
                     currentTutorialStageNum++;
                     currentTutorialStepNum = 1;
+                    success = true;
                 } else {
                     currentTutorialStepNum++;
                 }
             } else {
                 if (nextHandler != null) {
-                    nextHandler.HandleTutorial(stageNum, stepNum);
+                    success = nextHandler.HandleTutorial(stageNum, stepNum);
                 } else {
                     success = true;
                 }
@@ -72,7 +73,7 @@ namespace Game.Base.Tutorial {
                 }
             } else {
                 if (nextHandler != null) {
-                    nextHandler.HandleTutorial(stageNum, stepNum);
+                    success = nextHandler.HandleTutorial(stageNum, stepNum);
                 } else {
                     Debug.LogError("Next step " + stepNum + "unavailable");
                     success = true;
