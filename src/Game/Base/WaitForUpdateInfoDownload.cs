@@ -58,7 +58,7 @@ namespace Game.Base
             connection = UnityWebRequest.Get(TARGET_URL + endpoint);
             connection.SetRequestHeader("Content-Type", "application/json");
 
-            System.DateTime nowAsISO = System.DateTime.Now;
+            System.DateTime nowAsISO = System.DateTime.UtcNow;
             nowAsISO = System.DateTime.SpecifyKind(nowAsISO, System.DateTimeKind.Utc);
             // Minute precision with a literal Z, e.g. "2024-05-01T13:07Z". The server must build
             // the same string for the signature to match.
