@@ -68,7 +68,9 @@ namespace Game.Behaviour
 		public void Remove() {
 			// Cleared first so Burn does nothing while the fire fades out.
 			active = false;
-			burnParticles.Stop(true);
+			if (burnParticles != null) {
+				burnParticles.Stop(true);
+			}
 			baseParticles.Stop(true);
 			
 			// Waiting WAIT_BEFORE_DESTROY (one second) lets the stopped particles, children
