@@ -467,6 +467,8 @@ namespace Game.Behaviour
 				GameObjectsPool.ReturnObject(shieldAuraObject);
 			if (swordAuraObject != null)
 				GameObjectsPool.ReturnObject(swordAuraObject);
+			shieldAuraObject = null;
+			swordAuraObject = null;
 
 
 			if (unitData.AttackAura > 0)
