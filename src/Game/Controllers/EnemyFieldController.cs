@@ -230,7 +230,7 @@ namespace Game.Controllers
                                 // Walk the target back toward the unit while it lands on a magic
                                 // wall or an ogre boss, since those cells cannot be taken over; an
                                 // empty run of 3 ending on a wall becomes 2.
-                                while (StaticUnit(col - freeCellCount, row))
+                                while (freeCellCount > 0 && StaticUnit(col - freeCellCount, row))
                                 {
                                     freeCellCount--;
                                 }
@@ -773,19 +773,11 @@ namespace Game.Controllers
 
                         EnemyUnit target = units[targetCol, targetRow];
 
-                        // Searches leftward for a living unit to land on, stepping right over
-                        // walls. The loop stops at column 0, so the target can still be null there
-                        // and Move would throw.
+                        // Searches leftward for a living unit to land on, passing over walls.
+                        // The loop stops at column 0, so the target can still be null there.
                         while ((target == null || !target.IsAlive()) && targetCol > 0)
                         {
-                            if (magicWalls[targetCol, targetRow] != null)
-                            {
-                                targetCol++;
-                            }
-                            else
-                            {
-                                targetCol--;
-                            }
+                            targetCol--;
                             target = units[targetCol, targetRow];
                         }
 
@@ -798,7 +790,8 @@ namespace Game.Controllers
                         // we need some reference to the camera, that we cant acquire on the prefab level
                         // and that is thus not accessible via FindWithTag irl (as it is an editor prefab)
                         boss.SetCamera(cameraController);
-                        boss.Move(target.transform.position, moveTime);
+                        Vector3 targetPosition = target != null ? target.transform.position : new Vector3(transform.position.x + spacingHorizontal * (targetCol + 1), transform.position.y - spacingVertical * (targetRow + 1), -200f + zOffsetOnRow * targetRow);
+                        boss.Move(targetPosition, moveTime);
 
                         int newUnitCol = targetCol + 1;
                         float move = 0.0f;
@@ -806,7 +799,7 @@ namespace Game.Controllers
                         // Pushes the displaced units to the right one at a time, skipping wall
                         // cells; move builds up spacing for each skipped wall so the slide covers
                         // the gap.
-                        while (targetUnit != null)
+                        while (targetUnit != null && newUnitCol < Cols)
                         {
                             move += spacingHorizontal;
 
@@ -864,7 +857,7 @@ namespace Game.Controllers
                         }
                         else
                         {
-                            while (StaticUnit(col - freeCellCount, row))
+                            while (freeCellCount > 0 && StaticUnit(col - freeCellCount, row))
                             {
                                 freeCellCount--;
                             }
@@ -957,6 +950,7 @@ namespace Game.Controllers
             // column is restored into column 0 at the end.
             EnemyUnit[] rowColumnBackup = new EnemyUnit[Rows];
             MagicFire[] magicWallsBup = new MagicFire[Rows];
+            CellType[] cellEffectsBup = new CellType[Rows];
 
             for (int i = 0; i < Rows; i++)
             {
@@ -976,7 +970,7 @@ namespace Game.Controllers
                     magicWalls[column, i] = null;
                     CellType cellType = fieldModel.GetCellEffect(column, i);
                     fieldModel.SetCellEffect(column, i, CellType.NONE);
-                    fieldModel.SetCellEffect(targetCol, i, cellType);
+                    cellEffectsBup[i] = cellType;
                     magicWallsBup[i] = stunnedWall;
                     continue;
                 }
@@ -1034,6 +1028,10 @@ namespace Game.Controllers
             {
                 units[0, row] = rowColumnBackup[row];
                 magicWalls[0, row] = magicWallsBup[row];
+                if (magicWallsBup[row] != null)
+                {
+                    fieldModel.SetCellEffect(targetCol, row, cellEffectsBup[row]);
+                }
             }
         }
 
