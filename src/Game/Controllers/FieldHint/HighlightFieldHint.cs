@@ -100,7 +100,10 @@ namespace Game.Controllers.FieldHint
                 // starts only once input is enabled again.
                 if (!inputController.Enabled)
                 {
-                    lastInteractionTime = Time.time;
+                    if (inputEnabled)
+                    {
+                        lastInteractionTime = Time.time;
+                    }
                 }
                 else if (!hintActive && Time.time - lastInteractionTime >= HINT_INTERVAL)
                 {
