@@ -1024,6 +1024,7 @@ namespace Game.Controllers {
             cameraController.CameraMovedToEnemyField -= CameraMovedToEnemyField;
             cameraController.CameraMovedToPlayerField -= CameraMovedToPlayerField;
             playerFieldController.UnitsPreparedForNewRound -= OnPlayerFieldPreparedForNewRound;
+            PluginManager.VideoWatchedWithSuccessEvent -= Undo3Moves;
             PluginManager.FailWhileWathchingVideoEvent -= VideoWatchFailedOrCancelled;
             PluginManager.VideoWatchingCancelledEvent -= VideoWatchFailedOrCancelled;
             PluginManager.VideoDisplayedEvent -= VideoAdDisplayedEvent;
@@ -1087,9 +1088,9 @@ namespace Game.Controllers {
         void WatchVideoAd() {
             videoAdPlayed = true;
             PluginManager.ShowVideoForCoin("MENU");
-            // The success handler is attached each time the offer is accepted and only removed
-            // inside Undo3Moves, so a failed or cancelled video leaves it attached and the next
-            // success fires it.
+            // The success handler is attached each time the offer is accepted; it is detached
+            // first so that accepting again after a failed or cancelled video keeps one handler.
+            PluginManager.VideoWatchedWithSuccessEvent -= Undo3Moves;
             PluginManager.VideoWatchedWithSuccessEvent += Undo3Moves;
         }
 
