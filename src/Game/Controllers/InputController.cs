@@ -95,10 +95,9 @@ namespace Game.Controllers
 			if(!Enabled)
 				return;
 			
-			if(eventData.pointerId != touchId)
+			if(touchId != -1 && eventData.pointerId != touchId)
 				return;
 			
-			touchId = eventData.pointerId;
 			if(MouseClick != null)
 				MouseClick();
 		}
