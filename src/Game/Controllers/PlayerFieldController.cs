@@ -663,6 +663,8 @@ namespace Game.Controllers
                     }
                     else
                     {
+                        currentBooster = null;
+                        dragMode = DragMode.DRAG_UNITS;
                         if (fieldModel.FieldHasEffects())
                         {
                             ((CleanseBooster) booster).ApplyCleanse();
