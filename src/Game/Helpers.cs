@@ -28,6 +28,7 @@ namespace Game
             {
                 var obj = new GameObject("coroutine_helper");
                 coroutineStarter = obj.AddComponent<CoroutineStarter>();
+                UnityEngine.Object.DontDestroyOnLoad(obj);
             }
 
             coroutineStarter.StartCoroutine(InvokeCoroutine(invokeDelegate, time));
