@@ -179,8 +179,8 @@ namespace Game.UI.Dialogs
         private IEnumerator PlayOpenChest()
         {
             // Picks the prebuilt layout that matches the reward count. Five or more use the
-            // five-slot layout, but SetupIconsForGroup still indexes every content item, so more
-            // than five would overrun it. An empty reward matches no layout and leaves this null.
+            // five-slot layout, and only the first five content items are shown there. An empty
+            // reward matches no layout and leaves this null.
             selectedIconsGroup = null;
             if (this.chestReward.reward.rewardContents.Length == 1)
             {
@@ -252,9 +252,9 @@ namespace Game.UI.Dialogs
 
         private void SetupIconsForGroup(ChestReward chestReward, RewardIcon[] iconsGroup)
         {
-            // Drives the loop by the reward count, not the group size. The group must have at
-            // least as many slots as there are rewards.
-            for (int i = 0; i < chestReward.reward.rewardContents.Length; i++)
+            // Drives the loop by the reward count, capped at the group size. Rewards beyond the
+            // group's slots are not shown.
+            for (int i = 0; i < chestReward.reward.rewardContents.Length && i < iconsGroup.Length; i++)
             {
                 Reward.RewardContents rewardContents = chestReward.reward.rewardContents[i];
                 this.SetupIcon(iconsGroup[i], rewardContents);
