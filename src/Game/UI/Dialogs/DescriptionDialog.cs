@@ -133,6 +133,8 @@ namespace Game.UI.Dialogs
                     // text is shown instead and the small text hidden.
                     if (dialogData.effects[i].HasIcon())
                     {
+                        effectsDescriptions[i].gameObject.SetActive(true);
+                        effectsDescriptionsBig[i].gameObject.SetActive(false);
                         var effectDescriptionIcon = GameObjectsPool.GetDescriptionIcon(dialogData.effects[i]);
                         // If no icon comes back from the pool, the small text is not set for this
                         // effect.
@@ -201,6 +203,9 @@ namespace Game.UI.Dialogs
 
             effectsPanel.gameObject.SetActive(false);
             basePanel.gameObject.SetActive(false);
+
+            for (int i = 0; i < effectWindows.Length; ++i)
+                effectWindows[i].SetActive(false);
 
             // Destroy is deferred to the end of the frame, so childCount does not shrink during
             // these loops and every child is visited once.
