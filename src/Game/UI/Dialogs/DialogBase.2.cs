@@ -150,6 +150,10 @@ namespace Game.UI.Dialogs
 
         protected void Close(bool accepted)
         {
+            if (!this.visible)
+            {
+                return;
+            }
             if (this.blackoutImage)
             {
                 this.blackoutImage.DOFade(0f, SHOWHIDE_DURATION / Time.timeScale);
