@@ -348,9 +348,8 @@ namespace Game.UI.Dialogs
         }
 
         /// <summary>
-        /// The canvas flag only matters when the dialog is first created. Later calls with a
-        /// different flag reorder it by the other canvas's child count while it stays parented
-        /// where it was created.
+        /// The canvas flag picks the canvas the dialog is parented to. A later call with a
+        /// different flag moves the existing dialog to the requested canvas.
         /// </summary>
         public static YesNoDialog CreateYesNoDialog(bool showOnMatchWidthCAnvas = false)
         {
@@ -358,6 +357,14 @@ namespace Game.UI.Dialogs
             {
                 yesNoDialog = UnityEngine.Object.Instantiate(Resources.Load<YesNoDialog>(YES_NO_DIALOG_PATH));
                 SetToCanvas(yesNoDialog.transform, showOnMatchWidthCAnvas);
+            }
+            else
+            {
+                var requestedCanvas = showOnMatchWidthCAnvas ? dialogsCanvasForWideDialogs : dialogsCanvas;
+                if (requestedCanvas == null || yesNoDialog.transform.parent != requestedCanvas.transform)
+                {
+                    SetToCanvas(yesNoDialog.transform, showOnMatchWidthCAnvas);
+                }
             }
 
             if (showOnMatchWidthCAnvas)
