@@ -116,6 +116,11 @@ namespace Game.UI.Dialogs
                 }
             }
             else {
+                if (PlayerParams.Energie <= 0) {
+                    PlayerParams.NotEnoughEnergie = true;
+                    ScenesNavigator.GoToMapScene();
+                    return;
+                }
                 levelConfig = ConfigLoader.LoadLevelConfig(dialogData.levelNum);
             }
 
@@ -162,8 +167,7 @@ namespace Game.UI.Dialogs
             }
 
             LevelData.SetCurrent(levelConfig, boostersToUse);
-            // With zero energy on the normal-config path the boosters are still spent and the
-            // level set, but gameplay is not opened.
+            // Gameplay is opened only while energy remains.
             if (PlayerParams.Energie > 0) {
                 ScenesNavigator.GoToGameplayeScene();
             }
