@@ -39,6 +39,7 @@ namespace Game.UI.Dialogs
         private Text missionText;
 
         OpenLevelDialogData dialogData;
+        Sprite[] starEmptySprites;
         string scoresString;
         string missionString;
         string levelString;
@@ -50,8 +51,8 @@ namespace Game.UI.Dialogs
             base.InitializeWithData(dialogData);
 
             // Stars beyond the sprite array are ignored, so a large starsCount cannot overflow.
-            for (int i = 0; i < dialogData.starsCount && i < stars.Length; i++) {
-                stars[i].sprite = starFullSprite;
+            for (int i = 0; i < stars.Length; i++) {
+                stars[i].sprite = i < dialogData.starsCount ? starFullSprite : starEmptySprites[i];
             }
 
             // The templates are captured in FirstInitialize, which must run before this for
@@ -99,6 +100,7 @@ namespace Game.UI.Dialogs
             levelString = levelText.text;
             missionString = missionText.text;
             scoresString = bestScoresText.text;
+            starEmptySprites = Array.ConvertAll(stars, star => star.sprite);
 
             showAdditonalMovesBoosterHit = false;
 
