@@ -109,7 +109,8 @@ namespace Game.UI.Dialogs
 				{
 					DialogsController.ShowNoConnectionDialog(() => 
 					{
-						StartCoroutine(WaitForFriendsFetch());
+						FacebookManager.FetchFriends();
+						waitForFriendsCoroutine = StartCoroutine(WaitForFriendsFetch());
 					},
 					() =>
 					{
@@ -135,6 +136,7 @@ namespace Game.UI.Dialogs
 				sendRequestsButton.targetGraphic.material = null;
 				sendRequestsButton.GetComponentInChildren<Outline>().enabled = true;
 				sendRequestsButton.enabled = true;
+				sendRequestsButton.gameObject.SetActive(true);
 				checkAllToggle.gameObject.SetActive(true);
 
 
