@@ -181,6 +181,7 @@ namespace Game.UI.Dialogs
 			// counts as success for the rest.
 			if (failIDs.Count == acceptLifeLetters.Count)
 			{
+				SetCloseButtonsEnabled(true);
 				DialogsController.ShowNoConnectionDialog(GetAllHelpButtonClicked);
 			}
 			else
@@ -210,6 +211,10 @@ namespace Game.UI.Dialogs
 					// Each accepted letter is removed with a growing delay, e.g. three successes
 					// with a 0.01 step start at 0, 0.01 and 0.02.
 					int index = acceptLifeLetters.FindIndex(item => item.RequestID == successIDs[i]);
+					if (index < 0)
+					{
+						continue;
+					}
 					acceptLifeLetters[index].Remove(removeTime);
 					acceptLifeLetters.RemoveAt(index);
 					removeTime += delayBeforeRemove;
@@ -241,7 +246,7 @@ namespace Game.UI.Dialogs
 		/// </summary>
 		private void SendAllHelpButtonClicked()
 		{
-			if (FacebookManager.AskLifeRequests.Count != 0)
+			if (FacebookManager.AskLifeRequests != null && FacebookManager.AskLifeRequests.Count != 0)
 			{
 				string[] friendIDs = new string[FacebookManager.AskLifeRequests.Count];
 				
