@@ -131,6 +131,10 @@ namespace Game.UI.Dialogs
             // unit, pivot centred, sized to the whole texture.
             Game.ExternalServices.Facebook.FacebookManager.FetchProfilePicture(fromUserID, delegate (Texture2D iconTexture)
             {
+                if (this == null || this.playerIcon == null)
+                {
+                    return;
+                }
                 Sprite sprite = Sprite.Create(iconTexture, new Rect(0f, 0f, (float)iconTexture.width, (float)iconTexture.height), new Vector2(0.5f, 0.5f), 1f);
                 this.playerIcon.sprite = sprite;
             });
