@@ -56,6 +56,9 @@ namespace Game.UI.Dialogs
 		private void VideoCanceled()
 		{
 			videoAdPlayed = false;
+			boosterChecked = false;
+			checkButton.enabled = true;
+			PluginManager.VideoWatchedWithSuccessEvent -= VideoWatched;
 			SendVideoAdEvent("declined", 1, "startup_booster_add_moves");
 		}
 
@@ -133,6 +136,7 @@ namespace Game.UI.Dialogs
 			PluginManager.VideoWatchedWithSuccessEvent -= VideoWatched;
 			PluginManager.VideoDisplayedEvent -= VideoAdDisplayedEvent;
 			PluginManager.VideoWatchingCancelledEvent -= VideoCanceled;
+			base.OnDestroy();
 		}
 
 		List<IAnalyticsObserver> analyticsObservers = new List<IAnalyticsObserver>();
