@@ -89,6 +89,8 @@ namespace Game.UI.Menu {
 				}
 				else {
 					TimeSpan timeDiff = PlayerParams.NextEnergieRestoreTime - DateTime.Now;
+					heartsNumberText.enabled = true;
+					endlessEnergieIcon.enabled = false;
 
 					if (timeDiff.Hours > 0) {
 						heartsTimerText.text = string.Format(TIME_FORMAT_HOURS, timeDiff.Hours, timeDiff.Minutes, timeDiff.Seconds);
@@ -144,6 +146,10 @@ namespace Game.UI.Menu {
 				energie = PlayerParams.Energie;
 				heartsNumberText.text = energie.ToString();
 			}
+		}
+
+		private void OnDisable() {
+			timerActive = false;
 		}
 
 		private void OnDestroy() {
