@@ -19,6 +19,10 @@ namespace Game.UI
         private Image barFillImage;
 
         private bool initialized;
+
+        private float baseStartSize;
+        private float baseDotsRadius;
+        private bool baseSizesCaptured;
         
         private void Awake()
         {
@@ -47,13 +51,19 @@ namespace Game.UI
             
             // Particle size and dots radius scale with the bar's world height against
             // referenceImageSize. A 50-high bar with reference 100 halves both.
+            if (!baseSizesCaptured)
+            {
+                baseStartSize = borderParticles.startSize;
+                baseDotsRadius = dotsParticles.shape.radius;
+                baseSizesCaptured = true;
+            }
             var screenSize = max.y - min.y;
             if (screenSize != referenceImageSize)
             {
                 float scaleRatio = screenSize / referenceImageSize;
-                borderParticles.startSize *= scaleRatio;
+                borderParticles.startSize = baseStartSize * scaleRatio;
                 var shape = dotsParticles.shape;
-                shape.radius *= scaleRatio;
+                shape.radius = baseDotsRadius * scaleRatio;
             }
 
             // World width of the full bar. A fill change of 0.1 on an 8-wide bar moves the emitter
