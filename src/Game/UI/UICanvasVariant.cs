@@ -11,6 +11,7 @@ namespace Game.UI
         [SerializeField] private int sideIndentValue;
         [SerializeField] private int bottomIndentValue;
         [SerializeField, Range(0, 1)] private float ultraWideScreenMatchWidth;
+        private bool indentApplied;
 
         private void OnEnable()
         {
@@ -22,7 +23,7 @@ namespace Game.UI
             {
                 canvasScaler.matchWidthOrHeight = ultraWideScreenMatchWidth;
 
-                if (indentPanel != null)
+                if (indentPanel != null && !indentApplied)
                 {
                     // Insets the panel by sideIndentValue on the left and right and raises its
                     // bottom. The top stays where it is.
@@ -34,6 +35,7 @@ namespace Game.UI
                     Vector2 tmpMax = indentPanel.offsetMax;
                     tmpMax.x -= sideIndentValue;
                     indentPanel.offsetMax = tmpMax;
+                    indentApplied = true;
                 }
             }
         }
