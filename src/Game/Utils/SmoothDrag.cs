@@ -76,6 +76,7 @@ namespace Game.Utils
 
             dragTime = Time.time;
             prevPosition = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+            delta = Vector3.zero;
             underInertia = false;
         }
 
