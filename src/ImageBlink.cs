@@ -20,6 +20,7 @@ public class ImageBlink : MonoBehaviour
 		// Re-enabling stops the previous tween and restores full alpha before starting again.
 		if (tween != null && tween.IsPlaying())
 		{
+			tween.Rewind();
 			tween.Kill();
 			var color = image.color;
 			color.a = 1f;

@@ -111,6 +111,8 @@ namespace DG.Tweening
 
         public bool IsPlaying() => active && isPlaying;
 
+        public void Rewind() => Goto(0f);
+
         public void Goto(float to, bool andPlay = false)
         {
             if (!active) return;
