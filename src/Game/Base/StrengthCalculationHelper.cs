@@ -552,9 +552,9 @@ namespace Game.Base
 
 							{
 
-								// The attack check uses the shifted column, but the unit is read
-								// from the unshifted one.
-								currentPlayerUnit = playerFieldController.GetUnit(playerUnitCol, playerUnitRow) as PlayerUnit;
+								// The attack check and the unit fetch both use the shifted column
+								// and the shifted row.
+								currentPlayerUnit = playerFieldController.GetUnit(playerUnitColInMovementCheck, playerUnitRow) as PlayerUnit;
 
 								if (currentPlayerUnit != null)
 
