@@ -1,7 +1,7 @@
 // Stand-in for the in-app purchase and video ads plugin (global PluginManager; PM.PMAction<T1,T2>, PM.PMActionString):
 // the plugin becomes ready and in-apps initialise on the next frame; there is no store and no ad network, so a
 // purchase fails (unpaid), nothing is bought, prices are empty and no video is available, unless a test's own call
-// (the Test* hooks) says otherwise. Results come on the next frame, as from the native side. Reset on Engine.Resetting.
+// (the Test* hooks) says otherwise; such a call may also have the player close the video before its end. Results come on the next frame, as from the native side. Reset on Engine.Resetting.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -25,16 +25,17 @@ public static class PluginManager
     public static event PM.PMActionString VideoRequestedEvent;
     public static event Action<int> VideoWatchedWithSuccessEvent;
     public static event Action FailWhileWathchingVideoEvent;
-#pragma warning disable CS0414 // never raised: in-apps always initialise and no video is ever being watched
+#pragma warning disable CS0414 // never raised: in-apps always initialise
     public static event Action InitInappsFailEvent;
-    public static event Action VideoWatchingCancelledEvent;
 #pragma warning restore CS0414
+    public static event Action VideoWatchingCancelledEvent;
 
     static readonly HashSet<string> purchasableProducts = new HashSet<string>();
     static readonly HashSet<string> boughtProducts = new HashSet<string>();
     static readonly Dictionary<string, KeyValuePair<string, string>> prices = new Dictionary<string, KeyValuePair<string, string>>();
     static bool videoAvailable;
     static int videoReward = 1;
+    static bool videoCancelled;
 
     public static bool IsPluginManagerReady { get; private set; }
 
@@ -59,6 +60,7 @@ public static class PluginManager
             prices.Clear();
             videoAvailable = false;
             videoReward = 1;
+            videoCancelled = false;
         };
     }
 
@@ -72,10 +74,11 @@ public static class PluginManager
     public static void TestSetInappPrice(string productId, string formattedPrice, string currencyCode) =>
         prices[productId] = new KeyValuePair<string, string>(formattedPrice, currencyCode);
 
-    public static void TestSetVideoAvailable(bool available, int reward = 1)
+    public static void TestSetVideoAvailable(bool available, int reward = 1, bool cancelledByPlayer = false)
     {
         videoAvailable = available;
         videoReward = reward;
+        videoCancelled = cancelledByPlayer;
     }
 
     public static void StartPluginManager()
@@ -141,7 +144,8 @@ public static class PluginManager
                 return;
             }
             VideoDisplayedEvent?.Invoke(AdSource);
-            VideoWatchedWithSuccessEvent?.Invoke(videoReward);
+            if (videoCancelled) VideoWatchingCancelledEvent?.Invoke();
+            else VideoWatchedWithSuccessEvent?.Invoke(videoReward);
         });
     }
 }

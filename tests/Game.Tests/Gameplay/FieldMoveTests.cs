@@ -4,6 +4,7 @@ using Game.Base;
 using Game.Base.Configs;
 using Game.Base.Units;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Gameplay
@@ -21,6 +22,21 @@ namespace Gameplay
 		}
 
 		static bool Drag(bool column, int line, int cells) => column ? GameplayTestSteps.DragColumn(line, cells) : GameplayTestSteps.DragRow(line, cells);
+
+		// A finger's tap on the field (pointer 0, let go before the click comes) is a click, as the mouse's is.
+		[Fact]
+		public void AFingerTapOnTheFieldIsAClick()
+		{
+			GameplayTestSteps.StartLevelPastTutorials(3);
+			Assert.True(GameplayTestSteps.WaitForPlay());
+			int clicks = 0;
+			GameplayScene.InputPanel.MouseClick += () => clicks++;
+			var tap = new PointerEventData(null) { pointerId = 0 };
+			GameplayScene.InputPanel.OnPointerDown(tap);
+			GameplayScene.InputPanel.OnPointerUp(tap);
+			GameplayScene.InputPanel.OnPointerClick(tap);
+			Assert.Equal(1, clicks);
+		}
 
 		[Fact]
 		public void DraggingARowAndAColumnRearrangesTheBoardAndCountsEachMove()

@@ -1,4 +1,6 @@
+using System.IO;
 using System.Linq;
+using Game.Base;
 using Game.Base.Configs;
 using Game.Behaviour;
 using Game.UI.Dialogs;
@@ -27,6 +29,26 @@ namespace Gameplay
 			Assert.Contains(Enumerable.Range(0, 2).SelectMany(row => Enumerable.Range(0, 2).Select(col => enemies.GetUnit(col, row))), unit => unit is OrcBossUnit);
 			Assert.Equal("3", GameplayScene.MovesText.text);
 			Assert.Equal(24, Enumerable.Range(0, 8).Sum(col => Enumerable.Range(0, 3).Count(row => GameplayTestSteps.Model.GetUnitData(col, row) != null)));
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		// The orc boss runs into a row where no enemy stands: it lands at the row's start.
+		[Fact]
+		public void TheOrcBossRunsIntoARowWithNoEnemyLeft()
+		{
+			GameplayTestSteps.PutConfigsInPlace();
+			string path = Path.Combine(Application.persistentDataPath, "Levels", "25.xml");
+			LevelConfig level = ConfigLoader.LoadConfigAtPath(path, false);
+			for (int row = 0; row < 2; row++)
+				for (int col = 0; col < level.enemyField[row].Count; col++)
+					level.enemyField[row][col] = new EnemyCell(null, CellType.NONE);
+			ConfigLoader.SerializeObject(level, path);
+			GameplayTestSteps.StartLevelPastTutorials(25);
+			Assert.True(GameplayTestSteps.WaitForPlay());
+			GameplayTestSteps.Click(GameplayScene.AttackButton);
+
+			Assert.True(WaitForNextWave());
+			Assert.Contains(new[] { 0, 1 }.Select(row => GameplayScene.EnemyField.GetUnit(0, row)), unit => unit is OrcBossUnit);
 			Assert.Empty(Engine.Exceptions);
 		}
 

@@ -67,6 +67,27 @@ namespace Map
 			Assert.Empty(Engine.Exceptions);
 		}
 
+		// The level dialog is kept for the next level: a level with fewer stars than the one before shows its own.
+		[Fact]
+		public void M2_TheKeptLevelDialogShowsEachLevelsOwnStars()
+		{
+			MapSteps.PlayerAt(4);
+			PlayerParams.SetStarsForLevel(1, 3);
+			MapSteps.Open();
+			string[] StarSprites(OpenLevelDialog dialog) => new[] { "Star1", "Star2", "Star3" }.Select(star => MapSteps.Part(dialog, star).GetComponent<Image>().sprite.name).ToArray();
+
+			EventSystem.Click(MapSteps.LevelItem(1).gameObject);
+			Engine.Step(15);
+			var levelDialog = UnityEngine.Object.FindObjectOfType<OpenLevelDialog>();
+			Assert.Equal(new[] { "star_full", "star_full", "star_full" }, StarSprites(levelDialog));
+			EventSystem.Click(MapSteps.Part(levelDialog, "DismissButton"));
+			Engine.Step(30);
+			EventSystem.Click(MapSteps.LevelItem(3).gameObject);
+			Engine.Step(15);
+			Assert.Equal(new[] { "star_empty", "star_empty", "star_empty" }, StarSprites(levelDialog));
+			Assert.Empty(Engine.Exceptions);
+		}
+
 		[Fact]
 		public void M3_MoveToAnotherLocationThroughTheNavigationDialogAndThePassedPaywall()
 		{

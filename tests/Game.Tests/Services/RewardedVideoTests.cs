@@ -9,8 +9,9 @@ using Xunit;
 
 namespace Services
 {
-	// M17: the free "+moves" startup booster of the level dialog comes only after a watched rewarded video; the
-	// ads stand-in has none unless the test's own call makes one available. The undo after a video is in UndoTests.
+	// M17: the free "+moves" startup booster of the level dialog comes only after a watched rewarded video (not after
+	// one the player closed); the ads stand-in has none unless the test's own call makes one available. The undo
+	// after a video is in UndoTests.
 	public class RewardedVideoTests : ServicesTest
 	{
 		[Fact]
@@ -26,6 +27,13 @@ namespace Services
 			Engine.Step(30);
 			Assert.False(moves.Checked);
 			Assert.Null(Shown<BoosterShopDialog>());
+			Click(dialog, "Panel/DismissButton");
+
+			// The player closes the video before its end: no booster, and the button may be pressed again.
+			PluginManager.TestSetVideoAvailable(true, cancelledByPlayer: true);
+			Click(MapSteps.LevelItem(9), "");
+			Click(dialog, "Panel/Boosters/BoosterMoves");
+			Assert.False(moves.Checked);
 			Click(dialog, "Panel/DismissButton");
 
 			PluginManager.TestSetVideoAvailable(true);
