@@ -1,7 +1,8 @@
 // Stand-in for the in-app purchase and video ads plugin (global PluginManager; PM.PMAction<T1,T2>, PM.PMActionString):
 // the plugin becomes ready and in-apps initialise on the next frame; there is no store and no ad network, so a
 // purchase fails (unpaid), nothing is bought, prices are empty and no video is available, unless a test's own call
-// (the Test* hooks) says otherwise; such a call may also have the player close the video before its end. Results come on the next frame, as from the native side. Reset on Engine.Resetting.
+// (the Test* hooks) says otherwise; such a call may also have the player close the video before its end. Results
+// come on the next frame, as from the native side. Reset on Engine.Resetting.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
