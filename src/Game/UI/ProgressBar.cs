@@ -93,12 +93,12 @@ namespace Game.UI
 
         public void ResetBarAfterUndo()
         {
-            // Jumps straight to the restored score without a tween, then empties a star whose
-            // threshold is no longer reached.
+            // Jumps straight to the restored score without a tween, then empties each star whose
+            // threshold is no longer reached, the highest first.
             fillImage.fillAmount = ScoresManager.Scores / (float)maxScoresValue;
-            if (filledStars == 1 && fillImage.fillAmount < value1)
+            if (filledStars == 3 && fillImage.fillAmount < value3)
             {
-                star1.sprite = emptyStarSprite;
+                star3.sprite = emptyStarSprite;
                 filledStars--;
             }
             
@@ -107,9 +107,9 @@ namespace Game.UI
                 star2.sprite = emptyStarSprite;
                 filledStars--;
             }  
-            if (filledStars == 3 && fillImage.fillAmount < value3)
+            if (filledStars == 1 && fillImage.fillAmount < value1)
             {
-                star3.sprite = emptyStarSprite;
+                star1.sprite = emptyStarSprite;
                 filledStars--;
             }
         }

@@ -58,6 +58,12 @@ namespace Meta
 
 			PlayFromMap(11);
 			Assert.Equal(5, PlayerParams.Energie);
+
+			// A second grant while the first runs lengthens it, also after a restart.
+			PlayerParams.SetEndlessEnergie(DateTime.Now, TimeSpan.FromMinutes(30));
+			Restart();
+			StartToMap(12);
+			Assert.StartsWith("59:", MapScene.HeartsTimerText.text);
 			Assert.Empty(Engine.Exceptions);
 		}
 	}

@@ -522,11 +522,8 @@ namespace Game.Base.Configs
         {
             string startTimeKey = "endless_energie_start_time";
             string durationKey = "endless_energie_duration";
-            PlayerPrefsElite.SetString(startTimeKey, startTime.ToString());
-            PlayerPrefsElite.SetString(durationKey, duration.ToString());
-            // The persisted strings always hold the new start and duration. While a period is
-            // active, the cached duration is extended instead, so the active period is lengthened
-            // from its original start.
+            // While a period is active, the duration is extended instead, so the active period is
+            // lengthened from its original start; the persisted strings hold the same.
             if (IsEndlessEnergie)
             {
                 endlessEnergieDuration += duration;
@@ -536,6 +533,8 @@ namespace Game.Base.Configs
                 endlessEnergieDuration = duration;
                 endlessEnergieStartTime = startTime;
             }
+            PlayerPrefsElite.SetString(startTimeKey, endlessEnergieStartTime.ToString());
+            PlayerPrefsElite.SetString(durationKey, endlessEnergieDuration.ToString());
 
             //unlimited energie granted, so recover energie:
             if (IsEndlessEnergie)

@@ -25,7 +25,7 @@ namespace Game.Base.Tutorial {
         /// </summary>
         private static int currentTutorialStageNum;
         private static int currentTutorialStepNum;
-        private TutorialStepHandler firstStepHandler;
+        private protected TutorialStepHandler firstStepHandler;
 
         protected abstract int StageNum { get; }
 

@@ -7,6 +7,14 @@ namespace Game.Base.Tutorial
 	{
 		private TutorialStage1Handler ()
 		{
+			// The steps are chained in order, so a request runs the step whose number it holds.
+			TutorialStepHandler[] steps = { new Step1Handler (), new Step2Handler (), new Step3Handler (),
+				new Step4Handler (), new Step5Handler (), new Step6Handler () };
+			for (int i = 1; i < steps.Length; i++)
+			{
+				steps [i - 1].SetNextHandler (steps [i]);
+			}
+			firstStepHandler = steps [0];
 		}
 
 		protected override int StageNum { get { return 1; } }
