@@ -522,8 +522,8 @@ namespace Game.Base.Configs
         {
             string startTimeKey = "endless_energie_start_time";
             string durationKey = "endless_energie_duration";
-            // While a period is active, the duration is extended instead, so the active period is
-            // lengthened from its original start; the persisted strings hold the same.
+            // While a period is active, its duration is extended, so it is lengthened from its
+            // original start. The persisted strings hold the same start and duration as the cache.
             if (IsEndlessEnergie)
             {
                 endlessEnergieDuration += duration;
